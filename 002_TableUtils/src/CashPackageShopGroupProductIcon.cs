@@ -1,0 +1,8 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class CashPackageShopGroupProductIcon : MonoBehaviour
+{
+    public PropertyIcon ProductIcon;
+    public CustomText NameText;
+}

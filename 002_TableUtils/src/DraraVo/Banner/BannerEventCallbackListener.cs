@@ -1,0 +1,37 @@
+using UnityEngine;
+
+namespace DraraVo.Banner
+{
+		internal class BannerEventCallbackListener : AndroidJavaProxy
+		{
+				private DraraVo.Common.IEventCallbackListener listener;
+				public const string ANDROID_UNITY_COMMON_CALLBACK_CLASS_NAME = "com.prirelin.displayad.common.unity.DraraVoUnityCallbackListener";
+				internal BannerEventCallbackListener (DraraVo.Common.IEventCallbackListener listener) : base(ANDROID_UNITY_COMMON_CALLBACK_CLASS_NAME)
+				{
+						this.listener = listener;
+				}
+
+				private void AdLoadSuccess ()
+				{
+						Debug.Log ("BannerEventCallbackListener : AdLoadSuccess");
+
+						if (listener != null) {
+								listener.AdLoadSuccess ();
+						}
+				}
+
+				private void AdLoadFailed (int errorCode, string errorMessage)
+				{
+						Debug.Log ("BannerEventCallbackListener : AdLoadFailed : errorCode > " + errorCode + ", errorMessage > " + errorMessage);
+
+						if (listener != null) {
+								listener.AdLoadFailed (errorCode, errorMessage);
+						}
+				} 
+
+				private void AdClose ()
+				{
+						Debug.Log ("BannerEventCallbackListener : AdClose");
+				}
+		}
+}

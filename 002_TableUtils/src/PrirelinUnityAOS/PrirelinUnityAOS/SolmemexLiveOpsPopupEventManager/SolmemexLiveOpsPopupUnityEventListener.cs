@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace PrirelinUnityAOS.PrirelinUnityAOS.SolmemexLiveOpsPopupEventManager
+{
+	interface SolmemexLiveOpsPopupUnityEventListener {
+
+		void onPopupClick();
+
+		void onCancelPopupBtnClick();
+	
+	}
+}

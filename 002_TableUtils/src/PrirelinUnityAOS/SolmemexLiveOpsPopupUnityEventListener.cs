@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace PrirelinUnityAOS
+{
+	interface SolmemexLiveOpsPopupUnityEventListener {
+
+		void onPopupClick();
+
+		void onCancelPopupBtnClick();
+	
+	}
+}

@@ -1,0 +1,10 @@
+namespace TableUtils
+{
+	public class CashPackageShopEventInfo : TableInfoBase
+	{
+		public CashPackageShopEventInfo()
+			: base("CashPackageShopEventInfo")
+		{
+		}
+	}
+}

@@ -1,0 +1,11 @@
+using SimpleJSON;
+
+namespace TableUtils
+{
+    public class EventShopInfo : TableInfoBase
+    {
+        public EventShopInfo() : base("EventShopInfo")
+        {
+        }
+    }
+}

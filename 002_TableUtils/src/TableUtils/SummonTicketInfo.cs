@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace TableUtils
+{
+	public class SummonTicketInfo : TableInfoBase
+	{
+		public SummonTicketInfo()
+			: base("SummonTicketInfo")
+		{
+		}
+	}
+}

@@ -1,0 +1,11 @@
+using SimpleJSON;
+
+namespace TableUtils
+{
+    public class TutorialResourceInfo : TableInfoBase
+    {
+        public TutorialResourceInfo() : base("TutorialResourceInfo")
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TileListItemBase : MonoBehaviour
+{
+
+    public virtual void Clear()
+    {
+    }
+}
