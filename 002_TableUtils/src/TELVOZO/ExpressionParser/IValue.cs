@@ -1,0 +1,5 @@
+namespace TELVOZO.ExpressionParser {
+	public interface IValue {
+		double Value { get; }
+	}
+}

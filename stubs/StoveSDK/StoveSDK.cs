@@ -1,0 +1,84 @@
+// Stand-in for the Stove SDK (the sign-in platform's Unity plug-in): only the members the game calls.
+// Its native calls are answered by the game's own StoveDummy, as the SDK's editor build does.
+using System;
+using System.Collections.Generic;
+
+namespace StoveSDK
+{
+    public enum StoveAPI
+    {
+        INITIALIZE = 1,
+        LOGIN,
+        LOGOUT,
+        UNREGISTER,
+        LAUNCHUI,
+        CONFIGINFO,
+        PURCHASE,
+        SETCHARACTER,
+        GETPUSHINFO,
+        SETPUSHINFO,
+        GETGAMEACCESSTOKEN,
+    }
+
+    public enum StoveResultCode
+    {
+        SUCCESS = 0,
+        ERROR_NOT_INIT = 1,
+        ERROR_ALREADY_INIT = 2,
+        ERROR_ALREADY_LOGIN = 3,
+    }
+
+    public enum StoveLaunchUI
+    {
+        EVENT = 1,
+        FAQ,
+        GAMENEWS,
+        SETTING,
+        INQUIRY,
+        COUPON,
+        EXITPOPUP,
+        POPUPNOTICE_AUTO,
+        POPUPNOTICE_MANUAL,
+        REGISTER,
+    }
+}
+
+/// <summary>The SDK's bridge to its native library; in the editor build each call is answered by <c>StoveDummy.invokedummy</c>.</summary>
+public static class StoveNativeWrapper
+{
+    static Func<StoveSDK.StoveAPI, string, string, string> dummy;
+
+    static Func<StoveSDK.StoveAPI, string, string, string> Dummy()
+    {
+        if (dummy != null) return dummy;
+        foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+        {
+            var type = assembly.GetType("StoveDummy");
+            var method = type?.GetMethod("invokedummy");
+            if (method != null)
+                return dummy = (Func<StoveSDK.StoveAPI, string, string, string>)Delegate.CreateDelegate(typeof(Func<StoveSDK.StoveAPI, string, string, string>), method);
+        }
+        throw new InvalidOperationException("StoveDummy is not loaded");
+    }
+
+    /// <summary>Calls an SDK API; answers the result JSON.</summary>
+    public static string invoke(StoveSDK.StoveAPI api, string param, string requestId)
+    {
+        return Dummy()(api, param ?? "{}", requestId);
+    }
+
+    public static readonly List<string> sentActions = new List<string>();
+    public static string logSettings;
+
+    public static bool sendAction(string actionInfo, string characterInfo, int sendOption)
+    {
+        Console.WriteLine("[StoveLog] sendAction " + actionInfo + " " + characterInfo + " option " + sendOption);
+        sentActions.Add(actionInfo);
+        return true;
+    }
+
+    public static void setLogSettings(string settings)
+    {
+        logSettings = settings;
+    }
+}
