@@ -55,7 +55,7 @@ public class BattleResultRampartHero : MonoBehaviour
 		}).AddTo(this);
 	}
 
-	public UniRx.IObservable<SimpleJSON.JSONNode> OnClick(bool bShowResultMessage = true)
+	public IObservable<SimpleJSON.JSONNode> OnClick(bool bShowResultMessage = true)
 	{
 		if (this.__RampartHeroType == BattleResultRampartHero.RampartHeroType.None)
 		{

@@ -527,7 +527,7 @@ public partial class MyAccountInfo : MonoBehaviourSingleton<MyAccountInfo>
     }
     #endregion
 
-    public UniRx.IObservable<JSONNode> ParcelList_AsObservable()
+    public IObservable<JSONNode> ParcelList_AsObservable()
     {
         return MonoBehaviourSingleton<HTTPNetworkManager>.Instance.Request("/parcel/list", HTTPMethods.Get).TakeUntilDisable(this).TakeUntilDestroy(this).Do(data =>
         {

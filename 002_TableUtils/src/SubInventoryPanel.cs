@@ -278,7 +278,7 @@ public class SubInventoryPanel : MonoBehaviourSingleton<SubInventoryPanel>
 			})
 			.AddTo(this);
 
-		List<UniRx.IObservable<SimpleJSON.JSONNode>> requests = new List<UniRx.IObservable<SimpleJSON.JSONNode>>();
+		List<System.IObservable<SimpleJSON.JSONNode>> requests = new List<System.IObservable<SimpleJSON.JSONNode>>();
 		requests.AddRange(MonoBehaviourSingleton<MyAccountInfo>.Instance.HeroSubInventory.RequestAllData_AsObservable());
 		requests.AddRange(MonoBehaviourSingleton<MyAccountInfo>.Instance.EquipmentSubInventory.RequestAllData_AsObservable());
 		Observable.WhenAll(requests).Subscribe(_ =>
