@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
 using GameDataEnum;
-using static MyEnum;
+using MyEnum;
 using static TableUtils;
 
 public class GameReadyHeroIcon : CustomLayoutItem, IDisplayedListItem

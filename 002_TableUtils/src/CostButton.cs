@@ -1,0 +1,2 @@
+using UnityEngine.UI;
+public class CostButton : ExtendButton { }

@@ -1,0 +1,45 @@
+using UnityEngine;
+
+public class MonoBehaviourSingleton<T> : MonoBehaviour where T : MonoBehaviour
+{
+    private static T _instance;
+
+    public static T Instance
+    {
+        get
+        {
+            if (_instance == null)
+            {
+                _instance = FindObjectOfType<T>();
+                if (_instance == null)
+                    _instance = new GameObject(typeof(T).Name).AddComponent<T>();
+            }
+            return _instance;
+        }
+    }
+
+    public static bool IsCreated()
+    {
+        return _instance != null;
+    }
+
+    protected virtual bool DontDestroy { get { return false; } }
+
+    protected virtual void Awake()
+    {
+        if (_instance != null && _instance != this)
+        {
+            Destroy(gameObject);
+            return;
+        }
+        _instance = this as T;
+        if (DontDestroy)
+            DontDestroyOnLoad(gameObject);
+    }
+
+    protected virtual void OnDestroy()
+    {
+        if (_instance == this)
+            _instance = null;
+    }
+}

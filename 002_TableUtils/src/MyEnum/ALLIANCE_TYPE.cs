@@ -1,0 +1,9 @@
+namespace MyEnum
+{
+    public enum ALLIANCE_TYPE
+    {
+        ME,
+        ALLY,
+        ENEMY,
+    }
+}

@@ -1,0 +1,12 @@
+namespace MyEnum
+{
+    public enum AccountType
+    {
+        None,
+        Stove,
+        StoveFacebook,
+        StoveGooglePlus,
+        StoveGuest,
+        StoveUnknown,
+    }
+}

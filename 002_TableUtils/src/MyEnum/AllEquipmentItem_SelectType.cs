@@ -1,0 +1,9 @@
+namespace MyEnum
+{
+    public enum AllEquipmentItem_SelectType
+    {
+        None,
+        Selectable,
+        Selected,
+    }
+}

@@ -1,0 +1,8 @@
+namespace MyEnum
+{
+    public enum AllEquipmentList_ManageModeType
+    {
+        None,
+        Manage,
+    }
+}

@@ -1,0 +1,8 @@
+namespace MyEnum
+{
+    public enum AllHeroItem_SelectType
+    {
+        Selectable,
+        Selected,
+    }
+}

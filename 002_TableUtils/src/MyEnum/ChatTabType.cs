@@ -1,0 +1,7 @@
+namespace MyEnum
+{
+    public enum ChatTabType
+    {
+        Guild,
+    }
+}

@@ -1,0 +1,10 @@
+namespace MyEnum
+{
+    public enum CombatPowerCompareResult
+    {
+        Disable,
+        Advantage,
+        Tie,
+        Disadvantage,
+    }
+}

@@ -1,0 +1,10 @@
+namespace MyEnum
+{
+    public enum CombinationSystemMaterialType
+    {
+        Hero,
+        Equipment,
+        Shard,
+        Piece,
+    }
+}

@@ -1,0 +1,10 @@
+namespace MyEnum
+{
+    public enum CostType
+    {
+        None,
+        Gold,
+        MagicGem,
+        AncientGem,
+    }
+}

@@ -1,0 +1,11 @@
+namespace MyEnum
+{
+    public enum EquipmentFilterType
+    {
+        All,
+        Set,
+        Earring,
+        Necklace,
+        Ring,
+    }
+}

@@ -1,0 +1,9 @@
+namespace MyEnum
+{
+    public enum EquipmentRarityType
+    {
+        Uncommon,
+        Rare,
+        Mythic,
+    }
+}

@@ -1,0 +1,9 @@
+namespace MyEnum
+{
+    public enum EquipmentSlot
+    {
+        Earring = 3,
+        Necklace,
+        Ring,
+    }
+}

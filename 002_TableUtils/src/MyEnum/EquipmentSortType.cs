@@ -1,0 +1,11 @@
+namespace MyEnum
+{
+    public enum EquipmentSortType
+    {
+        Level,
+        Rarity,
+        EvolveGrade,
+        Set,
+        Hero,
+    }
+}

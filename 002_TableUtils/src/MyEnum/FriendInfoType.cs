@@ -1,0 +1,9 @@
+namespace MyEnum
+{
+    public enum FriendInfoType
+    {
+        Detail,
+        ArenaFootage,
+        MagicTowerFootage,
+    }
+}

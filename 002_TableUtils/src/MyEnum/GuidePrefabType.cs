@@ -1,0 +1,9 @@
+namespace MyEnum
+{
+    public enum GuidePrefabType
+    {
+        FullScreen,
+        FocusBtn,
+        LockBtn,
+    }
+}

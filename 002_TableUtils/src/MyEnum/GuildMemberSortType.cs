@@ -1,0 +1,11 @@
+namespace MyEnum
+{
+    public enum GuildMemberSortType
+    {
+        Role,
+        Nickname,
+        AttendedToday,
+        AttendedYesterday,
+        ContributedGuildPoint,
+    }
+}

@@ -1,0 +1,10 @@
+namespace MyEnum
+{
+    public enum GuildWarSpotType
+    {
+        None,
+        Empty,
+        Neutral,
+        Basement,
+    }
+}

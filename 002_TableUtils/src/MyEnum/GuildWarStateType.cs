@@ -1,0 +1,14 @@
+namespace MyEnum
+{
+    public enum GuildWarStateType
+    {
+        None,
+        Ready,
+        Prepare,
+        Match,
+        FirstHalf,
+        Break,
+        SecondHalf,
+        Reward,
+    }
+}

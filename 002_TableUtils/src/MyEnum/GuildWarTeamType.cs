@@ -1,0 +1,9 @@
+namespace MyEnum
+{
+    public enum GuildWarTeamType
+    {
+        A,
+        B,
+        C,
+    }
+}

@@ -1,0 +1,10 @@
+namespace MyEnum
+{
+    public enum HeroBatchManageConfirmPopupType
+    {
+        Extract,
+        Reinforce,
+        Protect,
+        Unprotect,
+    }
+}

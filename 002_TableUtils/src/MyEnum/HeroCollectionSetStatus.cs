@@ -1,0 +1,9 @@
+namespace MyEnum
+{
+    public enum HeroCollectionSetStatus
+    {
+        NeedMoreHero,
+        CanReceiveReward,
+        Completed,
+    }
+}

@@ -1,0 +1,8 @@
+namespace MyEnum
+{
+    public enum HeroEvolveGrade
+    {
+        Common = 1,
+        Epic = 6,
+    }
+}

@@ -1,0 +1,11 @@
+namespace MyEnum
+{
+    public enum HeroManageType
+    {
+        Info,
+        Reinforce,
+        Evolve,
+        Promotion,
+        Equipment,
+    }
+}

@@ -1,0 +1,8 @@
+namespace MyEnum
+{
+    public enum HeroMaterialType
+    {
+        None,
+        SkillReinforce,
+    }
+}

@@ -1,0 +1,11 @@
+namespace MyEnum
+{
+    public enum HeroRarityType
+    {
+        Common,
+        Uncommon,
+        Rare,
+        Superior,
+        Legend,
+    }
+}

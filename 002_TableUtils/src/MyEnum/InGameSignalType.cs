@@ -1,0 +1,6 @@
+namespace MyEnum
+{
+    public enum InGameSignalType
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace MyEnum
+{
+    public enum LocalNotificationProfileType
+    {
+        Stamina,
+        Summon,
+        TimeReward,
+    }
+}

@@ -1,0 +1,10 @@
+namespace MyEnum
+{
+    public enum LocalNotificationType
+    {
+        Jungle,
+        Stamina,
+        Summon,
+        TimeReward,
+    }
+}

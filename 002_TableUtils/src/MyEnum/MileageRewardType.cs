@@ -1,0 +1,9 @@
+namespace MyEnum
+{
+    public enum MileageRewardType
+    {
+        None,
+        Mileage,
+        EquipmentMileage,
+    }
+}

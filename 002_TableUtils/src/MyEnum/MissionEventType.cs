@@ -1,0 +1,10 @@
+namespace MyEnum
+{
+    public enum MissionEventType
+    {
+        Battleflag,
+        Flame,
+        RaidClear,
+        Thanksgiving,
+    }
+}

@@ -1,0 +1,10 @@
+namespace MyEnum
+{
+    public enum NewbieQuestState
+    {
+        Ready,
+        Working,
+        Complete,
+        Ended,
+    }
+}

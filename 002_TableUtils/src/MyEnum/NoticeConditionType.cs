@@ -1,0 +1,14 @@
+namespace MyEnum
+{
+    public enum NoticeConditionType
+    {
+        ChallengeQuest,
+        CombinationSystemReady,
+        HeroCollectionNewHeroNoticed,
+        HeroCollectionRewardReady,
+        HeroCollectionSetRewardReady,
+        RegisterStoveMember,
+        TimeReward,
+        UserLevelRewardReady,
+    }
+}

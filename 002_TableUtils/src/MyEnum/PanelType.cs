@@ -1,0 +1,25 @@
+namespace MyEnum
+{
+    public enum PanelType
+    {
+        ChallengeQuest,
+        Collection,
+        CombinationSystem,
+        CombinationSystemMaterial,
+        CostumeShop,
+        Episode,
+        EpisodeSelect,
+        GameReady,
+        GuildWarGameReady,
+        GuildWarSpotInfo,
+        HeroCollectionSet,
+        HeroManage,
+        Newbie2Quest,
+        NewbieQuest,
+        RaidGameReady,
+        Reborn,
+        TranscendenceSuccess,
+        HeroViewer,
+        SubInventory,
+    }
+}

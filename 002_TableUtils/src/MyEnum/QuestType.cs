@@ -1,0 +1,13 @@
+namespace MyEnum
+{
+    public enum QuestType
+    {
+        Daily,
+        Weekly,
+        Monthly,
+        Achievement,
+        Special,
+        Newbie,
+        Newbie2,
+    }
+}

@@ -1,0 +1,8 @@
+namespace MyEnum
+{
+    public enum RaidGameReadyHeroIconStateType
+    {
+        Selectable,
+        Selected,
+    }
+}

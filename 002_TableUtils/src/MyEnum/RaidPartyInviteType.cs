@@ -1,0 +1,8 @@
+namespace MyEnum
+{
+    public enum RaidPartyInviteType
+    {
+        Request,
+        Accept,
+    }
+}

@@ -1,0 +1,8 @@
+namespace MyEnum
+{
+    public enum RareEffectType
+    {
+        Default,
+        Never,
+    }
+}

@@ -1,0 +1,7 @@
+namespace MyEnum
+{
+    public static class SJFileName
+    {
+        public const string PieceInfo = "PieceInfo";
+    }
+}

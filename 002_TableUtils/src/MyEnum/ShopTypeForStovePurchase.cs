@@ -1,0 +1,9 @@
+namespace MyEnum
+{
+    public enum ShopTypeForStovePurchase
+    {
+        Attendance,
+        MonthlyBuy,
+        MonthlyReserve,
+    }
+}

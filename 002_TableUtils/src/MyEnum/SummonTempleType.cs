@@ -1,0 +1,9 @@
+namespace MyEnum
+{
+    public enum SummonTempleType
+    {
+        HeroTemple,
+        GearTemple,
+        PremiumTemple,
+    }
+}

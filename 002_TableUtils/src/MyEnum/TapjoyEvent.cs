@@ -1,0 +1,35 @@
+namespace MyEnum
+{
+    public enum TapjoyEvent
+    {
+        AfterStoveLogin,
+        Arena,
+        BeforeStoveLogin,
+        Campaign,
+        Castle,
+        CostumeShop,
+        EquipmentPut,
+        GuildActivity,
+        HeroEvolve,
+        HeroExtract,
+        HeroGet,
+        HeroPromotion,
+        HeroSeal,
+        HeroTranscendence,
+        Jungle,
+        MagicTower,
+        NormalShop,
+        PatchEnd,
+        PatchHalf,
+        PatchStart,
+        Rampart,
+        RandomArena,
+        RunePut,
+        SkillReinforce,
+        Skirmish,
+        SpecialShop,
+        TimeRift,
+        UserCreate,
+        UserLevelUp,
+    }
+}

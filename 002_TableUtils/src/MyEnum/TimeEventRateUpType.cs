@@ -1,0 +1,8 @@
+namespace MyEnum
+{
+    public enum TimeEventRateUpType
+    {
+        Gold,
+        HeroExp,
+    }
+}

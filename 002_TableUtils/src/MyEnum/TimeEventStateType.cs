@@ -1,0 +1,9 @@
+namespace MyEnum
+{
+    public enum TimeEventStateType
+    {
+        None,
+        AlwaysActive,
+        TimeLimitedActive,
+    }
+}

@@ -1,0 +1,10 @@
+namespace MyEnum
+{
+    public enum WinType
+    {
+        Win,
+        Defeat,
+        Draw,
+        WinByDefault,
+    }
+}

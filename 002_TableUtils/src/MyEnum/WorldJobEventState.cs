@@ -1,0 +1,9 @@
+namespace MyEnum
+{
+    public enum WorldJobEventState
+    {
+        Ready,
+        Calculating,
+        Complete,
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public static class MyExtensionMethods
+{
+    public static void SetActive(this Component component, bool value)
+    {
+        component.gameObject.SetActive(value);
+    }
+}

@@ -1,0 +1,6 @@
+public enum TFC_LOG
+{
+    INFO,
+    PACKET,
+    RESOURCE,
+}

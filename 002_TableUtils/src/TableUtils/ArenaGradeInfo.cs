@@ -1,0 +1,9 @@
+namespace TableUtils
+{
+    public class ArenaGradeInfo : TableInfoBase
+    {
+        public ArenaGradeInfo() : base("ArenaGradeInfo")
+        {
+        }
+    }
+}

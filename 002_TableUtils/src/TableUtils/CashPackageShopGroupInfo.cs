@@ -1,0 +1,9 @@
+namespace TableUtils
+{
+    public class CashPackageShopGroupInfo : TableInfoBase
+    {
+        public CashPackageShopGroupInfo() : base("CashPackageShopGroupInfo")
+        {
+        }
+    }
+}

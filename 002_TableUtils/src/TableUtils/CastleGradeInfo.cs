@@ -1,0 +1,9 @@
+namespace TableUtils
+{
+    public class CastleGradeInfo : TableInfoBase
+    {
+        public CastleGradeInfo() : base("CastleGradeInfo")
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace TableUtils
+{
+    public class ChatMacroInfo : TableInfoBase
+    {
+        public ChatMacroInfo() : base("ChatMacroInfo")
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace TableUtils
+{
+    public class CostumeInfo : TableInfoBase
+    {
+        public CostumeInfo() : base("CostumeInfo")
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace TableUtils
+{
+    public class EquipmentExpBookInfo : TableInfoBase
+    {
+        public EquipmentExpBookInfo() : base("EquipmentExpBookInfo")
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace TableUtils
+{
+    public class GameConfigInfo : ConfigInfoBase
+    {
+        public GameConfigInfo() : base("GameConfigInfo")
+        {
+        }
+    }
+}

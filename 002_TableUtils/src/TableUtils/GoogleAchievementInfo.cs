@@ -1,0 +1,9 @@
+namespace TableUtils
+{
+    public class GoogleAchievementInfo : TableInfoBase
+    {
+        public GoogleAchievementInfo() : base("GoogleAchievementInfo")
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace TableUtils
+{
+    public class GoogleLeaderBoardInfo : TableInfoBase
+    {
+        public GoogleLeaderBoardInfo() : base("GoogleLeaderBoardInfo")
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace TableUtils
+{
+    public class HeroEvolveInfo : TableInfoBase
+    {
+        public HeroEvolveInfo() : base("HeroEvolveInfo")
+        {
+        }
+    }
+}

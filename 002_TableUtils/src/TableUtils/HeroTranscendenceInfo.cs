@@ -1,0 +1,9 @@
+namespace TableUtils
+{
+    public class HeroTranscendenceInfo : TableInfoBase
+    {
+        public HeroTranscendenceInfo() : base("HeroTranscendenceInfo")
+        {
+        }
+    }
+}

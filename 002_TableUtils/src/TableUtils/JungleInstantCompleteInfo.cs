@@ -1,0 +1,9 @@
+namespace TableUtils
+{
+    public class JungleInstantCompleteInfo : TableInfoBase
+    {
+        public JungleInstantCompleteInfo() : base("JungleInstantCompleteInfo")
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace TableUtils
+{
+    public class JungleMapInfo : TableInfoBase
+    {
+        public JungleMapInfo() : base("JungleMapInfo")
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace TableUtils
+{
+    public class JungleTeamInfo : TableInfoBase
+    {
+        public JungleTeamInfo() : base("JungleTeamInfo")
+        {
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace TableUtils
+{
+    public class MagicGemCostInfo : TableInfoBase
+    {
+        public MagicGemCostInfo() : base("MagicGemCostInfo")
+        {
+        }
+
+        public int GetCost(string magicGemCostIndex)
+        {
+            return Get(magicGemCostIndex)["MagicGemCost"].AsInt;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace TableUtils
+{
+    public class NewbieQuestDayRewardInfo : TableInfoBase
+    {
+        public NewbieQuestDayRewardInfo() : base("NewbieQuestDayRewardInfo")
+        {
+        }
+    }
+}

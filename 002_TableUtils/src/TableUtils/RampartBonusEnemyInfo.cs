@@ -1,0 +1,9 @@
+namespace TableUtils
+{
+    public class RampartBonusEnemyInfo : TableInfoBase
+    {
+        public RampartBonusEnemyInfo() : base("RampartBonusEnemyInfo")
+        {
+        }
+    }
+}

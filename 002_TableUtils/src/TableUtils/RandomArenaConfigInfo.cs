@@ -1,0 +1,9 @@
+namespace TableUtils
+{
+    public class RandomArenaConfigInfo : ConfigInfoBase
+    {
+        public RandomArenaConfigInfo() : base("RandomArenaConfigInfo")
+        {
+        }
+    }
+}

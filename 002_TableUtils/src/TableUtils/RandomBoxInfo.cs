@@ -1,0 +1,9 @@
+namespace TableUtils
+{
+    public class RandomBoxInfo : TableInfoBase
+    {
+        public RandomBoxInfo() : base("RandomBoxInfo")
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace TableUtils
+{
+    public class RandomBoxPropertyInfo : TableInfoBase
+    {
+        public RandomBoxPropertyInfo() : base("RandomBoxPropertyInfo")
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace TableUtils
+{
+    public class UserLevelInfo : TableInfoBase
+    {
+        public UserLevelInfo() : base("UserLevelInfo")
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace TableUtils
+{
+    public class UserLevelShopPackageInfo : TableInfoBase
+    {
+        public UserLevelShopPackageInfo() : base("UserLevelShopPackageInfo")
+        {
+        }
+    }
+}

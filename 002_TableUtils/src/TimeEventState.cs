@@ -1,0 +1,9 @@
+using System;
+using SimpleJSON;
+
+public struct TimeEventState
+{
+    public JSONNode TimeEventData;
+    public MyEnum.TimeEventStateType TimeEventStateType;
+    public TimeSpan LeftTime;
+}

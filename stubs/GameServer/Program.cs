@@ -1,0 +1,67 @@
+// The game server stand-in: not the real server. A plain program on 127.0.0.1 (port from the
+// setting GAME_SERVER_PORT, or the first argument) that answers the routes the client calls from
+// one JSON account document (account.json beside it). A route's path names the part of the
+// document it answers: "/user/hero" is document["user"]["hero"]; a segment the document does not
+// hold (an id) matches the key "*". POST answers from document["post"] first, then the same tree.
+// A route the document does not hold answers 404 with an error body.
+using System;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Text.Json.Nodes;
+
+public static class GameServer
+{
+    public static JsonNode Find(JsonNode root, string method, string path)
+    {
+        string[] segments = path.Trim('/').Split('/', StringSplitOptions.RemoveEmptyEntries);
+        if (method == "POST")
+        {
+            var posted = Walk(root["post"], segments);
+            if (posted != null) return posted;
+        }
+        return Walk(root, segments);
+    }
+
+    static JsonNode Walk(JsonNode node, string[] segments)
+    {
+        foreach (var segment in segments)
+        {
+            var obj = node as JsonObject;
+            if (obj == null) return null;
+            node = obj.ContainsKey(segment) ? obj[segment] : obj.ContainsKey("*") ? obj["*"] : null;
+        }
+        return node;
+    }
+
+    public static void Main(string[] args)
+    {
+        string port = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("GAME_SERVER_PORT") ?? "18480";
+        string file = Path.Combine(AppContext.BaseDirectory, "account.json");
+        var document = JsonNode.Parse(File.ReadAllText(file));
+        var listener = new HttpListener();
+        listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+        listener.Start();
+        Console.WriteLine("game server stand-in on http://127.0.0.1:" + port + "/");
+        while (true)
+        {
+            var context = listener.GetContext();
+            try { Answer(document, context); }
+            catch (Exception e) { Console.WriteLine("request failed: " + e.Message); }
+        }
+    }
+
+    static void Answer(JsonNode document, HttpListenerContext context)
+    {
+        var request = context.Request;
+        var answer = Find(document, request.HttpMethod, request.Url.AbsolutePath);
+        string body = answer != null ? answer.ToJsonString()
+            : "{\"ErrorCode\":\"NotFound\",\"Message\":\"no route " + request.Url.AbsolutePath + "\"}";
+        Console.WriteLine(request.HttpMethod + " " + request.Url.AbsolutePath + " -> " + (answer != null ? 200 : 404));
+        context.Response.StatusCode = answer != null ? 200 : 404;
+        context.Response.ContentType = "application/json";
+        byte[] bytes = Encoding.UTF8.GetBytes(body);
+        context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+        context.Response.Close();
+    }
+}

@@ -1,0 +1,149 @@
+// Part of the engine stand-in: prefabs are not written, so a prefab is built from its script: the root holds the
+// MonoBehaviour named by the path, and each serialized Component/GameObject field gets a child object holding it.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    static class PrefabBuilder
+    {
+        const int MaxDepth = 8;
+        static readonly Dictionary<string, GameObject> s_Prefabs = new Dictionary<string, GameObject>();
+        static Dictionary<string, Type> s_Types;
+        static int s_AssemblyCount;
+
+        internal static void Clear() { s_Prefabs.Clear(); Resources.Clear(); }
+
+        internal static GameObject Get(string path)
+        {
+            if (s_Prefabs.TryGetValue(path, out GameObject go) && go != null) return go;
+            int i = path.LastIndexOf('/');
+            string leaf = i < 0 ? path : path.Substring(i + 1);
+            go = new GameObject(leaf, true) { m_PrefabAsset = true };
+            Type type = FindScript(leaf);
+            if (type != null) Build(go, type, 0, new HashSet<Type>());
+            else go.m_BuildOnDemand = true;
+            return s_Prefabs[path] = go;
+        }
+
+        // GetComponent<T>() on a prefab (or a clone of a blank one) that lacks T.
+        internal static Component AddBuilt(GameObject go, Type type)
+        {
+            int children = go.transform.m_Children.Count, comps = go.m_Components.Count;
+            Component c = Build(go, type, 0, new HashSet<Type>());
+            if (go.m_Template) return c;
+            List<GameObject> made = new List<GameObject>();
+            for (int i = children; i < go.transform.m_Children.Count; i++) Collect(go.transform.m_Children[i].m_GameObject, made);
+            List<Component> added = go.m_Components.GetRange(comps, go.m_Components.Count - comps);
+            foreach (GameObject g in made) { g.m_Template = false; EngineLoop.RegisterObject(g); }
+            foreach (GameObject g in made) foreach (Component x in g.m_Components) EngineLoop.RegisterComponent(x);
+            foreach (Component x in added) EngineLoop.RegisterComponent(x);
+            if (go.activeInHierarchy)
+            {
+                foreach (Component x in added) if (x is MonoBehaviour mb) EngineLoop.Activate(mb);
+                foreach (GameObject g in made) if ((object)g.transform.m_Parent == go.transform) EngineLoop.ActivateTree(g);
+            }
+            return c;
+        }
+        static void Collect(GameObject g, List<GameObject> into)
+        {
+            into.Add(g);
+            foreach (Transform t in g.transform.m_Children) Collect(t.m_GameObject, into);
+        }
+
+        static Type FindScript(string name)
+        {
+            Assembly[] all = AppDomain.CurrentDomain.GetAssemblies();
+            if (s_Types == null || (!s_Types.ContainsKey(name) && all.Length != s_AssemblyCount))
+            {
+                Dictionary<string, Type> map = new Dictionary<string, Type>();
+                s_AssemblyCount = all.Length;
+                foreach (Assembly a in all)
+                {
+                    Type[] types;
+                    try { types = a.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types; }
+                    foreach (Type t in types)
+                    {
+                        if (t == null || t.IsAbstract || t.IsGenericTypeDefinition || !typeof(Component).IsAssignableFrom(t)) continue;
+                        if (!map.TryGetValue(t.Name, out Type old) || Cloner.IsEngineType(old)) map[t.Name] = t;
+                    }
+                }
+                s_Types = map;
+            }
+            return s_Types.TryGetValue(name, out Type r) ? r : null;
+        }
+
+        static Component Build(GameObject host, Type type, int depth, HashSet<Type> path)
+        {
+            if (typeof(Transform).IsAssignableFrom(type)) return host.transform;
+            foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
+                foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+                    if (req != null && !req.IsAbstract && !HasComponent(host, req)) Build(host, req, depth, path);
+            Component c = EngineLoop.CreateComponent(type, host);
+            host.m_Components.Add(c);
+            path.Add(type);
+            Fill(c, host, depth, path);
+            path.Remove(type);
+            return c;
+        }
+        static bool HasComponent(GameObject g, Type t) { foreach (Component c in g.m_Components) if (t.IsInstanceOfType(c)) return true; return false; }
+
+        static void Fill(object target, GameObject host, int depth, HashSet<Type> path)
+        {
+            foreach (FieldInfo f in Cloner.Fields(target.GetType()))
+            {
+                if (Cloner.IsEngineType(f.DeclaringType) && !Cloner.IsSerialized(f)) continue;
+                Type ft = f.FieldType;
+                object v = f.GetValue(target);
+                if (typeof(Object).IsAssignableFrom(ft))
+                {
+                    if (v != null) continue;
+                    Object made = MakeReference(ft, f.Name, host, depth, path, Cloner.IsEngineType(f.DeclaringType));
+                    if (made != null) f.SetValue(target, made);
+                }
+                else if (v == null)
+                {
+                    if (ft == typeof(string)) f.SetValue(target, "");
+                    else if (ft.IsArray) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(ft));
+                    else if (!ft.IsValueType && !ft.IsAbstract && depth < MaxDepth && !path.Contains(ft))
+                    {
+                        object o = Cloner.NewInstance(ft);
+                        path.Add(ft);
+                        Fill(o, host, depth + 1, path);
+                        path.Remove(ft);
+                        f.SetValue(target, o);
+                    }
+                }
+            }
+        }
+
+        static Object MakeReference(Type ft, string field, GameObject host, int depth, HashSet<Type> path, bool engineField)
+        {
+            string n = field.StartsWith("m_", StringComparison.Ordinal) ? field.Substring(2) : field;
+            if (ft == typeof(GameObject)) return NewChild(host, n);
+            if (typeof(Transform).IsAssignableFrom(ft)) return NewChild(host, n).transform;
+            if (typeof(Component).IsAssignableFrom(ft))
+            {
+                if (ft.IsAbstract || depth >= MaxDepth || path.Contains(ft)) return null;
+                return Build(NewChild(host, n), ft, depth + 1, path);
+            }
+            if (engineField) return null;
+            if (ft == typeof(Sprite)) return Sprite.Blank(n);
+            if (ft == typeof(Texture2D) || ft == typeof(Texture)) return new Texture2D(2, 2) { name = n };
+            if (ft == typeof(Material)) return new Material((Shader)null) { name = n };
+            if (ft == typeof(Font)) return new Font(n);
+            return null;
+        }
+
+        static GameObject NewChild(GameObject host, string name)
+        {
+            GameObject g = new GameObject(name, true) { m_PrefabAsset = host.m_PrefabAsset };
+            g.transform.m_Parent = host.transform;
+            host.transform.m_Children.Add(g.transform);
+            return g;
+        }
+    }
+}
