@@ -1,2 +1,8 @@
 using UnityEngine;
-public class CustomLayoutItem : MonoBehaviour { }
+
+public class CustomLayoutItem : MonoBehaviour
+{
+    protected virtual void Awake()
+    {
+    }
+}

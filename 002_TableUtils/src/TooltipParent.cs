@@ -1,2 +1,9 @@
 using UnityEngine;
-public class TooltipParent : MonoBehaviour { public virtual bool CanDestroy(Vector2 pressPosition) { return true; } }
+
+public class TooltipParent : MonoBehaviour
+{
+    public virtual bool CanDestroy(Vector2 pressPosition)
+    {
+        return true;
+    }
+}

@@ -1,1 +1,7 @@
-namespace UnityEngine.UI { public class IgnoreRaycastRawImage : RawImage { } }
+namespace UnityEngine.UI
+{
+    public class IgnoreRaycastRawImage : RawImage
+    {
+        public override bool raycastTarget { get { return false; } set { } }
+    }
+}

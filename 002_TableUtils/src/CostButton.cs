@@ -1,2 +1,0 @@
-using UnityEngine.UI;
-public class CostButton : ExtendButton { }

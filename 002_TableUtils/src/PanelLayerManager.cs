@@ -1,1 +1,0 @@
-public class PanelLayerManager : MonoBehaviourSingleton<PanelLayerManager> { }
