@@ -4,10 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
-using MyUI;
-using MyFactory;
 using SimpleJSON;
-using TableExcelImporter;
 using TableUtils;
 
 public class AccountTeamSkill : MonoBehaviour

@@ -50,7 +50,7 @@ public class BackgroundPlayStatePanel : PopupBase
                 int act_order = _jData["Act"].AsInt;
                 int step_order = _jData["Step"].AsInt;
                 MyEnum.CampaignDifficulty difficulty = (MyEnum.CampaignDifficulty)Enum.Parse(typeof(MyEnum.CampaignDifficulty), _jData["Difficulty"].Value);
-                string campaign_key = MyEnum.GetCampaignIndex(difficulty, act_order);
+                string campaign_key = Util.GetCampaignIndex(difficulty, act_order);
 
                 string pveGameIndex = (string)TableUtils.Tables.CampaignInfo.Get(campaign_key, "PveGameIndices")[step_order - 1];
                 _jPveGameInfo = TableUtils.Tables.PveGameInfo.Get(pveGameIndex);

@@ -1,4 +1,3 @@
-using Logic;
 using SimpleJSON;
 using UniRx;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using CallbackDefs;
-using MyUI;
 using SimpleJSON;
 using System;
 using UniRx;

@@ -1,4 +1,3 @@
-using Logic;
 using SimpleJSON;
 using System.Collections.Generic;
 using UnityEngine;

@@ -2,9 +2,8 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
-using GameDataEnum;
 using MyEnum;
-using static TableUtils;
+using TableUtils;
 
 public class GameReadyHeroIcon : CustomLayoutItem, IDisplayedListItem
 {

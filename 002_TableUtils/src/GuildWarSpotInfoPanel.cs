@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using SimpleJSON;
 using UnityEngine.Assertions;
-using ClientCommon;
 using System;
 using System.Collections.Generic;
 using UniRx;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using SimpleJSON;
-using _Scene.GameCastle;
 using UniRx;
 
 public class HeroCompositeConfirmPopup : PopupBase

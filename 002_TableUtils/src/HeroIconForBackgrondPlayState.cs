@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using _DataTable;
 using SimpleJSON;
 
 public class HeroIconForBackgrondPlayState : MonoBehaviour

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using SimpleJSON;
-using _Scene.GameCastle;
 using UniRx;
 
 public class HeroRecycleConfirmPopup : PopupBase
@@ -49,7 +48,7 @@ public class HeroRecycleConfirmPopup : PopupBase
         HeroIconAttacher.Get<HeroIcon>().EnableClickTooltip = true;
 
         // 영웅과 장착되어 있는 룬들을 초기화 한다.
-        var runes = _Scene.GameCastle.TableUtils.Tables.RuneInfo.GetRecycleRunes(heroData);
+        var runes = TableUtils.Tables.RuneInfo.GetRecycleRunes(heroData);
         foreach (var rune in runes)
         {
             var listItem = Instantiate(RuneListItemPrefab, RuneIconContainer.transform);

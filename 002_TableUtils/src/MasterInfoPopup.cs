@@ -3,8 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
 using TableUtils;
-using UI.CharacterInfoControl;
-using UI.HeroInfoControl;
 
 
 public class MasterInfoPopup : PopupBase

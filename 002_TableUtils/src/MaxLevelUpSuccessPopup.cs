@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TableUtils;
-using UI.HeroInfoControl;
 
 public class MaxLevelUpSuccessPopup : PopupBase
 {

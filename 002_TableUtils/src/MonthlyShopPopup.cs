@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UI;
 using UnityEngine.UI;
 using SimpleJSON;
 using UniRx;

@@ -329,7 +329,7 @@ public partial class MyAccountInfo : MonoBehaviourSingleton<MyAccountInfo>
     {
         for (int difficulty = 0; difficulty < (int)MyEnum.CampaignDifficulty.Count; ++difficulty)
         {
-            string campaignName = MyEnum.GetCampaignName((MyEnum.CampaignDifficulty)difficulty);
+            string campaignName = Util.GetCampaignName((MyEnum.CampaignDifficulty)difficulty);
 
             int maxLandSlot = GetLastPlayableLandSlot((MyEnum.CampaignDifficulty)difficulty);
 

@@ -1,7 +1,6 @@
 using System.Linq;
 using UnityEngine;
 using UniRx;
-using MyNet;
 
 public class RaidPartyInvitesReceivePopup : PopupBase
 {

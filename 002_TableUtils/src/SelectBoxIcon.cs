@@ -8,7 +8,6 @@ using System.Security.Cryptography;
 
 using SimpleJSON;
 
-using Network;
 
 using UniRx;
 using UniRx.Triggers;

@@ -2,7 +2,6 @@ using SimpleJSON;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using MyUI;
 using UniRx;
 
 public class SkirmishRankingListPopup : PopupBase

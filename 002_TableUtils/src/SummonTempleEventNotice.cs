@@ -3,7 +3,6 @@ using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using MyUtility;
 
 public class SummonTempleEventNotice : MonoBehaviour
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using SimpleJSON;
 using UnityEngine.UI;
-using ReadyState;
 using System;
 
 

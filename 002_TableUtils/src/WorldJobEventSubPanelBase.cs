@@ -1,5 +1,3 @@
-using AssembleSharedClass;
-using MyUtility;
 using SimpleJSON;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using AssembleSharedClass;
 using SimpleJSON;
 using System;
 using System.Collections.Generic;

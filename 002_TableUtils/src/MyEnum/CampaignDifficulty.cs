@@ -2,6 +2,8 @@ namespace MyEnum
 {
     public enum CampaignDifficulty
     {
+        Normal,
+        Hard,
         Count,
     }
 }

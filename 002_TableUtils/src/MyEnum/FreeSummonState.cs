@@ -2,6 +2,7 @@ namespace MyEnum
 {
     public enum FreeSummonState
     {
+        Disable,
         Enable,
         EnableAfterTime,
     }

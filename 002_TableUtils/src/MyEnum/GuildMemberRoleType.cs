@@ -2,6 +2,8 @@ namespace MyEnum
 {
     public enum GuildMemberRoleType
     {
+        Master,
         ViceMaster,
+        Member,
     }
 }

@@ -3,5 +3,6 @@ namespace MyEnum
     public enum ProviderType
     {
         None,
+        Stove,
     }
 }
