@@ -1,5 +1,6 @@
 using SimpleJSON;
 using UniRx;
+using UnityEngine.UI;
 
 public class ChatClickPopup : PopupBase
 {

@@ -2,6 +2,7 @@ using SimpleJSON;
 using System.Collections.Generic;
 using UnityEngine;
 using UniRx;
+using UnityEngine.UI;
 
 public class GuildWarAttackSelectTeamPopup : PopupBase
 {

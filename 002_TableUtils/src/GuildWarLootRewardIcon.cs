@@ -1,5 +1,6 @@
 using UnityEngine;
 using SimpleJSON;
+using UnityEngine.UI;
 
 public class GuildWarLootRewardIcon : TileListItemBase {
 	

@@ -1,1 +1,4 @@
-public interface IDisplayedListItem { void UpdateDisplayedItem(); }
+public interface IDisplayedListItem
+{
+    void UpdateDisplayedItem();
+}

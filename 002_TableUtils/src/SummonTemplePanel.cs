@@ -461,7 +461,7 @@ public class SummonTemplePanel : MonoBehaviourSingleton<SummonTemplePanel>
 	{
 		var lastSceneData = new LoadScene.LastSceneData();
 		var lastGameData = new LoadScene.LastGameData();
-		LoadScene.GetAndClearLastSceneData(LoadScene.LAST_SCENE.SummonTemple, out lastSceneData, out lastGameData);
+		LoadScene.GetAndClearLastSceneData(LoadScene.LAST_SCENE.SummonTemple, ref lastSceneData, ref lastGameData);
 
 		// UI초기화
 		UpdateTab();

@@ -386,6 +386,8 @@ namespace SimpleJSON
             set { Add(null, value); }
         }
 
+        public void Clear() { list.Clear(); }
+
         public override int Count { get { return list.Count; } }
         public override IEnumerable<JSONNode> Childs { get { return list.ToArray(); } }
 

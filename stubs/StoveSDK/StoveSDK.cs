@@ -51,7 +51,9 @@ public static class StoveNativeWrapper
     static Func<StoveSDK.StoveAPI, string, string, string> Dummy()
     {
         if (dummy != null) return dummy;
-        foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+        var assemblies = new List<System.Reflection.Assembly>(AppDomain.CurrentDomain.GetAssemblies());
+        assemblies.Add(System.Reflection.Assembly.Load("Game"));
+        foreach (var assembly in assemblies)
         {
             var type = assembly.GetType("StoveDummy");
             var method = type?.GetMethod("invokedummy");

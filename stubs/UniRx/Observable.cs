@@ -34,6 +34,11 @@ namespace UniRx
             return Rx.Interval(period, Scheduler.MainThreadCore);
         }
 
+        public static IObservable<long> EveryUpdate()
+        {
+            return Rx.Create<long>(observer => MainThreadDispatcher.OnEveryUpdate(() => observer.OnNext(UnityEngine.Time.frameCount)));
+        }
+
         public static IObservable<long> TimerFrame(int dueTimeFrameCount)
         {
             return Rx.Create<long>(observer => MainThreadDispatcher.AfterFrames(dueTimeFrameCount, () =>
