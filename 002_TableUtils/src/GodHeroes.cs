@@ -31,7 +31,7 @@ public class GodHeroes : MonoBehaviour
 
 	void OnEnable()
 	{
-		if(null != MonoBehaviourSingleton<TestSceneManager>.Instance)
+		if(MonoBehaviourSingleton<TestSceneManager>.IsCreated())
 		{
             gameObject.SetActive(false);
             return;

@@ -2,6 +2,7 @@ namespace MyEnum
 {
     public enum ChatTabType
     {
+        Public,
         Guild,
     }
 }

@@ -21,5 +21,6 @@ namespace MyEnum
         TranscendenceSuccess,
         HeroViewer,
         SubInventory,
+        NormalShop,
     }
 }

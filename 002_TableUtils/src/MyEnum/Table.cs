@@ -16,6 +16,7 @@ namespace MyEnum
         CastleGradeInfo,
         ChallengeQuestChapterRewardInfo,
         ChallengeQuestInfo,
+        MissionEventInfo,
         ChallengeQuestPackInfo,
         ChatMacroInfo,
         CheatShortcutInfo,

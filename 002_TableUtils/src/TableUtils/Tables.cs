@@ -47,6 +47,7 @@ namespace TableUtils
         public static ChallengeQuestPackInfo ChallengeQuestPackInfo { get { return GetTable<ChallengeQuestPackInfo> (MyEnum.Table.ChallengeQuestPackInfo); } private set {} }
         public static ChallengeQuestChapterRewardInfo ChallengeQuestChapterRewardInfo { get { return GetTable<ChallengeQuestChapterRewardInfo> (MyEnum.Table.ChallengeQuestChapterRewardInfo); } private set {} }
         public static ChallengeQuestInfo ChallengeQuestInfo { get { return GetTable<ChallengeQuestInfo> (MyEnum.Table.ChallengeQuestInfo); } private set {} }
+        public static MissionEventInfo MissionEventInfo { get { return GetTable<MissionEventInfo> (MyEnum.Table.MissionEventInfo); } private set {} }
         public static JungleTeamInfo JungleTeamInfo { get { return GetTable<JungleTeamInfo> (MyEnum.Table.JungleTeamInfo); } private set {} }
         public static JungleMapInfo JungleMapInfo { get { return GetTable<JungleMapInfo> (MyEnum.Table.JungleMapInfo); } private set {} }
         public static JungleInstantCompleteInfo JungleInstantCompleteInfo { get { return GetTable<JungleInstantCompleteInfo> (MyEnum.Table.JungleInstantCompleteInfo); } private set {} }

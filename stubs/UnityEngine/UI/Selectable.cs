@@ -11,6 +11,8 @@ namespace UnityEngine.UI
         [SerializeField] Graphic m_TargetGraphic;
 
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
+
+        public virtual void Select() { EventSystem.current?.SetSelectedGameObject(gameObject); }
         public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
 
         protected bool isPointerInside { get; set; }

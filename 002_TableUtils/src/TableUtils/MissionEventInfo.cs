@@ -1,0 +1,7 @@
+namespace TableUtils
+{
+    public class MissionEventInfo : TableInfoBase
+    {
+        public MissionEventInfo() : base("MissionEventInfo") { }
+    }
+}
