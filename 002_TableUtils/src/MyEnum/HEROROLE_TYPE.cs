@@ -2,5 +2,9 @@ namespace MyEnum
 {
     public enum HEROROLE_TYPE
     {
+        Attacker,
+        Defender,
+        Supporter,
+        God,
     }
 }
