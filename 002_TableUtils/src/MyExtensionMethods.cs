@@ -4,6 +4,12 @@ using UnityEngine.UI;
 
 public static class MyExtensionMethods
 {
+    // TapjoyManager asks the account type through the instance.
+    public static bool IsStoveAccountType(this MyAuthInfo authInfo)
+    {
+        return MyAuthInfo.IsStoveAccountType();
+    }
+
     public static void SetActive(this Component component, bool value)
     {
         component.gameObject.SetActive(value);
