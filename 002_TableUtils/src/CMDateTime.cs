@@ -91,7 +91,7 @@ public class CMDateTime : System.IComparable
         return new CMDateTime(DateTime.Parse(utcTimeString), Type.Local);
     }
     //------------------------------------------------------------------------------------------------------------------------
-    public static CMDateTime ParseFromHHMMSS(string timeString, bool bFindNextDay) {
+    public static CMDateTime ParseFromHHMMSS(string timeString, bool bFindNextDay = false) {
 
             // 오늘의 날짜...
         DateTime conditionTime = DateTime.Parse(timeString);

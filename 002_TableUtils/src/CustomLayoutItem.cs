@@ -5,4 +5,14 @@ public class CustomLayoutItem : MonoBehaviour
     protected virtual void Awake()
     {
     }
+
+    public virtual void Show()
+    {
+        gameObject.SetActive(true);
+    }
+
+    public virtual void Hide()
+    {
+        gameObject.SetActive(false);
+    }
 }

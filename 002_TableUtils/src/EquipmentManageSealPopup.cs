@@ -267,7 +267,7 @@ public class EquipmentManageSealPopup : PopupBase
         };
         Func<JSONNode, int> subOption = j => TableUtils.Tables.EquipmentSealInfo.Get(j["Index"].Value, "SealColor").Value == selectedSealColor ? 0 : 1;
         Func<JSONNode, int> subOption2 = j => TableUtils.Tables.EquipmentSealInfo.Get(j["Index"].Value, "EvolveGrade").AsInt;
-        Func<JSONNode, string> subOption3 = j => TableUtils.Tables.EquipmentSealInfo.Get(j["Index"].Value, "Name").Value.translateText();
+        Func<JSONNode, string> subOption3 = j => CustomText.translateText(TableUtils.Tables.EquipmentSealInfo.Get(j["Index"].Value, "Name").Value);
         Func<JSONNode, string> subOption4 = j => Util.FormatTranslationString((string)TableUtils.Tables.EquipmentSealTypeInfo.Get(TableUtils.Tables.EquipmentSealInfo.Get(j["Index"].Value, "SealType").Value, "StatType") + "Name") + TableUtils.Tables.EquipmentSealInfo.Get(j["Index"].Value, "EvolveGrade").Value;
 
         List<JSONNode> sortedList;

@@ -11,9 +11,11 @@ public class GuildMemberInfo
     public readonly bool AttendedYesterday;
     public readonly string CreatedAt;
     public JSONNode UserDetailInfo;
+    public readonly JSONNode Data; // 서버가 보낸 길드원 정보 그대로
 
     public GuildMemberInfo(JSONNode jMember)
     {
+        Data = jMember;
         Nickname = jMember["Nickname"].Value;
         Role = jMember["Role"].Value;
         MyEnum.GuildMemberRoleType roleType;

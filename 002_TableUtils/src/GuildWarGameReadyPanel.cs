@@ -322,7 +322,7 @@ public class GuildWarGameReadyPanel : MonoBehaviourSingleton<GuildWarGameReadyPa
 
         if (SelectedHeroList.IsHeroIdExist(hic.HeroId) == false)
         {
-            if (hic.ButtonState_ != GuildWarGameReadyHeroIcon.ButtonState.Interactable)
+            if (hic.ButtonState_ != GuildWarGameReadyHeroIcon.ButtonState.Selectable)
             {
                 if (hic.ButtonState_ == GuildWarGameReadyHeroIcon.ButtonState.Uninteractable_BlockedHeroByEvolveGrade)
                 {

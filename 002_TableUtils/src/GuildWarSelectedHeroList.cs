@@ -64,7 +64,7 @@ public class GuildWarSelectedHeroList : MonoBehaviour
         Changed.Value = false;
     }
 
-    public bool CanAdd(int slotIdx, int heroPromotionGrade)
+    public bool CanAdd(int slotIdx, int heroPromotionGrade = int.MaxValue)
     {
         if (slotIdx < 0 || slotIdx >= listSlot.Count)
         {

@@ -60,7 +60,7 @@ public class GuildWarSpotTeamListItem : CustomLayoutItem, IDisplayedListItem
 
     #endregion
 
-    public void Init(GuildWarSpot guildWarSpot, System.Action<GuildWarSpotTeamListItem> onClick)
+    public void Init(GuildWarSpot guildWarSpot, System.Action<GuildWarSpotTeamListItem> onClick = null)
     {
         _guildWarSpot = guildWarSpot;
         _onClick = onClick;

@@ -157,7 +157,7 @@ public class JobEventPanel : MonoBehaviourSingleton<JobEventPanel> {
 			var icon = MonoBehaviourSingleton<ResourceManager>.Instance.
 				LoadSprite(ResourceManager.GetCommonJobEventIconPath(jobEventIndex));
 			VerticalTabList.AddTabButtonData(new TabList.TabButtonData(
-				jobEventInfo["Name"].Value, timeEventIndex, icon, sortingOrderNumber:
+				jobEventInfo["Name"].Value, timeEventIndex, icon, sortingOrder:
 				jobEventInfo["SortingOrder"].AsInt));
 
 			var panelName = whatString + "SubPanel_" + jobEventIndex;

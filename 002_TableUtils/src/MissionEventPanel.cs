@@ -117,7 +117,7 @@ public class MissionEventPanel : MonoBehaviourSingleton<MissionEventPanel>
                         var missionEventInfo = TableUtils.Tables.MissionEventInfo.Get(missionEventIndex);
                         var eventValue = timeEventInfo["Id"].Value;
                         var sprite = MonoBehaviourSingleton<ResourceManager>.Instance.LoadSprite(ResourceManager.GetMissionEventIconPath(missionEventIndex), null, MyEnum.RESOURCE_GROUP.USE_INSTANT);
-                        var tabButtonData = new TabList.TabButtonData(missionEventInfo["Name"].Value, eventValue, sprite, subTextString: string.Empty, checkOutOfData: true);
+                        var tabButtonData = new TabList.TabButtonData(missionEventInfo["Name"].Value, eventValue, sprite);
                         VerticalTabList.AddTabButtonData(tabButtonData);
 
                         var missionEventPrefabName = $"MissionEvent{missionEventInfo["Type"].Value}_{missionEventIndex}Panel";

@@ -317,7 +317,7 @@ public class Newbie2QuestPanel : MonoBehaviourSingleton<Newbie2QuestPanel>
 			var questInfo = questInfoList[i];
 
 			var button = _questInfoButtonPoolManager
-							.GetOrInstantiate(QuestInfoButtonPrefab, isWorldPositionStays: true)
+							.GetOrInstantiate(QuestInfoButtonPrefab)
 							.GetComponent<QuestInfoButton>();
 			button.transform.SetSiblingIndex(i);
 			button.transform.SetParent(Newbie2QuestInfoButtonContainer);

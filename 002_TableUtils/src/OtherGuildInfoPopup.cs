@@ -145,7 +145,7 @@ public class OtherGuildInfoPopup : PopupBase
                 // 최초 한번만 길드원 정보 리스트를 만든다. GC 줄이기용.
                 if (_guildMembers == null)
                 {
-                    _guildMembers = _guildInfo.Members;
+                    _guildMembers = _guildInfo.GetAllMemberInfo().ConvertAll(member => member.Data);
                     for (int i = 0; i < _guildMembers.Count; i++)
                     {
                         JSONNode node = _guildMembers[i];

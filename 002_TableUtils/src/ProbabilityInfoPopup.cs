@@ -14,7 +14,7 @@ public class ProbabilityInfoPopup : PopupBase
         public JSONArray RandomBoxGroups;
         public JSONArray InterruptRewards;
 
-        public Data(string title, string probabilityInfoIndex, JSONArray groups, JSONArray interruptRewards)
+        public Data(string title, string probabilityInfoIndex, JSONArray groups = null, JSONArray interruptRewards = null)
         {
             Title = title;
             ProbabilityInfoIndex = probabilityInfoIndex;

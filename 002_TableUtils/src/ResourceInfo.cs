@@ -4,10 +4,10 @@ using UnityEngine;
 public class ResourceInfo
 {
     public readonly string AssetName;
-    public readonly Object Resource;
+    public Object Resource;
     public int ReferenceCount;
     public readonly MyEnum.RESOURCE_GROUP ResourceGroup;
-    public readonly AssetBundle AssetBundle_;
+    public AssetBundle AssetBundle_;
 
     public ResourceInfo(string assetName, Object resource, int referenceCount, MyEnum.RESOURCE_GROUP resourceGroup, AssetBundle assetBundle = null)
     {

@@ -97,7 +97,7 @@ public class ResourceManager : MonoBehaviourSingleton<ResourceManager>
     }
 
     // 로딩이 완료된 Resource를 가져옴
-    public Object Get(string assetName, bool logIfNull = true)
+    public Object Get(string assetName, bool logIfNull = true, bool cache = false)
     {
         assetName = assetName.ToLower();   
 
@@ -107,6 +107,10 @@ public class ResourceManager : MonoBehaviourSingleton<ResourceManager>
         }
         else
         {
+            if (cache) // 로딩되지 않은 Resource는 불러와서 보관
+            {
+                return Load(assetName);
+            }
             if (logIfNull)
             {
                 Developer.Warning(TFC_LOG.RESOURCE, () => "Get failed : " + assetName);
@@ -270,7 +274,7 @@ public class ResourceManager : MonoBehaviourSingleton<ResourceManager>
         yield return null;
     }
 
-    public Sprite LoadSprite(string assetName, UnityEngine.UI.Image imageTarget, MyEnum.RESOURCE_GROUP resourceGroup = MyEnum.RESOURCE_GROUP.USE_INSTANT)
+    public Sprite LoadSprite(string assetName, UnityEngine.UI.Image imageTarget = null, MyEnum.RESOURCE_GROUP resourceGroup = MyEnum.RESOURCE_GROUP.USE_INSTANT)
     {
         AddFinishLoadingResourceHandler(assetName, resourceGroup, imageTarget);
         return (Sprite)PrivateLoad(assetName, typeof(Sprite), resourceGroup);
@@ -702,6 +706,18 @@ public class ResourceManager : MonoBehaviourSingleton<ResourceManager>
     public static string GetCommonJobEventPrefabPath(string prefabName)
     {
         return "MyPrefabs/JobEvents/" + prefabName;
+    }
+
+    // 미션 이벤트 아이콘 이미지
+    public static string GetMissionEventIconPath(string image)
+    {
+        return "MyUIs/MissionEventIcons/" + image;
+    }
+
+    // 미션 이벤트 프리팹
+    public static string GetMissionEventPrefabPath(string prefabName)
+    {
+        return "MyPrefabs/MissionEvents/" + prefabName;
     }
 
     // 길드전 이미지 경로

@@ -18,7 +18,7 @@ public class TabList2 : MonoBehaviour
 		public bool _use;
 		public int _sortingOrder;
 
-		public TabButtonData(string title, string eventValue, Sprite sprite = null, string guideTag = "", bool bUse = true, int sortingOrder = 0)
+		public TabButtonData(string title, string eventValue = "", Sprite sprite = null, string guideTag = "", bool bUse = true, int sortingOrder = 0)
 		{
 			_title = title;
 			_eventValue = eventValue;

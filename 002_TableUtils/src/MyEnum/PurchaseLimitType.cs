@@ -2,5 +2,9 @@ namespace MyEnum
 {
     public enum PurchaseLimitType
     {
+        Daily,
+        Weekly,
+        Monthly,
+        Total,
     }
 }

@@ -1,0 +1,36 @@
+using UnityEngine.UI;
+using SimpleJSON;
+
+public static class DynamicItemName
+{
+    // 영웅/장비는 번역 표의 이름, 그 외는 PropertyInfo 의 이름. withRarity 면 등급을 앞에 붙임
+    public static string GetName(string type, string index, bool withRarity = true)
+    {
+        string name;
+        string rarity = string.Empty;
+        if (type == "Hero")
+        {
+            name = Util.FormatTranslationString("HeroName_" + index);
+            rarity = TableUtils.Tables.HeroInfo.Get(index)["Rarity"].Value;
+        }
+        else if (type == "Equipment")
+        {
+            name = Util.FormatTranslationString("EquipmentName_" + index);
+            rarity = TableUtils.Tables.EquipmentInfo.Get(index)["Rarity"].Value;
+        }
+        else
+        {
+            JSONNode jProperty = JSONManager.GetSJObject("PropertyInfo", true)[type];
+            name = jProperty.ContainsKey("Name") ? Util.FormatTranslationString(jProperty["Name"].Value) : type;
+        }
+
+        if (withRarity && string.IsNullOrEmpty(rarity) == false)
+            name = Util.FormatTranslationString(type + "Rarity_" + rarity) + " " + name;
+        return name;
+    }
+
+    public static void GetNameLayout(string type, JSONNode index, CustomText nameText, string name = null)
+    {
+        nameText.SetText("{0}", name ?? GetName(type, index == null ? string.Empty : index.Value));
+    }
+}

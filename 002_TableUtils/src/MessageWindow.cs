@@ -1,0 +1,54 @@
+using System;
+using UniRx;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class MessageWindow : MonoBehaviour
+{
+    public enum TYPE
+    {
+        MB_OK,
+        MB_YESNO,
+    }
+
+    public CustomText TitleText;
+    public CustomText MessageText;
+    public ExtendButton ConfirmButton;
+    public ExtendButton CancelButton;
+
+    private Action _onConfirm;
+    private Action _onCancel;
+    private bool _closed;
+
+    private void Awake()
+    {
+        ConfirmButton.OnClickAsObservable().TakeUntilDestroy(this).Subscribe(_ => Close(_onConfirm));
+        CancelButton.OnClickAsObservable().TakeUntilDestroy(this).Subscribe(_ => Close(_onCancel));
+    }
+
+    public void Init(string title, string message, TYPE type, Action onConfirm, Action onCancel)
+    {
+        _onConfirm = onConfirm;
+        _onCancel = onCancel;
+        TitleText.SetText(title ?? string.Empty);
+        TitleText.SetActive(!string.IsNullOrEmpty(title));
+        MessageText.SetText(message ?? string.Empty);
+        ConfirmButton.LabelText.SetText("{Confirm}");
+        CancelButton.LabelText.SetText("{Cancel}");
+        CancelButton.SetActive(type == TYPE.MB_YESNO);
+    }
+
+    public void Close(Action callback)
+    {
+        if (_closed)
+            return;
+        _closed = true;
+
+        if (MonoBehaviourSingleton<PanelLayerManager>.IsCreated())
+            MonoBehaviourSingleton<PanelLayerManager>.Instance.RemovePanel(gameObject);
+        Destroy(gameObject);
+
+        if (callback != null)
+            callback();
+    }
+}

@@ -1,0 +1,9 @@
+namespace TableUtils
+{
+    public class CostumeShopProductInfo : ShopProductInfo
+    {
+        public CostumeShopProductInfo() : base("CostumeShopProductInfo")
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace TableUtils
+{
+    public class SpecialShopProductInfo : ShopProductInfo
+    {
+        public SpecialShopProductInfo() : base("SpecialShopProductInfo")
+        {
+        }
+    }
+}

@@ -1,0 +1,58 @@
+using System;
+using System.Text.RegularExpressions;
+
+namespace UnityEngine.UI
+{
+    public class CustomText : Text
+    {
+        private static readonly Regex KeyRegex = new Regex(@"\{([^{}]+)\}");
+        private static readonly Regex ParamRegex = new Regex(@"\{(\d+)\}");
+
+        private string _format;
+
+        public void SetText(string text, params object[] args)
+        {
+            _format = text ?? string.Empty;
+            base.text = translateTextWithParams(_format, args);
+        }
+
+        public void SetTextParams(params object[] args)
+        {
+            if (_format == null)
+                _format = text;
+            base.text = translateTextWithParams(_format, args);
+        }
+
+        public static string translateText(string text)
+        {
+            if (string.IsNullOrEmpty(text))
+                return string.Empty;
+
+            return KeyRegex.Replace(text, match =>
+            {
+                string key = match.Groups[1].Value;
+                if (ParamRegex.IsMatch(match.Value) || !TableUtils.Tables.TranslationString.ContainsKey(key))
+                    return match.Value;
+                return TableUtils.Tables.TranslationString.Get(key);
+            });
+        }
+
+        public static string translateTextWithParams(string text, params object[] args)
+        {
+            string translated = translateText(text);
+            if (args == null || args.Length == 0)
+                return translated;
+
+            return ParamRegex.Replace(translated, match =>
+            {
+                int index = int.Parse(match.Groups[1].Value);
+                return index < args.Length ? Convert.ToString(args[index]) : match.Value;
+            });
+        }
+
+        public static string translateTextWithoutBracket(string key)
+        {
+            return translateText("{" + key + "}");
+        }
+    }
+}
