@@ -55,6 +55,14 @@ public class HeroIcon : MonoBehaviour
         Set(heroIndex, string.Empty, evolveGrade, level, heroIconType);
     }
 
+    public void Init(string heroIndex, string costumeId, string costumeIndex, int evolveGrade, int transcendenceGrade, int promotionGrade, int level, bool isFullyRate, int[] SkillLevelsOfStatTypes, Action callback = null, MyEnum.HEROICON_TYPE heroIconType = MyEnum.HEROICON_TYPE.ONLY_ILEP, bool button_OnClickPopup = true, bool touchHoldPopup = true)
+    {
+        EnableClickTooltip = button_OnClickPopup;
+        Set(heroIndex, string.Empty, evolveGrade, level, heroIconType);
+        if (callback != null)
+            callback();
+    }
+
     public void Init(string heroIndex, string costumeIndex, int evolveGrade, int transcendenceGrade, int promotionGrade, int level, JSONNode[] equipments, int[] skillLevels, JSONArray runes, HeroReferer heroReferer, MyEnum.HEROICON_TYPE heroIconType)
     {
         Set(heroIndex, string.Empty, evolveGrade, level, heroIconType);

@@ -104,6 +104,7 @@ namespace MyEnum
         SummonTempleMileageRewardInfo,
         SummonTicketInfo,
         SystemConfigInfo,
+        TeamSkillInfo,
         TimeRewardInfo,
         TimeRiftInfo,
         TranslationString,

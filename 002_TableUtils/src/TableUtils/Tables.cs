@@ -98,6 +98,7 @@ namespace TableUtils
         public static RampartBonusEnemyInfo RampartBonusEnemyInfo { get { return GetTable<RampartBonusEnemyInfo> (MyEnum.Table.RampartBonusEnemyInfo); } private set {} }
         public static HeroRebornGroupInfo HeroRebornGroupInfo { get { return GetTable<HeroRebornGroupInfo> (MyEnum.Table.HeroRebornGroupInfo); } private set {} }
         public static TimeRewardInfo TimeRewardInfo { get { return GetTable<TimeRewardInfo> (MyEnum.Table.TimeRewardInfo); } private set {} }
+        public static TeamSkillInfo TeamSkillInfo { get { return GetTable<TeamSkillInfo> (MyEnum.Table.TeamSkillInfo); } private set {} }
         public static GoogleLeaderBoardInfo GoogleLeaderBoardInfo { get { return GetTable<GoogleLeaderBoardInfo> (MyEnum.Table.GoogleLeaderBoardInfo); } private set {} }
         public static GoogleAchievementInfo GoogleAchievementInfo { get { return GetTable<GoogleAchievementInfo> (MyEnum.Table.GoogleAchievementInfo); } private set {} }
         public static PveGameGuideInfo PveGameGuideInfo { get { return GetTable<PveGameGuideInfo> (MyEnum.Table.PveGameGuideInfo); } private set {} }
