@@ -97,11 +97,15 @@ public class Player
             switch (words[0])
             {
                 case "popup":
-                    if (Call(Singleton("DialogManager"), "CreatePopup", arg, rest ?? "") == null) return true;
+                    if (Call(Singleton("DialogManager"), "CreatePopup", arg, "{" + arg + "}", PopupData(rest)) == null) return true;
                     break;
                 case "panel":
                     var panelType = Game.GetType("MyEnum.PanelType");
-                    Call(Singleton("PanelLayerManager"), "ShowPanel", Enum.Parse(panelType, arg), null, new object[0]);
+                    object type;
+                    if (Enum.TryParse(panelType, arg, out type))
+                        Call(Singleton("PanelLayerManager"), "ShowPanel", type, null, new object[0]);
+                    else // a panel the title scene holds: as the scene would, under the panel layer
+                        UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/Panel/" + arg), ((Component)Singleton("PanelLayerManager")).transform).name = arg;
                     break;
                 case "back": Call(Singleton("PanelLayerManager"), "HideCurrentPanel", true); break;
                 case "click": Out.WriteLine(EventSystem.Click(Find<Selectable>(arg).gameObject) ? "clicked " + arg : arg + " did not react"); break;
@@ -111,7 +115,7 @@ public class Player
                 case "wait": EngineLoop.Advance(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
                 case "show": break;
                 case "quit": return false;
-                default: Out.WriteLine("commands: popup NAME [TITLE], panel TYPE, back, click NAME, toggle NAME, type NAME TEXT, pick NAME INDEX, wait SECONDS, show, quit"); return true;
+                default: Out.WriteLine("commands: popup NAME [DATA...], panel TYPE-OR-PANEL, back, click NAME, toggle NAME, type NAME TEXT, pick NAME INDEX, wait SECONDS, show, quit"); return true;
             }
             Pump(0.2f);
             Show();
@@ -149,6 +153,14 @@ public class Player
         if (selectable != null) parts.Add((selectable is Toggle ? "toggle " + (((Toggle)selectable).isOn ? "on" : "off") : "button") + (selectable.interactable ? "" : " (disabled)"));
         if (depth == 0 || parts.Count > 0) Out.WriteLine(new string(' ', depth * 2) + t.name + (parts.Count > 0 ? ": " + string.Join(", ", parts) : ""));
         foreach (Transform child in t) Print(child, depth + 1);
+    }
+
+    // A popup's data: the typed words as strings, the rest of its slots empty.
+    static object[] PopupData(string words)
+    {
+        var data = new object[8];
+        if (words != null) words.Split(' ').CopyTo(data, 0);
+        return data;
     }
 
     static T Find<T>(string name) where T : Component

@@ -2,6 +2,8 @@ using UnityEngine;
 
 public class CustomLayoutItem : MonoBehaviour
 {
+    public CanvasGroup CanvasGroup;
+
     protected virtual void Awake()
     {
     }

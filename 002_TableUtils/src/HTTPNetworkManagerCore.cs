@@ -403,9 +403,11 @@ public partial class HTTPNetworkManager
         return Post("/guild-war/teams/set", jTeams);
     }
 
-    public IObservable<JSONNode> GuildWarMatchJoin_AsObservable(JSONArray nicknames)
+    public IObservable<JSONNode> GuildWarMatchJoin_AsObservable(List<string> nicknames)
     {
-        return Post("/guild-war/match/join", Params("Nicknames", nicknames));
+        var jNicknames = new JSONArray();
+        nicknames.ForEach(nickname => jNicknames.Add(nickname));
+        return Post("/guild-war/match/join", Params("Nicknames", jNicknames));
     }
 
     public IObservable<JSONNode> GuildWarMatchCancel_AsObservable()

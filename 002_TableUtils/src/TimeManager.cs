@@ -77,6 +77,11 @@ public class TimeManager : MonoBehaviourSingleton<TimeManager>
         return string.Format("{0}d {1:00}:{2:00}", leftTime.Days, leftTime.Hours, leftTime.Minutes);
     }
 
+    public static string GetLeftTimeInFormatToDayHHMM(string utcTimeString)
+    {
+        return GetLeftTimeInFormatToDayHHMM(ConvertToServerTimeFromUtc(utcTimeString));
+    }
+
     public static string GetLeftTimeInShortFormat2(TimeSpan leftTime)
     {
         return CMDateTime.GetLeftTimeString(leftTime < TimeSpan.Zero ? TimeSpan.Zero : leftTime);

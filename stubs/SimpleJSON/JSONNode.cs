@@ -386,6 +386,8 @@ namespace SimpleJSON
             set { Add(null, value); }
         }
 
+        public int FindIndex(Predicate<JSONNode> match) { return list.FindIndex(match); }
+
         public void Clear() { list.Clear(); }
 
         public override int Count { get { return list.Count; } }
