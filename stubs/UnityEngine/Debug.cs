@@ -52,7 +52,7 @@ namespace UnityEngine
         internal static void Write(LogType type, string message, string stack)
         {
             string prefix = type == LogType.Log ? "" : "[" + type + "] ";
-            if (type == LogType.Log) Console.WriteLine(prefix + message); else Console.Error.WriteLine(prefix + message);
+            if (type == LogType.Log) Console.WriteLine(prefix + message); else Console.Error.WriteLine(prefix + message + (type == LogType.Exception && !string.IsNullOrEmpty(stack) ? "\n" + stack : ""));
             if (Application.HasLogListeners) Application.RaiseLog(message, stack ?? Environment.StackTrace, type);
         }
 
