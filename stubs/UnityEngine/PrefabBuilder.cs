@@ -123,7 +123,7 @@ namespace UnityEngine
         static Object MakeReference(Type ft, string field, GameObject host, int depth, HashSet<Type> path, bool engineField)
         {
             string n = field.StartsWith("m_", StringComparison.Ordinal) ? field.Substring(2) : field;
-            if (ft == typeof(GameObject)) return NewChild(host, n);
+            if (ft == typeof(GameObject)) { GameObject blank = NewChild(host, n); blank.m_BuildOnDemand = true; return blank; } // a blank object: built on demand
             if (typeof(Transform).IsAssignableFrom(ft)) return NewChild(host, n).transform;
             if (typeof(Component).IsAssignableFrom(ft))
             {

@@ -1,0 +1,128 @@
+using System.Collections.Generic;
+using System.Linq;
+using SimpleJSON;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+// Chat, guides, rewards and common popups, notifications, ads, resources, lists and tabs.
+[Collection("game")]
+public class CommonTests
+{
+    public CommonTests(GameSession session) { }
+
+    static DialogManager Dialogs { get { return MonoBehaviourSingleton<DialogManager>.Instance; } }
+
+    static T Open<T>(string name, params object[] data) where T : Component
+    {
+        var window = Dialogs.CreatePopup(name, "{" + name + "}", data);
+        EngineLoop.Step();
+        return window.GetComponentInChildren<T>();
+    }
+
+    static void Pump(int frames = 200)
+    {
+        for (int i = 0; i < frames; i++) { EngineLoop.Step(); System.Threading.Thread.Sleep(1); }
+    }
+
+    [Fact]
+    public void LobbyChatIconShowsANewChatForAWhile()
+    {
+        var icon = Object.Instantiate(Resources.Load<GameObject>("LobbyChatIcon")).GetComponent<LobbyChatIcon>();
+        EngineLoop.Step();
+        MonoBehaviourSingleton<ChatManager>.Instance.OnReceiveChat(MyEnum.ChatTabType.Public,
+            JSON.Parse("{\"ChatType\":\"Talk\",\"Nickname\":\"Ann\",\"Msg\":\"a message longer than twenty letters\"}"), true);
+        Assert.Equal(1, icon.SimpleChatInfo.transform.childCount);
+        EngineLoop.Advance(6f);
+        Assert.Equal(0, icon.SimpleChatInfo.transform.childCount);
+    }
+
+    [Fact]
+    public void GuidesPointAtAButtonAndTheShortCutOpensItsPanel()
+    {
+        var path = ResourceManager.GetGuidePrefabPath(MyEnum.GuidePrefabType.FocusBtn);
+        var guide = Object.Instantiate((GameObject)MonoBehaviourSingleton<ResourceManager>.Instance.Load(path)).GetComponent<GuideFocusButtonPanel>();
+        var target = new GameObject("Target").AddComponent<RectTransform>();
+        guide.SetFinger(target.gameObject, false);
+        guide.Init("Press here", 0f, 0f, null, 0);
+        EngineLoop.Step(); EngineLoop.Step(); EngineLoop.Step();
+        Assert.True(guide.finger.activeSelf);
+        Assert.Equal("Press here", guide.text.text);
+        Object.Destroy(target.gameObject);
+        EngineLoop.Step(); EngineLoop.Step();
+        Assert.True(guide == null);
+
+        var shortCut = Open<GuideShortCut>("GuideShortCut", JSON.Parse("{\"QuickMenuIndex\":\"Episode\"}"));
+        EventSystem.Click(shortCut.ShortCutButton.gameObject);
+        EngineLoop.Step();
+        Assert.True(shortCut == null);
+        Assert.Contains(Object.FindObjectsOfType<EpisodePanel>(), p => p.gameObject.activeInHierarchy);
+    }
+
+    [Fact]
+    public void RewardPopupListsTheRewardsAndMaintenanceRefreshCloses()
+    {
+        var rewards = new List<JSONNode> { JSON.Parse("{\"Type\":\"Gold\",\"Index\":\"Gold\",\"Count\":500}") };
+        var popup = Open<CommonRewardSimplePopup>("CommonRewardSimplePopup", rewards, "You got", "Test");
+        var shown = popup.ContainerList.GetComponentsInChildren<CommonRewardSimple>();
+        Assert.Single(shown);
+        Assert.Equal("x500", shown[0].Count.text);
+        Assert.Equal("You got", popup.Message.text);
+
+        var info = JSON.Parse("{\"Time\":\"2024-05-01T00:00:00\",\"Customs\":{\"Maintenance_Korean_Title\":\"Maintenance\",\"MaintenanceKorean_To\":\"2024-05-01T02:00:00\"}}");
+        var maintenance = Open<WorldMaintenancePopup>("WorldMaintenancePopup", info, null);
+        Assert.Equal("Maintenance", maintenance.Title.text);
+        Assert.Equal("2024-05-01 00:00:00", maintenance.ServerTime.text);
+        EventSystem.Click(maintenance.RefreshButton.gameObject);
+        Pump();
+        Assert.True(maintenance == null);
+    }
+
+    [Fact]
+    public void NotificationSettingTurnsStaminaAlertsOn()
+    {
+        var popup = Open<LocalNotificationSettingPopup>("LocalNotificationSettingPopup");
+        bool was = LocalNotificationSettingPopup.GetBool(MyEnum.LocalNotificationType.Stamina);
+        EventSystem.Click((was ? popup.StaminaOffButton : popup.StaminaOnButton).gameObject);
+        Assert.NotEqual(was, LocalNotificationSettingPopup.GetBool(MyEnum.LocalNotificationType.Stamina));
+        Assert.Equal(was, popup.StaminaOnButton.gameObject.activeSelf);
+        MonoBehaviourSingleton<UTNotificationsManager>.Instance.RefreshAllNotifications();
+    }
+
+    [Fact]
+    public void AdsAnswerNoFill()
+    {
+        var ad = new DraraVo.Interstitial.Interstitial("spot");
+        DraraVo.Common.ErrorResult failed = null;
+        ad.OnInterstitialReceiveFailed += (s, e) => failed = e;
+        ad.showInterstitialAd();
+        EngineLoop.Step(); EngineLoop.Step();
+        Assert.NotNull(failed);
+        Assert.Equal("no fill", failed.errorMessage);
+    }
+
+    [Fact]
+    public void ResourcesLoadOnceAndPoolsReuse()
+    {
+        var resources = MonoBehaviourSingleton<ResourceManager>.Instance;
+        var sprite = resources.LoadSprite(ResourceManager.GetCurrencyIconPath("gold"));
+        Assert.NotNull(sprite);
+        Assert.Same(sprite, resources.LoadSprite(ResourceManager.GetCurrencyIconPath("gold")));
+
+        var pool = new CommonPoolManager();
+        var prefab = new GameObject("Item");
+        var first = pool.GetOrInstantiate(prefab);
+        pool.Release(first);
+        Assert.Same(first, pool.GetOrInstantiate(prefab));
+    }
+
+    [Fact]
+    public void BackClosesTheTopPopup()
+    {
+        var popup = Open<LocalNotificationSettingPopup>("LocalNotificationSettingPopup");
+        Assert.True(MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel());
+        EngineLoop.Step();
+        Assert.True(popup == null);
+    }
+}
