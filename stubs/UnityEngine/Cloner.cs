@@ -29,7 +29,6 @@ namespace UnityEngine
             List<GameObject> made = new List<GameObject>();
             GameObject root = CloneTree(src, map, made);
             root.m_Name = src.m_Name + "(Clone)";
-            root.m_BuildOnDemand = src.m_BuildOnDemand;
             foreach (KeyValuePair<object, object> kv in new List<KeyValuePair<object, object>>(map))
                 if (kv.Key is Component sc && !(sc is Transform)) CopyFields(sc, kv.Value, map, 0);
             Transform rt = root.transform, st = src.transform;
@@ -136,7 +135,11 @@ namespace UnityEngine
             if (t.IsPrimitive || t.IsEnum || v is string) return v;
             if (v is Delegate) return Skip;
             if (depth > 10) return v;
-            if (t.IsValueType) return v;
+            if (t.IsValueType)
+            {
+                if (!IsEngineType(t) && SerializableElement(t)) CopyFields(v, v, map, depth + 1); // a struct's references are remapped
+                return v;
+            }
             if (t.IsArray)
             {
                 Array a = (Array)v;

@@ -103,6 +103,11 @@ namespace UnityEngine
                     Object made = MakeReference(ft, f.Name, host, depth, path, Cloner.IsEngineType(f.DeclaringType));
                     if (made != null) f.SetValue(target, made);
                 }
+                else if (ft.IsValueType && !ft.IsPrimitive && !ft.IsEnum && !Cloner.IsEngineType(ft) && depth < MaxDepth)
+                {
+                    Fill(v, host, depth + 1, path); // a [Serializable] struct: its references are filled too
+                    f.SetValue(target, v);
+                }
                 else if (v == null)
                 {
                     if (ft == typeof(string)) f.SetValue(target, "");
@@ -123,7 +128,7 @@ namespace UnityEngine
         static Object MakeReference(Type ft, string field, GameObject host, int depth, HashSet<Type> path, bool engineField)
         {
             string n = field.StartsWith("m_", StringComparison.Ordinal) ? field.Substring(2) : field;
-            if (ft == typeof(GameObject)) { GameObject blank = NewChild(host, n); blank.m_BuildOnDemand = true; return blank; } // a blank object: built on demand
+            if (ft == typeof(GameObject)) { GameObject g = NewChild(host, n); g.m_BuildOnDemand = !engineField; return g; } // a referenced object not written: blank
             if (typeof(Transform).IsAssignableFrom(ft)) return NewChild(host, n).transform;
             if (typeof(Component).IsAssignableFrom(ft))
             {

@@ -15,9 +15,17 @@ public class StoveSignInTests
         return (long)result["return_code"];
     }
 
+    // The dummy keeps its state in statics, as the SDK's native side would: each run starts fresh.
+    static void Fresh()
+    {
+        foreach (var name in new[] { "bInit", "bLogin", "bSetCharacter" })
+            typeof(StoveDummy).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+    }
+
     [Fact]
     public void SignInFlowRunsThroughTheDummy()
     {
+        Fresh();
         Assert.Equal((long)StoveResultCode.ERROR_NOT_INIT, Code(Call(StoveAPI.LOGIN)));
         Assert.Equal((long)StoveResultCode.SUCCESS, Code(Call(StoveAPI.INITIALIZE)));
 
@@ -30,5 +38,6 @@ public class StoveSignInTests
         Assert.Equal((long)StoveResultCode.ERROR_ALREADY_LOGIN, Code(Call(StoveAPI.LOGIN)));
         Assert.Equal((long)StoveResultCode.SUCCESS, Code(Call(StoveAPI.LOGOUT)));
         Assert.Equal((long)StoveResultCode.SUCCESS, Code(Call(StoveAPI.LOGIN)));
+        Fresh();
     }
 }

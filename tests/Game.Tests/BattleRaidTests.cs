@@ -1,0 +1,95 @@
+using System;
+using System.Linq;
+using System.Threading;
+using SimpleJSON;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+// Background play and clear tickets, raid, battle UI, game ready: opened as the game opens them, on the server stand-in's data.
+[Collection("game")]
+public class BattleRaidTests
+{
+    public BattleRaidTests(GameSession session) { }
+
+    // Steps frames until the screen shows what a request answered (real time passes for the HTTP answer).
+    static void StepUntil(Func<bool> done)
+    {
+        var until = DateTime.UtcNow.AddSeconds(10);
+        while (!done() && DateTime.UtcNow < until) { EngineLoop.Step(); Thread.Sleep(1); }
+        Assert.True(done(), "no answer");
+    }
+
+    static T Open<T>(string name, params object[] data) where T : Component
+    {
+        var window = MonoBehaviourSingleton<DialogManager>.Instance.CreatePopup(name, "{" + name + "}", data);
+        EngineLoop.Step();
+        return window.GetComponentInChildren<T>();
+    }
+
+    [Fact]
+    public void ClearTicketsPlayTheStageAndShowTheRewards()
+    {
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.ShowPanel(MyEnum.PanelType.GameReady);
+        MonoBehaviourSingleton<GameReadyPanel>.Instance.Init(MyEnum.GAME_MODE.Campaign, default(LoadScene.LastSceneData), JSON.Parse("{\"Difficulty\":\"Normal\",\"Act\":1,\"Step\":2}"));
+        var popup = Open<ContinuousCampaignClearTicketConditionPopup>("ContinuousCampaignClearTicketConditionPopup");
+        Assert.Equal("5/5", popup.TargetPlayCountText.text);
+
+        EventSystem.Click(popup.MinusButton.gameObject);
+        Assert.True(EventSystem.Click(popup.GameStartButton.gameObject));
+        BackgroundPlayRewardPopup reward = null;
+        StepUntil(() => (reward = UnityEngine.Object.FindObjectsOfType<BackgroundPlayRewardPopup>().FirstOrDefault()) != null);
+        Assert.Equal("300", reward.GoldText.text);
+        Assert.Equal("120", reward.ExpText.text);
+        Assert.Equal(1, reward.RewardIconContainer.childCount);
+        UnityEngine.Object.Destroy(reward.transform.root.gameObject);
+        EngineLoop.Step();
+    }
+
+    [Fact]
+    public void ARaidInviteShowsTheFriendAndAcceptingJoinsTheRaid()
+    {
+        RaidManager.Instance.AddRaidPartyInvite(MyEnum.RaidPartyInviteType.Accept, "Lancer", 1, 1);
+        var popup = Open<RaidPartyInvitesReceivePopup>("RaidPartyInvitesReceivePopup");
+        RaidPartyInvitesReceiveListItem item = null;
+        StepUntil(() => (item = popup.GetComponentsInChildren<RaidPartyInvitesReceiveListItem>().FirstOrDefault(i => i.NicknameText.text == "Lancer")) != null);
+
+        Assert.True(EventSystem.Click(item.AcceptButton.gameObject));
+        Assert.False(RaidManager.Instance.IsAleadyInvite(MyEnum.RaidPartyInviteType.Accept, "Lancer"));
+        StepUntil(() => popup == null);
+    }
+
+    [Fact]
+    public void TheBossBarShowsTheBossTheBattleHoldsUntilItDies()
+    {
+        var bossUI = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/Panel/BossUI"), MonoBehaviourSingleton<PanelLayerManager>.Instance.transform).GetComponent<BossUI>();
+        EngineLoop.Step();
+        var boss = new GameObject("Boss").AddComponent<Hero>();
+        boss.Init(JSON.Parse("{\"Id\":\"b1\",\"Index\":\"Hero002\",\"IsBoss\":true}"), MyEnum.ALLIANCE_TYPE.ENEMY);
+        var battle = MonoBehaviourSingleton<BattleSceneManager>.Instance;
+        boss.SetPosition("B1");
+        battle.StartBattle(MyEnum.GAME_MODE.Campaign, JSON.Parse(
+            "{\"Stages\":[{\"UserA\":{\"Nickname\":\"IamStove\"},\"UserB\":{\"Nickname\":\"Boss\",\"IsAi\":true}}],\"MicroCmds\":[{\"Time\":0.5,\"Cmd\":\"Die\",\"HeroId\":\"b1\"}]}"));
+        var bar = bossUI.GetComponentInChildren<BossUIBar>();
+        Assert.Equal("{HeroName_Hero002}", bar._name.text);
+        Assert.Same(boss, bar.Hero);
+
+        EngineLoop.Advance(1f);
+        Assert.True(boss.Death);
+        Assert.Null(bar.Hero);
+        UnityEngine.Object.Destroy(bossUI.gameObject);
+        UnityEngine.Object.Destroy(boss.gameObject);
+    }
+
+    [Fact]
+    public void AFriendlyMatchFindsTheFriendAndOpensGameReady()
+    {
+        var popup = Open<FriendlyMatchPopup>("FriendlyMatchPopup", "Lancer");
+        Assert.Equal("Lancer", popup.NicknameInputField.text);
+
+        Assert.True(EventSystem.Click(popup.StartMatchButton.gameObject));
+        StepUntil(() => popup == null);
+        Assert.Equal(MyEnum.GAME_MODE.Friend, MonoBehaviourSingleton<GameReadyPanel>.Instance.GameMode);
+        Assert.True(MonoBehaviourSingleton<GameReadyPanel>.Instance.gameObject.activeInHierarchy);
+    }
+}
