@@ -11,6 +11,12 @@ public class MonoBehaviourSingleton<T> : MonoBehaviour where T : MonoBehaviour
             if (_instance == null)
             {
                 _instance = FindObjectOfType<T>();
+                if (_instance == null && typeof(T).Name.EndsWith("Panel") && typeof(T) != typeof(PanelLayerManager))
+                {   // a panel the scene holds under the panel layer
+                    var panel = Instantiate(Resources.Load<GameObject>("Prefabs/UI/Panel/" + typeof(T).Name), MonoBehaviourSingleton<PanelLayerManager>.Instance.transform);
+                    panel.name = typeof(T).Name;
+                    _instance = panel.GetComponent<T>();
+                }
                 if (_instance == null)
                     _instance = new GameObject(typeof(T).Name).AddComponent<T>();
             }

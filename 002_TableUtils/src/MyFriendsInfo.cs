@@ -33,9 +33,9 @@ public class MyFriendsInfo : MonoBehaviourSingleton<MyFriendsInfo>
             .Do(data => { if (data.ContainsKey("Friends")) SetData(data); }, MonoBehaviourSingleton<HTTPNetworkManager>.Instance.ProcessRequestError);
     }
 
-    public IObservable<JSONNode> RequestOrAcceptFriend_AsObservable(string nickname, bool accept)
+    public IObservable<JSONNode> RequestOrAcceptFriend_AsObservable(string nickname, bool request)
     {
-        return Post(accept ? "/friend/accept" : "/friend/request", nickname);
+        return Post(request ? "/friend/request" : "/friend/accept", nickname);
     }
 
     public IObservable<JSONNode> CancelRequestFriend_AsObservable(string nickname) { return Post("/friend/request/cancel", nickname); }

@@ -128,6 +128,13 @@ namespace UnityEngine
         static Object MakeReference(Type ft, string field, GameObject host, int depth, HashSet<Type> path, bool engineField)
         {
             string n = field.StartsWith("m_", StringComparison.Ordinal) ? field.Substring(2) : field;
+            // a field naming a prefab (ItemPrefab, _tabButtonPrefab) stands for an unwritten prefab: it builds what is asked of it
+            if (field.EndsWith("Prefab", StringComparison.OrdinalIgnoreCase) && (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft)) && !ft.IsAbstract && depth < MaxDepth && !path.Contains(ft))
+            {
+                GameObject p = NewChild(host, n);
+                p.m_BuildOnDemand = true;
+                return ft == typeof(GameObject) ? (Object)p : Build(p, ft, depth + 1, path);
+            }
             if (ft == typeof(GameObject)) { GameObject g = NewChild(host, n); g.m_BuildOnDemand = !engineField; return g; } // a referenced object not written: blank
             if (typeof(Transform).IsAssignableFrom(ft)) return NewChild(host, n).transform;
             if (typeof(Component).IsAssignableFrom(ft))

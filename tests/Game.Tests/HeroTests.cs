@@ -1,0 +1,103 @@
+using System.Linq;
+using SimpleJSON;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+[Collection("game")]
+public class HeroTests
+{
+    public HeroTests(GameSession session) { }
+
+    static void Frames(int n = 30) { for (int i = 0; i < n; i++) { EngineLoop.Step(); System.Threading.Thread.Sleep(2); } }
+
+    static MyAccountInfo Account { get { return MonoBehaviourSingleton<MyAccountInfo>.Instance; } }
+
+    [Fact]
+    public void PromotionGradeResetConfirmShowsTheHeroAndItsCostAndConfirms()
+    {
+        bool confirmed = false;
+        var hero = Account.GetHeroData("h1");
+        var window = MonoBehaviourSingleton<DialogManager>.Instance.CreatePopup("PromotionGradeResetConfirmPopup", "{PromotionGradeReset}",
+            new object[] { hero, new JSONArray(), 5000, (System.Action)(() => confirmed = true) });
+        EngineLoop.Step();
+        var popup = window.GetComponentInChildren<PromotionGradeResetConfirmPopup>();
+        Assert.Equal("5,000", popup.ConfirmButton.CostText.text);
+        Assert.True(EventSystem.Click(popup.ConfirmButton.gameObject));
+        EngineLoop.Step();
+        Assert.True(confirmed);
+        Assert.True(window == null);
+    }
+
+    [Fact]
+    public void HeroRatingBoardWritesARatingAndShowsMine()
+    {
+        var window = MonoBehaviourSingleton<DialogManager>.Instance.CreatePopup("HeroRatingBoardPopup", "{HeroRatingBoard}", new object[] { "Hero001" });
+        Frames();
+        var board = window.GetComponentInChildren<HeroRatingBoardPopup>();
+        Assert.True(EventSystem.Click(board.WriteButton.gameObject));
+        EngineLoop.Step();
+        var write = Object.FindObjectsOfType<HeroRatingBoardWritePopup>().Single();
+        EventSystem.Type(write.InputFieldContent.gameObject, "Strong hero");
+        Assert.True(EventSystem.Click(write.ConfirmButton.gameObject));
+        for (int i = 0; i < 500 && write != null; i++) Frames(1);
+        Assert.True(write == null);
+        Assert.Contains("▼", board.FilterButtonMine.GetComponentInChildren<UnityEngine.UI.Text>().text);
+        Object.Destroy(window);
+        EngineLoop.Step();
+    }
+
+    [Fact]
+    public void CombinationSystemListsTheRecipesAndShowsTheMonthlyLimit()
+    {
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.ShowPanel(MyEnum.PanelType.CombinationSystem);
+        EngineLoop.Step();
+        var panel = MonoBehaviourSingleton<CombinationSystemPanel>.Instance;
+        panel.OnClickTab("Piece"); // the tab list's changed function
+        EngineLoop.Step();
+        var items = panel.GetComponentsInChildren<CombinationSystemItem>().Where(i => i.CombinationSystemTableInfo.Count > 0).ToList();
+        Assert.Equal(new[] { "Comb1", "Comb2" }, items.Select(i => i.CombinationSystemTableInfo["Index"].Value));
+        Assert.True(items[0].Alarm.activeSelf);
+        Assert.False(items[1].Alarm.activeSelf);
+        Assert.True(EventSystem.Click(items[0].gameObject));
+        Assert.Contains("0/3", panel.CombinationUsageLimitText.text);
+        Assert.True(panel.SelectItemButton.interactable);
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel();
+    }
+
+    [Fact]
+    public void MasterInfoShowsAFriendAndRemovesIt()
+    {
+        GameSession.Await(MonoBehaviourSingleton<MyFriendsInfo>.Instance.Friend_AsObservable());
+        var window = MonoBehaviourSingleton<DialogManager>.Instance.CreatePopup("MasterInfoPopup", "{MasterInfo}", new object[] { "Lancer" });
+        var popup = window.GetComponentInChildren<MasterInfoPopup>();
+        for (int i = 0; i < 500 && !popup.RemoveFriend.gameObject.activeSelf; i++) Frames(1);
+        Assert.Equal("Lancer", popup.Nickname.text);
+        Assert.True(EventSystem.Click(popup.RemoveFriend.gameObject));
+        EngineLoop.Step();
+        var message = Object.FindObjectsOfType<MessageWindow>().Last();
+        Assert.True(EventSystem.Click(message.ConfirmButton.gameObject));
+        for (int i = 0; i < 500 && MonoBehaviourSingleton<MyFriendsInfo>.Instance.IsMyFriend("Lancer"); i++) Frames(1);
+        Assert.False(MonoBehaviourSingleton<MyFriendsInfo>.Instance.IsMyFriend("Lancer"));
+        Assert.True(popup.RequestFriend.gameObject.activeSelf);
+        Object.Destroy(window);
+        GameSession.Await(MonoBehaviourSingleton<MyFriendsInfo>.Instance.Friend_AsObservable());
+    }
+
+    [Fact]
+    public void HeroStatsAndCombatPowerComeFromTheTablesAndCombinationNeedsTheMaterials()
+    {
+        var plain = new HeroData("Hero001", 3, 0, 0, 20, new[] { 1, 1 }, new JSONNode[0]);
+        var higher = new HeroData("Hero001", 3, 0, 0, 30, new[] { 1, 1 }, new JSONNode[0]);
+        var promoted = new HeroData("Hero001", 3, 0, 1, 20, new[] { 1, 1 }, new JSONNode[0]);
+        Assert.True(higher.Stat.Value.Atk > plain.Stat.Value.Atk);
+        Assert.True(higher.CombatPower.Value > plain.CombatPower.Value);
+        Assert.Equal(plain.Stat.Value.Atk + 10, promoted.Stat.Value.Atk); // StatPerPromotionGrade
+        Assert.True(promoted.CombatPower.Value > plain.CombatPower.Value);
+
+        Assert.True(Util.IsCombinationSystemReady(TableUtils.Tables.CombinationSystemInfo.Get("Comb1"))); // 12 of 10 pieces
+        Assert.False(Util.IsCombinationSystemReady(TableUtils.Tables.CombinationSystemInfo.Get("Comb2"))); // 30 of 50 shards
+        Assert.True(Util.IsCombinationSystemReady(MyEnum.CombinationSystemTabType.Piece));
+        Assert.False(Util.IsCombinationSystemReady(MyEnum.CombinationSystemTabType.Event));
+    }
+}
