@@ -22,18 +22,19 @@ public class GuildInfo
         GuildId = guildId;
     }
 
+    // 서버는 바뀐 값만 보내기도 한다: 받은 키만 갱신.
     public void SetData(JSONNode jGuildData)
     {
-        GuildName = jGuildData["Name"].Value;
-        Intro = jGuildData["Intro"].Value;
-        GuildPoint = jGuildData["GuildPoint"].AsInt;
-        GuildWarGrade = jGuildData["GuildWarGrade"].AsInt;
-        GuildWarTrophy = jGuildData["GuildWarTrophy"].AsInt;
-        Rank = jGuildData["Rank"].AsInt;
-        Lifecycle = jGuildData["Lifecycle"];
+        if (jGuildData.ContainsKey("Name")) GuildName = jGuildData["Name"].Value;
+        if (jGuildData.ContainsKey("Intro")) Intro = jGuildData["Intro"].Value;
+        if (jGuildData.ContainsKey("GuildPoint")) GuildPoint = jGuildData["GuildPoint"].AsInt;
+        if (jGuildData.ContainsKey("GuildWarGrade")) GuildWarGrade = jGuildData["GuildWarGrade"].AsInt;
+        if (jGuildData.ContainsKey("GuildWarTrophy")) GuildWarTrophy = jGuildData["GuildWarTrophy"].AsInt;
+        if (jGuildData.ContainsKey("Rank")) Rank = jGuildData["Rank"].AsInt;
+        if (jGuildData.ContainsKey("Lifecycle")) Lifecycle = jGuildData["Lifecycle"];
         if (jGuildData.ContainsKey("Members"))
             SetMemberData(jGuildData["Members"].AsArray);
-        else
+        else if (jGuildData.ContainsKey("MemberCount"))
             MemberCount = jGuildData["MemberCount"].AsInt;
         GuildInfoUpdated.SetValueAndForceNotify(true);
     }

@@ -492,6 +492,10 @@ public partial class MyAccountInfo
             GuildInfo.SetValueAndForceNotify(guildInfo);
         else
             GuildInfo.Value = guildInfo;
+        if (jGuildData.ContainsKey("GuildWarLifecycle"))
+            GuildWarManager.Instance.SetGuildWarLifecycleData(jGuildData["GuildWarLifecycle"]);
+        if (jGuildData.ContainsKey("GuildWarApplication"))
+            GuildWarManager.Instance.SetGuildWarApplicationData(jGuildData["GuildWarApplication"], true);
     }
 
     public bool IsJoinedGuild()

@@ -1,0 +1,102 @@
+using System;
+using System.Linq;
+using System.Threading;
+using SimpleJSON;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+[Collection("game")]
+public class GuildTests
+{
+    public GuildTests(GameSession session) { }
+
+    // Steps frames until the condition holds (real time passes only for the server's answer).
+    static void StepUntil(Func<bool> condition)
+    {
+        var until = DateTime.UtcNow.AddSeconds(10);
+        while (!condition() && DateTime.UtcNow < until) { EngineLoop.Step(); Thread.Sleep(1); }
+        Assert.True(condition(), "no answer");
+    }
+
+    [Fact]
+    public void TheGuildWarApplicationSendsTheChosenMembers()
+    {
+        var window = MonoBehaviourSingleton<DialogManager>.Instance.CreatePopup("GuildWarApplicationPopup", "{GuildWarApplicationPopup}", new object[] { });
+        EngineLoop.Step();
+        var popup = window.GetComponentInChildren<GuildWarApplicationPopup>();
+        var items = popup.GetComponentsInChildren<GuildWarApplicationListItem>();
+        Assert.Equal(new[] { "IamStove", "Lancer", "Mage" }, items.Select(item => item.NicknameText.text).ToArray());
+        Assert.False(popup.ApplyButton.interactable);
+
+        items[0].CheckToggle.isOn = true;
+        items[1].CheckToggle.isOn = true;
+        Assert.Contains("2", popup.SelectedGuildMemberCountText.text);
+        Assert.True(EventSystem.Click(popup.ApplyButton.gameObject));
+        EngineLoop.Step();
+        var confirm = UnityEngine.Object.FindObjectsOfType<MessageWindow>().Last();
+        Assert.True(EventSystem.Click(confirm.ConfirmButton.gameObject));
+
+        StepUntil(() => GuildWarManager.Instance.IsApplicationCompleted && window == null);
+        Assert.True(GuildWarManager.Instance.AmIGuildWarMember);
+        Assert.Equal(2, GuildWarManager.Instance.ApplicationMembers.Count);
+    }
+
+    [Fact]
+    public void TheGuildNameChangeRenamesTheGuild()
+    {
+        var account = MonoBehaviourSingleton<MyAccountInfo>.Instance;
+        var window = MonoBehaviourSingleton<DialogManager>.Instance.CreatePopup("GuildNameChangePopup", "{GuildNameChangePopup}", new object[] { account.GuildInfo.Value.GuildName, null });
+        EngineLoop.Step();
+        var popup = window.GetComponentInChildren<GuildNameChangePopup>();
+        var cost = popup.GetComponentInChildren<CostButton>();
+        Assert.Equal("Dawn Knights", popup.GuildNameText.text);
+        Assert.False(cost.interactable);
+
+        Assert.True(EventSystem.Type(popup.NewGuildNameInputField.gameObject, "Silver Lions"));
+        Assert.True(cost.interactable);
+        Assert.True(EventSystem.Click(cost.gameObject));
+        StepUntil(() => account.GuildInfo.Value.GuildName == "Silver Lions");
+        EngineLoop.Step();
+        Assert.True(window == null);
+        account.GuildInfo.Value.GuildName = "Dawn Knights";
+    }
+
+    [Fact]
+    public void TheGuildWarStateFollowsTheLifecycleAndRolesRankMasterFirst()
+    {
+        var manager = GuildWarManager.Instance;
+        var times = JSON.Parse("[{\"PrepareStartTime\":\"Sun 00:00\",\"MatchStartTime\":\"Sat 20:00\",\"FirstHalfStartTime\":\"Sat 21:00\",\"BreakStartTime\":\"Sat 22:00\",\"SecondHalfStartTime\":\"Sat 22:30\",\"RewardStartTime\":\"Sat 23:00\",\"EndTime\":\"Sat 23:59\"}]");
+        var lifecycle = new JSONClass();
+        lifecycle["Times"] = times;
+        try
+        {
+            foreach (var state in new[] { MyEnum.GuildWarStateType.Break, MyEnum.GuildWarStateType.Reward, MyEnum.GuildWarStateType.Prepare })
+            {
+                lifecycle["State"] = state.ToString();
+                manager.SetGuildWarLifecycleData(lifecycle);
+                Assert.Equal(state, manager.GuildWarState.Value.GuildWarStateType);
+                Assert.Equal(manager.GetGuildWarStateEndAt(state), manager.GuildWarState.Value.EndAt);
+            }
+            Assert.Equal(DayOfWeek.Saturday, manager.GetGuildWarStateBy(MyEnum.GuildWarStateType.FirstHalf).StartAt.DayOfWeek);
+
+            manager.SetGuildWarLifecycleData(new JSONClass());
+            Assert.Equal(MyEnum.GuildWarStateType.None, manager.GuildWarState.Value.GuildWarStateType);
+        }
+        finally
+        {
+            lifecycle["State"] = "Prepare";
+            manager.SetGuildWarLifecycleData(lifecycle);
+        }
+
+        var account = MonoBehaviourSingleton<MyAccountInfo>.Instance;
+        var guild = account.GuildInfo.Value;
+        Assert.True(account.IsGuildMaster());
+        Assert.Equal("IamStove", guild.GetGuildMasterInfo().Nickname);
+        var viceMaster = guild.GetGuildMemberInfo("Lancer");
+        Assert.True(viceMaster.IsRoleAuthorityMoreThan(MyEnum.GuildMemberRoleType.ViceMaster));
+        Assert.False(viceMaster.IsRoleAuthorityMoreThan(MyEnum.GuildMemberRoleType.Master));
+        Assert.False(guild.GetGuildMemberInfo("Mage").IsRoleAuthorityMoreThan(MyEnum.GuildMemberRoleType.ViceMaster));
+    }
+}
