@@ -128,13 +128,15 @@ namespace UnityEngine
         static Object MakeReference(Type ft, string field, GameObject host, int depth, HashSet<Type> path, bool engineField)
         {
             string n = field.StartsWith("m_", StringComparison.Ordinal) ? field.Substring(2) : field;
-            // a field naming a prefab (ItemPrefab, _tabButtonPrefab) stands for an unwritten prefab: it builds what is asked of it
-            if (field.EndsWith("Prefab", StringComparison.OrdinalIgnoreCase) && (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft)) && !ft.IsAbstract && depth < MaxDepth && !path.Contains(ft))
+            // A "...Prefab" field names a prefab asset (outside the tree, built on demand); a "Parent..." one an ancestor.
+            if (n.EndsWith("Prefab", StringComparison.Ordinal) && (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft)))
             {
-                GameObject p = NewChild(host, n);
-                p.m_BuildOnDemand = true;
-                return ft == typeof(GameObject) ? (Object)p : Build(p, ft, depth + 1, path);
+                GameObject asset = new GameObject(n, true) { m_PrefabAsset = true, m_BuildOnDemand = true };
+                if (ft == typeof(GameObject)) return asset;
+                return ft.IsAbstract || depth >= MaxDepth || path.Contains(ft) ? null : Build(asset, ft, depth + 1, path);
             }
+            if (n.StartsWith("Parent", StringComparison.Ordinal) && (object)host.transform.m_Parent != null && typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract)
+                return Build(NewParent(host, n), ft, depth + 1, path);
             if (ft == typeof(GameObject)) { GameObject g = NewChild(host, n); g.m_BuildOnDemand = !engineField; return g; } // a referenced object not written: blank
             if (typeof(Transform).IsAssignableFrom(ft)) return NewChild(host, n).transform;
             if (typeof(Component).IsAssignableFrom(ft))
@@ -148,6 +150,17 @@ namespace UnityEngine
             if (ft == typeof(Material)) return new Material((Shader)null) { name = n };
             if (ft == typeof(Font)) return new Font(n);
             return null;
+        }
+
+        static GameObject NewParent(GameObject host, string name)
+        {
+            GameObject g = new GameObject(name, true) { m_PrefabAsset = host.m_PrefabAsset };
+            Transform up = host.transform.m_Parent;
+            up.m_Children[up.m_Children.IndexOf(host.transform)] = g.transform;
+            g.transform.m_Parent = up;
+            g.transform.m_Children.Add(host.transform);
+            host.transform.m_Parent = g.transform;
+            return g;
         }
 
         static GameObject NewChild(GameObject host, string name)
