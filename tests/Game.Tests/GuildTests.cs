@@ -10,7 +10,8 @@ using Xunit;
 [Collection("game")]
 public class GuildTests
 {
-    public GuildTests(GameSession session) { }
+    readonly GameSession session;
+    public GuildTests(GameSession session) { this.session = session; }
 
     // Steps frames until the condition holds (real time passes only for the server's answer).
     static void StepUntil(Func<bool> condition)
@@ -64,20 +65,27 @@ public class GuildTests
     }
 
     [Fact]
-    public void TheGuildWarStateFollowsTheLifecycleAndRolesRankMasterFirst()
+    public void TheGuildWarStateFollowsTheLifecycleOnTheMap()
     {
+        Assert.True(session.Player.Run("panel GuildWarMapPanel"));
+        var map = UnityEngine.Object.FindObjectsOfType<GuildWarMapPanel>().Single();
         var manager = GuildWarManager.Instance;
-        var times = JSON.Parse("[{\"PrepareStartTime\":\"Sun 00:00\",\"MatchStartTime\":\"Sat 20:00\",\"FirstHalfStartTime\":\"Sat 21:00\",\"BreakStartTime\":\"Sat 22:00\",\"SecondHalfStartTime\":\"Sat 22:30\",\"RewardStartTime\":\"Sat 23:00\",\"EndTime\":\"Sat 23:59\"}]");
         var lifecycle = new JSONClass();
-        lifecycle["Times"] = times;
+        lifecycle["Times"] = JSON.Parse("[{\"PrepareStartTime\":\"Sun 00:00\",\"MatchStartTime\":\"Sat 20:00\",\"FirstHalfStartTime\":\"Sat 21:00\",\"BreakStartTime\":\"Sat 22:00\",\"SecondHalfStartTime\":\"Sat 22:30\",\"RewardStartTime\":\"Sat 23:00\",\"EndTime\":\"Sat 23:59\"}]");
         try
         {
-            foreach (var state in new[] { MyEnum.GuildWarStateType.Break, MyEnum.GuildWarStateType.Reward, MyEnum.GuildWarStateType.Prepare })
+            foreach (var state in new[] { MyEnum.GuildWarStateType.Break, MyEnum.GuildWarStateType.FirstHalf, MyEnum.GuildWarStateType.Prepare })
             {
                 lifecycle["State"] = state.ToString();
                 manager.SetGuildWarLifecycleData(lifecycle);
+                EngineLoop.Step();
                 Assert.Equal(state, manager.GuildWarState.Value.GuildWarStateType);
                 Assert.Equal(manager.GetGuildWarStateEndAt(state), manager.GuildWarState.Value.EndAt);
+                // no guild war joined: the map is blocked, with the state's name
+                Assert.True(map.Block_Container.activeSelf);
+                Assert.Equal(Util.FormatTranslationString("GuildWarStateIng_" + state), map.Block_TitleText.text);
+                if (state != MyEnum.GuildWarStateType.Prepare)
+                    Assert.Equal(Util.FormatTranslationString("GuildWar_NotJoinedGuildWar"), map.Block_LeftTimeText.text);
             }
             Assert.Equal(DayOfWeek.Saturday, manager.GetGuildWarStateBy(MyEnum.GuildWarStateType.FirstHalf).StartAt.DayOfWeek);
 
@@ -88,8 +96,14 @@ public class GuildTests
         {
             lifecycle["State"] = "Prepare";
             manager.SetGuildWarLifecycleData(lifecycle);
+            UnityEngine.Object.Destroy(map.gameObject);
+            EngineLoop.Step();
         }
+    }
 
+    [Fact]
+    public void GuildRolesRankTheMasterFirst()
+    {
         var account = MonoBehaviourSingleton<MyAccountInfo>.Instance;
         var guild = account.GuildInfo.Value;
         Assert.True(account.IsGuildMaster());
