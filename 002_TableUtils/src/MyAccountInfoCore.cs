@@ -108,11 +108,26 @@ public partial class MyAccountInfo
         _products["ClearTicket"] = InventoryClearTickets;
         _products["EquipmentSeal"] = InventoryEquipmentSeals;
         _products["JungleMap"] = InventoryJungleMaps;
-        Observable.Interval(TimeSpan.FromSeconds(1)).TakeUntilDestroy(this).Subscribe(tick =>
+        // 잡 이벤트, 미션 이벤트가 시작하거나 끝나면 알린다 (1초마다 확인)
+        Observable.Interval(TimeSpan.FromSeconds(1)).TakeUntilDestroy(this).Subscribe(_ =>
         {
-            CommonJobEventTimeTicked.Value = tick + 1;
-            MissionEventTimeTicked.Value = tick + 1;
+            Tick(CommonJobEventTimeTicked, ref _activeJobEvents, ActiveTimeEventIds(MyEnum.TimeEventWhat.JobEvent) + ";" + ActiveTimeEventIds(MyEnum.TimeEventWhat.WorldJobEvent));
+            Tick(MissionEventTimeTicked, ref _activeMissionEvents, ActiveTimeEventIds(MyEnum.TimeEventWhat.MissionEvent));
         });
+    }
+
+    private string _activeJobEvents, _activeMissionEvents;
+
+    private string ActiveTimeEventIds(MyEnum.TimeEventWhat what)
+    {
+        return string.Join(",", TimeEventDatas.Value.Where(e => e["What"].Value == what.ToString() && Util.IsTimeEventActive(Util.GetTimeEventState(e))).Select(e => e["Id"].Value));
+    }
+
+    private static void Tick(ReactiveProperty<long> ticked, ref string last, string now)
+    {
+        if (last != null && last != now)
+            ticked.Value++;
+        last = now;
     }
 
     #region Login & account data

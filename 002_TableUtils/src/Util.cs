@@ -373,8 +373,8 @@ public static class Util
 
     public static bool CheckMissionEventRewardEnabled(string missionEventIndex)
     {
-        var missionEventData = MonoBehaviourSingleton<MyAccountInfo>.Instance.MissionEventDatas.Value[missionEventIndex];
-        if (missionEventData == null)
+        JSONNode missionEventData;
+        if (!MonoBehaviourSingleton<MyAccountInfo>.Instance.MissionEventDatas.Value.TryGetValue(missionEventIndex, out missionEventData) || missionEventData == null)
             return false;
         // "{Index}Count" 진행 건수 중 아직 "{Index}UsedCount"로 보상 받지 않은 건수가 남은 미션
         return missionEventData.Keys.Where(key => key.EndsWith("Count") && !key.EndsWith("UsedCount"))
@@ -570,7 +570,8 @@ public static class Util
         var jobInfos = TableUtils.Tables.JobInfo.GetByJobEventIndex(jobEventIndex);
         if (jobInfos.Any(jobInfo => CheckJobRewardEnabled(jobInfo["Index"].Value)))
             return true;
-        var jobEventData = MonoBehaviourSingleton<MyAccountInfo>.Instance.JobEventDatas.Value[jobEventIndex];
+        JSONNode jobEventData;
+        MonoBehaviourSingleton<MyAccountInfo>.Instance.JobEventDatas.Value.TryGetValue(jobEventIndex, out jobEventData);
         return jobEventData != null && !jobEventData["CompleteRewarded"].AsBool && jobInfos.Count > 0 && GetCompletedJobCount_ofJobEvent(jobEventIndex) >= jobInfos.Count;
     }
 

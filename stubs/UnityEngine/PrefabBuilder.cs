@@ -1,5 +1,7 @@
 // Part of the engine stand-in: prefabs are not written, so a prefab is built from its script: the root holds the
 // MonoBehaviour named by the path, and each serialized Component/GameObject field gets a child object holding it.
+// Names match without case, as Resources paths do; a prefab variant "Base_<variant>Kind" with no script of its own
+// holds the script "Base_Kind", "BaseKind" or "Base" (the longest that fits).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -22,7 +24,7 @@ namespace UnityEngine
             int i = path.LastIndexOf('/');
             string leaf = i < 0 ? path : path.Substring(i + 1);
             go = new GameObject(leaf, true) { m_PrefabAsset = true };
-            Type type = FindScript(leaf);
+            Type type = FindScript(leaf) ?? FindVariantScript(leaf);
             if (type != null) Build(go, type, 0, new HashSet<Type>());
             else go.m_BuildOnDemand = true;
             return s_Prefabs[path] = go;
@@ -58,7 +60,7 @@ namespace UnityEngine
             Assembly[] all = AppDomain.CurrentDomain.GetAssemblies();
             if (s_Types == null || (!s_Types.ContainsKey(name) && all.Length != s_AssemblyCount))
             {
-                Dictionary<string, Type> map = new Dictionary<string, Type>();
+                Dictionary<string, Type> map = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
                 s_AssemblyCount = all.Length;
                 foreach (Assembly a in all)
                 {
@@ -73,6 +75,22 @@ namespace UnityEngine
                 s_Types = map;
             }
             return s_Types.TryGetValue(name, out Type r) ? r : null;
+        }
+
+        static Type FindVariantScript(string leaf)
+        {
+            int i = leaf.LastIndexOf('_');
+            if (i <= 0) return null;
+            string head = leaf.Substring(0, i), tail = leaf.Substring(i + 1);
+            Type best = null;
+            int bestLength = -1;
+            foreach (KeyValuePair<string, Type> kv in s_Types)
+            {
+                if (!kv.Key.StartsWith(head, StringComparison.OrdinalIgnoreCase)) continue;
+                string suffix = kv.Key.Substring(head.Length).TrimStart('_');
+                if (suffix.Length > bestLength && suffix.Length < tail.Length && tail.EndsWith(suffix, StringComparison.OrdinalIgnoreCase)) { best = kv.Value; bestLength = suffix.Length; }
+            }
+            return best;
         }
 
         static Component Build(GameObject host, Type type, int depth, HashSet<Type> path)

@@ -1,0 +1,119 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+// Mission events, job events and time rewards, opened as the lobby's scene panels hold them.
+[Collection("game")]
+public class EventTests
+{
+    public EventTests(GameSession session) { }
+
+    static T Open<T>() where T : MonoBehaviour
+    {
+        var go = Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/Panel/" + typeof(T).Name), MonoBehaviourSingleton<PanelLayerManager>.Instance.transform);
+        var panel = go.GetComponent<T>();
+        EngineLoop.Step();
+        EngineLoop.Step();
+        return panel;
+    }
+
+    static void StepUntil(System.Func<bool> done)
+    {
+        var until = System.DateTime.UtcNow.AddSeconds(10);
+        while (!done() && System.DateTime.UtcNow < until) { EngineLoop.Step(); System.Threading.Thread.Sleep(1); }
+        Assert.True(done());
+    }
+
+    [Fact]
+    public void MissionEventPanelShowsTheEventsSubPanelAndItsRewardIsReceived()
+    {
+        var account = MonoBehaviourSingleton<MyAccountInfo>.Instance;
+        var panel = Open<MissionEventPanel>();
+        var sub = panel.GetComponentInChildren<MissionEventType008_Panel>();
+        var items = sub.RewardContainer.GetComponentsInChildren<MissionEventType008_RewardItem>();
+        Assert.Equal(new[] { "Win 5 battles", "Win 10 battles" }, items.Select(i => i.Desc.text));
+        Assert.True(items[0].ReceiveRewardButton.interactable);
+        Assert.False(items[1].ReceiveRewardButton.interactable);
+
+        Assert.True(EventSystem.Click(items[0].ReceiveRewardButton.gameObject));
+        StepUntil(() => account.MissionEventDatas.Value["Mission8"]["WinUsedCount"].AsInt == 5);
+        Assert.Contains(Object.FindObjectsOfType<CommonRewardSimplePopup>(), p => p != null);
+        Object.Destroy(panel.gameObject);
+        EngineLoop.Step();
+    }
+
+    [Fact]
+    public void JobEventPanelShowsTheJobEventsAndAJobRewardIsReceived()
+    {
+        var account = MonoBehaviourSingleton<MyAccountInfo>.Instance;
+        var panel = Open<JobEventPanel>();
+        var world = panel.GetComponentInChildren<WorldJobEventSubPanelBase>();
+        Assert.Equal("Rebuild", world.WorldJobEventName.text);
+        Assert.Contains(world.GetComponentsInChildren<WorldJobListItem>(), i => i.Name.text == "World Job 1" && i.Count.text == "2/10");
+        var job = panel.GetComponentsInChildren<JobListItem>().First(i => i.Name.text == "Hunt 3 wolves");
+        Assert.True(job.ReceiveRewardButton.interactable);
+
+        Assert.True(EventSystem.Click(job.ReceiveRewardButton.gameObject));
+        StepUntil(() => account.GetJobEventDataByJobInfoIndex("Job1")["UsedCount"].AsInt == 3);
+        Assert.False(Util.CheckJobRewardEnabled("Job1"));
+        Object.Destroy(panel.gameObject);
+        EngineLoop.Step();
+    }
+
+    [Fact]
+    public void TimeRewardPanelReceivesTheCurrentReward()
+    {
+        var account = MonoBehaviourSingleton<MyAccountInfo>.Instance;
+        var panel = Open<TimeRewardPanel>();
+        var notice = Open<TimeRewardNotice>();
+        Assert.True(notice.NoticeButtonContainer.gameObject.activeSelf);
+        var current = panel.CurrentTimeReward.Get<TimeRewardListItem>();
+        Assert.StartsWith("Time Reward Title", current.NameText.text);
+        Assert.Equal("1000", current.RewardPrefabAttacher.Get<PropertyIcon>().Count.text);
+        Assert.True(current.RewardButton.gameObject.activeSelf);
+
+        Assert.True(EventSystem.Click(current.RewardButton.gameObject));
+        StepUntil(() => !current.RewardButton.gameObject.activeSelf);
+        Assert.True(current.RewardReceived.activeSelf);
+        notice.UpdateUI();
+        Assert.False(notice.NoticeButtonContainer.gameObject.activeSelf);
+        Object.Destroy(notice.gameObject);
+        Object.Destroy(panel.gameObject);
+        EngineLoop.Step();
+    }
+
+    [Fact]
+    public void AMissionEventRewardIsEnabledWhileProgressExceedsWhatWasReceived()
+    {
+        var datas = MonoBehaviourSingleton<MyAccountInfo>.Instance.MissionEventDatas.Value;
+        datas["Rule"] = SimpleJSON.JSON.Parse("{\"Type\":\"Rule\",\"WinCount\":3,\"WinUsedCount\":3}");
+        Assert.False(Util.CheckMissionEventRewardEnabled("Rule"));
+        datas["Rule"]["WinCount"].AsInt = 4;
+        Assert.True(Util.CheckMissionEventRewardEnabled("Rule"));
+        datas.Remove("Rule");
+        Assert.False(Util.CheckMissionEventRewardEnabled("Rule"));
+    }
+
+    [Fact]
+    public void AJobRewardIsEnabledWhenItsCountReachesTheNextStepAndNotWhenTheJobIsDone()
+    {
+        var account = MonoBehaviourSingleton<MyAccountInfo>.Instance;
+        var saved = account.JobEventDatas.Value["JobEvent1"];
+        try
+        {
+            void Job(int count, int used) => account.SetMyAccountWithKey("JobEvents", SimpleJSON.JSON.Parse("[{\"Index\":\"JobEvent1\",\"Jobs\":[{\"Index\":\"Job1\",\"Count\":" + count + ",\"UsedCount\":" + used + "}]}]"));
+            Job(2, 0);
+            Assert.False(Util.CheckJobRewardEnabled("Job1"));   // the first step asks 3
+            Job(3, 0);
+            Assert.True(Util.CheckJobRewardEnabled("Job1"));
+            Job(5, 3);
+            Assert.False(Util.CheckJobRewardEnabled("Job1"));   // the next step asks 6
+            Job(6, 6);
+            Assert.False(Util.CheckJobRewardEnabled("Job1"));   // every step received
+            Assert.True(Util.IsRewardedJob("Job1"));
+            Assert.False(Util.CheckJobRewardEnabled("Job2"));   // no progress on it
+        }
+        finally { account.SetMyAccountWithKey("JobEvents", new SimpleJSON.JSONArray { saved }); }
+    }
+}
