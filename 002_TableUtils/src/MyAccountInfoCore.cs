@@ -231,8 +231,8 @@ public partial class MyAccountInfo
             case "Guild": SetGuildData(value); break;
             case "TimeEvents": TimeEventDatas.SetValueAndForceNotify(value.Childs.ToList()); break;
             case "MissionEvents": SetDictionary(MissionEventDatas, value, "Type", bChanged); break;
-            case "JobEvents": SetDictionary(JobEventDatas, value, "Index", bChanged); RefreshJobData(JobEventDatas.Value, DicJobDataByJobIndex, "Jobs"); break;
-            case "WorldJobEvents": SetDictionary(WorldJobEventDatas, value, "Index", bChanged); RefreshJobData(WorldJobEventDatas.Value, DicWorldJobDataByWorldJobIndex, "WorldJobs"); break;
+            case "JobEvents": SetDictionary(JobEventDatas, value, "Index", bChanged, () => RefreshJobData(JobEventDatas.Value, DicJobDataByJobIndex, "Jobs")); break;
+            case "WorldJobEvents": SetDictionary(WorldJobEventDatas, value, "Index", bChanged, () => RefreshJobData(WorldJobEventDatas.Value, DicWorldJobDataByWorldJobIndex, "WorldJobs")); break;
             case "Quests": foreach (string questType in value.Keys) SetQuestInfo((MyEnum.QuestType)Enum.Parse(typeof(MyEnum.QuestType), questType), value[questType]); break;
             case "ChallengeQuests": ChallengeQuestDatas.OnChangedData(value, true); break;
             case "ChallengeQuestPacks": ChallengeQuestDatas.OnChangedPack(value, true); break;
@@ -253,12 +253,15 @@ public partial class MyAccountInfo
             property.Value = value;
     }
 
-    private static void SetDictionary(ReactiveProperty<Dictionary<string, JSONNode>> property, JSONNode value, string keyName, bool bChanged)
+    // the data derived from the dictionary is refreshed before its listeners hear of the change
+    private static void SetDictionary(ReactiveProperty<Dictionary<string, JSONNode>> property, JSONNode value, string keyName, bool bChanged, Action refreshDerived = null)
     {
         if (!bChanged)
             property.Value.Clear();
         foreach (JSONNode item in value.Childs)
             property.Value[item[keyName].Value] = item;
+        if (refreshDerived != null)
+            refreshDerived();
         property.SetValueAndForceNotify(property.Value);
     }
 
