@@ -9,6 +9,6 @@ public class LoadingScreenHolder : MonoBehaviourSingleton<LoadingScreenHolder>
 
     public void Hide()
     {
-        LoadingScreen.SetActive(false);
+        if (LoadingScreen != null) LoadingScreen.SetActive(false);
     }
 }

@@ -220,7 +220,9 @@ public partial class MyAccountInfo
             case "ConfirmedUnlockedTeamSkillSequence": ConfirmedUnlockedTeamSkillSequence.Value = GetInt("ConfirmedUnlockedTeamSkillSequence", value.AsInt); break;
             case "Heroes": SetHeroes(value, bChanged); break;
             case "DeletedHeroIds": foreach (JSONNode id in value.Childs) _heroDatas.Remove(id.Value); HeroDataChanged.SetValueAndForceNotify(true); break;
-            case "Equipments": SetDictionary(Equipments, value, "Id", bChanged); break;
+            case "Equipments": // 장비는 로컬 테이블 값(EquipmentStatInfo)을 붙여 둔다
+                foreach (JSONNode equipment in value.Childs) equipment["EquipmentStatInfo"] = TableUtils.Tables.EquipmentStatInfo.GetByEquipmentIndex(equipment["Index"].Value);
+                SetDictionary(Equipments, value, "Id", bChanged); break;
             case "DeletedEquipmentIds": foreach (JSONNode id in value.Childs) Equipments.Value.Remove(id.Value); Equipments.SetValueAndForceNotify(Equipments.Value); break;
             case "HeroCollections": SetDictionary(HeroCollectionDictionary, value, "EvolveIndex", bChanged); UpdateAlarmOnList_FromHeroCollection(); UpdateHaveOwnedMaxLevelHeroList_FromHeroCollection(); break;
             case "HeroCollectionSets": SetDictionary(HeroCollectionSetDictionary, value, "GroupIndex", bChanged); RefreshAllHeroCollectionSetStatus(); break;
@@ -406,7 +408,7 @@ public partial class MyAccountInfo
             if (!_products.ContainsKey(type))
                 _products[type] = new ReactiveProperty<JSONNode>(new JSONClass());
             string key = product.ContainsKey("Id") ? product["Id"].Value : product["Index"].Value;
-            if (product["Count"].AsInt <= 0 && !product.ContainsKey("Id"))
+            if (product["Count"].AsInt <= 0)
                 _products[type].Value.Remove(key);
             else
                 _products[type].Value[key] = product;

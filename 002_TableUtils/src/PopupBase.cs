@@ -16,8 +16,10 @@ public class PopupBase : MonoBehaviour
         _isApplyDataComplete = true;
     }
 
+    // 하위 팝업은 base.ApplyData() 다음부터 데이터가 적용된 것으로 본다.
     protected virtual void ApplyData()
     {
+        _isApplyDataComplete = true;
     }
 
     protected void ClosePopup()

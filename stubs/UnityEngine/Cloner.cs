@@ -53,7 +53,7 @@ namespace UnityEngine
         {
             GameObject dst = new GameObject(src.m_Name, true);
             made.Add(dst);
-            dst.m_ActiveSelf = src.m_ActiveSelf; dst.m_Layer = src.m_Layer; dst.m_Tag = src.m_Tag; dst.m_BuildOnDemand = src.m_BuildOnDemand;
+            dst.m_ActiveSelf = src.m_ActiveSelf; dst.m_Layer = src.m_Layer; dst.m_Tag = src.m_Tag; dst.m_BuildOnDemand = src.m_BuildOnDemand || src.m_PrefabAsset; // a clone of a prefab built from its script builds what is asked of it, as the prefab does
             map[src] = dst;
             Transform s = src.transform, d = dst.transform;
             map[s] = d;

@@ -111,6 +111,8 @@ namespace UnityEngine
         {
             List<Component> r = new List<Component>();
             Collect(type, true, includeInactive, r, true);
+            if (r.Count == 0 && m_BuildOnDemand && !m_Destroyed && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
+                return PrefabBuilder.AddBuilt(this, type);   // a blank object: what is asked of it is built there
             return r.Count > 0 ? r[0] : null;
         }
         public T GetComponentInChildren<T>() => (T)(object)GetComponentInChildren(typeof(T), false);

@@ -123,12 +123,13 @@ namespace UnityEngine
                 }
                 else if (ft.IsValueType && !ft.IsPrimitive && !ft.IsEnum && !Cloner.IsEngineType(ft) && depth < MaxDepth)
                 {
-                    Fill(v, host, depth + 1, path); // a [Serializable] struct: its references are filled too
+                    Fill(v, GroupHost(v, host), depth + 1, path); // a [Serializable] struct: its references are filled too
                     f.SetValue(target, v);
                 }
                 else if (v == null)
                 {
                     if (ft == typeof(string)) f.SetValue(target, "");
+                    else if (ft == typeof(Sprite[]) && !Cloner.IsEngineType(f.DeclaringType)) f.SetValue(target, BlankArt(f.Name));
                     else if (ft.IsArray) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
                     else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(ft));
                     else if (!ft.IsValueType && !ft.IsAbstract && depth < MaxDepth && !path.Contains(ft))
@@ -146,8 +147,8 @@ namespace UnityEngine
         static Object MakeReference(Type ft, string field, GameObject host, int depth, HashSet<Type> path, bool engineField)
         {
             string n = field.StartsWith("m_", StringComparison.Ordinal) ? field.Substring(2) : field;
-            // A "...Prefab" field names a prefab asset (outside the tree, built on demand); a "Parent..." one an ancestor.
-            if (n.EndsWith("Prefab", StringComparison.Ordinal) && (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft)))
+            // A "...Prefab" (or "...PrefabInstance") field names a prefab asset (outside the tree, built on demand); a "Parent..." one an ancestor.
+            if ((n.EndsWith("Prefab", StringComparison.Ordinal) || n.EndsWith("PrefabInstance", StringComparison.Ordinal)) && (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft)))
             {
                 GameObject asset = new GameObject(n, true) { m_PrefabAsset = true, m_BuildOnDemand = true };
                 if (ft == typeof(GameObject)) return asset;
@@ -168,6 +169,24 @@ namespace UnityEngine
             if (ft == typeof(Material)) return new Material((Shader)null) { name = n };
             if (ft == typeof(Font)) return new Font(n);
             return null;
+        }
+
+        // A group of fields (a serializable struct) that holds its own "Container" object: the rest is made inside it.
+        static GameObject GroupHost(object group, GameObject host)
+        {
+            FieldInfo f = group.GetType().GetField("Container");
+            if (f == null || f.FieldType != typeof(GameObject) || f.GetValue(group) != null) return host;
+            GameObject container = NewChild(host, "Container");
+            f.SetValue(group, container);
+            return container;
+        }
+
+        // A list of art the prefab would hold (indexed by the scripts): blank sprites.
+        static Sprite[] BlankArt(string name)
+        {
+            Sprite[] art = new Sprite[16];
+            for (int i = 0; i < art.Length; i++) art[i] = Sprite.Blank(name + i);
+            return art;
         }
 
         static GameObject NewParent(GameObject host, string name)

@@ -1,11 +1,15 @@
 namespace MyEnum
 {
+    // 장비 목록 탭: 전체, 슬롯별 (탭 번호 - 1 = 슬롯), 세트
     public enum EquipmentFilterType
     {
         All,
-        Set,
+        Weapon,
+        Armor,
+        Helmet,
         Earring,
         Necklace,
         Ring,
+        Set,
     }
 }

@@ -1,0 +1,150 @@
+using System;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+// Equipment list, reinforce, seals and the sub-inventory, opened as the game opens them, on the server stand-in's data.
+[Collection("game")]
+public class EquipmentInventoryTests
+{
+    public EquipmentInventoryTests(GameSession session) { }
+
+    static MyAccountInfo Account => MonoBehaviourSingleton<MyAccountInfo>.Instance;
+
+    // Steps frames until the condition holds (real time passes only for HTTP answers).
+    static void StepUntil(Func<bool> done)
+    {
+        var until = DateTime.UtcNow.AddSeconds(10);
+        while (!done() && DateTime.UtcNow < until) { EngineLoop.Step(); Thread.Sleep(1); }
+        Assert.True(done(), "no answer");
+    }
+
+    static T Popup<T>(string name, params object[] data) where T : Component
+    {
+        var window = MonoBehaviourSingleton<DialogManager>.Instance.CreatePopup(name, "{" + name + "}", data);
+        EngineLoop.Step();
+        return window.GetComponentInChildren<T>();
+    }
+
+    static AllEquipmentListPanel OpenEquipmentList()
+    {
+        var panel = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/Panel/AllEquipmentListPanel"),
+            MonoBehaviourSingleton<PanelLayerManager>.Instance.transform).GetComponent<AllEquipmentListPanel>();
+        EngineLoop.Step();
+        return panel;
+    }
+
+    static string[] ListedIds(AllEquipmentListPanel panel) =>
+        Enumerable.Range(0, panel.EquipmentListDisplayedLayout.ItemCount)
+            .Select(i => panel.EquipmentListDisplayedLayout.GetUsingItemByIndex<AllEquipmentListItem>(i).GetEquipmentId()).ToArray();
+
+    [Fact]
+    public void EquipmentIsReinforcedTranscendedAndTransformed()
+    {
+        var reinforce = Popup<EquipmentReinforcePopup>("EquipmentReinforcePopup", Account.Equipments.Value["e1"]);
+        Assert.True(EventSystem.Click(reinforce.InstantReinforceButton.gameObject));
+        EngineLoop.Step();
+        var confirm = MonoBehaviourSingleton<DialogManager>.Instance.GetPopupWindow("EquipmentInstantReinforceConfirmPopup").GetComponentInChildren<EquipmentInstantReinforceConfirmPopup>();
+        Assert.Equal("Lv.7", confirm.LevelText_After.text);
+        Assert.True(EventSystem.Click(confirm.CostButtonAttacher.Get<CostButton>().gameObject));
+        StepUntil(() => Account.Equipments.Value["e1"]["Level"].AsInt == 7);
+        Assert.NotNull(MonoBehaviourSingleton<DialogManager>.Instance.GetPopupWindow("EquipmentInstantReinforceResultPopup"));
+
+        // transcend e4 (Mythic) with the unequipped e8 of the same kind
+        var transcend = Popup<EquipmentTranscendencePopup>("EquipmentTranscendencePopup", Account.Equipments.Value["e4"]);
+        Assert.False(transcend.TranscendenceButton.interactable);
+        var victim = transcend.VictimEquipmentIconListDisplayedLayout.GetUsingItemByIndex<EquipmentIconListItem>(0);
+        Assert.Equal("e8", victim.jEquipment["Id"].Value);
+        Assert.True(EventSystem.Click(victim.EquipmentIconAttacher.Get<EquipmentIcon>().Button.gameObject));
+        Assert.True(EventSystem.Click(transcend.TranscendenceButton.gameObject));
+        StepUntil(() => !Account.Equipments.Value.ContainsKey("e8"));
+        Assert.Equal(1, Account.Equipments.Value["e4"]["TranscendenceGrade"].AsInt);
+
+        // transform e5 into another piece of its set
+        var transform = Popup<EquipmentTransformConfirmPopup>("EquipmentTransformConfirmPopup", Account.Equipments.Value["e5"], "Eq001");
+        Assert.True(EventSystem.Click(transform.CostButtonAttacher.Get<CostButton>().gameObject));
+        StepUntil(() => Account.Equipments.Value["e5"]["Index"].Value == "Eq001");
+    }
+
+    [Fact]
+    public void EquipmentListSortsAndFilters()
+    {
+        var panel = OpenEquipmentList();
+        Func<string, int> level = id => Account.Equipments.Value[id]["Level"].AsInt;
+        Assert.Equal(Account.Equipments.Value.Keys.OrderBy(id => id), ListedIds(panel).OrderBy(id => id));
+        Assert.Equal(ListedIds(panel).Select(level).OrderByDescending(l => l), ListedIds(panel).Select(level));   // by level, highest first
+        Assert.Contains(Account.Equipments.Value.Count.ToString(), panel.EquipmentCountText.text);
+
+        Assert.True(EventSystem.Click(panel.EquipmentListSortUpDownToggleButton.gameObject));   // lowest first
+        Assert.Equal(ListedIds(panel).Select(level).OrderBy(l => l), ListedIds(panel).Select(level));
+        Assert.True(EventSystem.Click(panel.EquipmentListSortUpDownToggleButton.gameObject));
+
+        var tabs = panel.EquipmentFilterTabList.GetComponentsInChildren<TabButton>();
+        Assert.True(EventSystem.Click(tabs[7].gameObject));   // Set: the Mythic pieces
+        Assert.All(ListedIds(panel), id => Assert.Contains(Account.Equipments.Value[id]["Index"].Value, new[] { "Eq001", "Eq002" }));
+        Assert.True(EventSystem.Click(tabs[4].gameObject));   // Earring: slot 3
+        Assert.All(ListedIds(panel), id => Assert.Equal("Eq003", Account.Equipments.Value[id]["Index"].Value));
+        Assert.NotEmpty(ListedIds(panel));
+        Assert.True(EventSystem.Click(tabs[0].gameObject));
+        UnityEngine.Object.Destroy(panel.gameObject);
+    }
+
+    [Fact]
+    public void MaxLevelRisesWithTranscendenceUpToTheLastGrade()
+    {
+        Assert.Equal(10, Util.GetMaxEquipmentLevel("0", "Mythic", MyEnum.EquipmentSlot.Weapon));
+        Assert.True(Util.IsMaxEquipmentLevel(10, "0", "Mythic", MyEnum.EquipmentSlot.Weapon));
+        Assert.False(Util.IsMaxEquipmentLevel(10, "1", "Mythic", MyEnum.EquipmentSlot.Weapon));
+        var grades = TableUtils.Tables.EquipmentTranscendenceInfo;
+        Assert.Equal(3, grades.GetMaxTranscendenceGrade("Mythic", MyEnum.EquipmentSlot.Weapon));
+        Assert.True(grades.IsMaxEquipmentTranscendence(3, "Mythic", MyEnum.EquipmentSlot.Weapon));
+        Assert.False(grades.IsMaxEquipmentTranscendence(2, "Mythic", MyEnum.EquipmentSlot.Weapon));
+        Assert.False(Util.IsEquipmentTranscendencable(MyEnum.EquipmentRarityType.Rare, MyEnum.EquipmentSlot.Weapon));
+    }
+
+    [Fact]
+    public void ManageSealPopupPutsASealIntoTheSelectedSlot()
+    {
+        var popup = Popup<EquipmentManageSealPopup>("EquipmentManageSealPopup", "e1");
+        var seal = popup.TileList.GetItem<EquipmentSealListItem>(0, false);
+        Assert.Equal("s1", seal.Id);
+        Assert.True(EventSystem.Click(seal.gameObject));
+        EngineLoop.Step();
+        Assert.True(EventSystem.Click(popup.CostButton.gameObject));
+        StepUntil(() => Account.Equipments.Value["e1"]["Seals"].Count == 1);
+        Assert.Equal("Type1", Account.Equipments.Value["e1"]["Seals"][0]["Type"].Value);
+    }
+
+    [Fact]
+    public void SubInventoryWithdrawsTheSelectedEquipmentAndJungleMapsAreSold()
+    {
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.ShowPanel(MyEnum.PanelType.SubInventory, null, new object[0]);
+        var panel = MonoBehaviourSingleton<SubInventoryPanel>.Instance;
+        StepUntil(() => Account.EquipmentSubInventory.GetDataCount(1) == 1);
+        panel.SubInventoryDropDown.value = panel.SubInventoryDropDown.options.Count - 1;   // the equipment sub-inventory
+        EngineLoop.Step();
+        Assert.StartsWith("Equipment", panel.SubInventoryDropDown.captionText.text);
+        Assert.Equal("1", panel.CountText.text);
+
+        var item = panel.EquipmentContainer.DisplayedLayout.GetUsingItemByIndex<AllEquipmentListItem>(0);
+        Assert.Equal("e7", item.GetEquipmentId());
+        Assert.True(EventSystem.Click(panel.EquipmentContainer.BatchManageSelectPopupButton.gameObject));   // select by rarity, slot, grade
+        EngineLoop.Step();
+        var select = MonoBehaviourSingleton<DialogManager>.Instance.GetPopupWindow("EquipmentBatchSelectPopup").GetComponentInChildren<EquipmentBatchSelectPopup>();
+        Assert.True(EventSystem.Click(select.ConfirmButton.gameObject));
+        Assert.Equal("Selected Equipment Count 1", panel.EquipmentContainer.SelectedCountText.text);
+        Assert.True(EventSystem.Click(panel.EquipmentContainer.WithDrawButton.gameObject));
+        StepUntil(() => Account.Equipments.Value.ContainsKey("e7"));
+        Assert.Equal(0, Account.EquipmentSubInventory.GetDataCount(1));
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel(true);
+
+        // jungle maps: sell all of the checked difficulties and grades
+        var sell = Popup<JungleMapBatchSellPopup>("JungleMapBatchSellPopup");
+        Assert.Equal("Number Of Total 1", sell.DescText.text);
+        Assert.True(EventSystem.Click(sell.BatchSellButton.gameObject));
+        StepUntil(() => !Account.InventoryJungleMaps.Value.ContainsKey("j1"));
+        Assert.NotNull(MonoBehaviourSingleton<DialogManager>.Instance.GetPopupWindow("CommonRewardSimplePopup"));
+    }
+}
