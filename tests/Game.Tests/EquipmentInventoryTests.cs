@@ -146,5 +146,13 @@ public class EquipmentInventoryTests
         Assert.True(EventSystem.Click(sell.BatchSellButton.gameObject));
         StepUntil(() => !Account.InventoryJungleMaps.Value.ContainsKey("j1"));
         Assert.NotNull(MonoBehaviourSingleton<DialogManager>.Instance.GetPopupWindow("CommonRewardSimplePopup"));
+
+        // an owned piece's icon shows its tooltip when pressed
+        var piece = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/PieceIcon"), sell.transform).GetComponent<PieceIcon>();
+        piece.Init(Account.InventoryPieces.Value.Keys.First());
+        piece.EnableClickTooltip = true;
+        EngineLoop.Step();
+        Assert.True(EventSystem.Click(piece.Button.gameObject));
+        Assert.Equal("Arthur Piece", UnityEngine.Object.FindObjectOfType<TooltipPiece>().Name.text);
     }
 }
