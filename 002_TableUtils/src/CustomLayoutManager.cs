@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
+// 목록은 세로로 쌓인다 (EpisodePanel이 VerticalLayoutGroup의 간격을 읽음).
+[RequireComponent(typeof(VerticalLayoutGroup))]
 public class CustomLayoutManager : MonoBehaviour
 {
     private const string UIPrefabPath = "Prefabs/UI/";

@@ -236,9 +236,10 @@ public partial class MyAccountInfo
             case "JobEvents": SetDictionary(JobEventDatas, value, "Index", bChanged, () => RefreshJobData(JobEventDatas.Value, DicJobDataByJobIndex, "Jobs")); break;
             case "WorldJobEvents": SetDictionary(WorldJobEventDatas, value, "Index", bChanged, () => RefreshJobData(WorldJobEventDatas.Value, DicWorldJobDataByWorldJobIndex, "WorldJobs")); break;
             case "Quests": foreach (string questType in value.Keys) SetQuestInfo((MyEnum.QuestType)Enum.Parse(typeof(MyEnum.QuestType), questType), value[questType]); break;
-            case "ChallengeQuests": ChallengeQuestDatas.OnChangedData(value, true); break;
-            case "ChallengeQuestPacks": ChallengeQuestDatas.OnChangedPack(value, true); break;
+            case "ChallengeQuests": ChallengeQuestDatas.OnChangedList(value, !bChanged); break;
+            case "ChallengeQuestPacks": ChallengeQuestDatas.OnChangedPack(value, !bChanged); break;
             case "CampaignStepClears": SetCampaignStepClears(value); break;
+            case "Episodes": if (bChanged) EpisodeManager.UpdateEpisodes(value.AsArray); else EpisodeManager.SetEpisodes(value.AsArray); break;
             case "CombinationUsagesByIndex": foreach (JSONNode usage in value.Childs) CombinationUsagesByCombinationSystemIndex[usage["CombinationSystemIndex"].Value] = usage; CombinationUsages.SetValueAndForceNotify(value); break;
             case "ChatMacros": ResetChatMacro(value); break;
             case "PopupNotices": ResetPopupNoticeInfo(value); break;

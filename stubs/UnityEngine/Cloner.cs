@@ -155,9 +155,9 @@ namespace UnityEngine
                 return nl;
             }
             if (!SerializableElement(t)) return Skip;
-            if (map.TryGetValue(v, out object done)) return done;
+            if (!t.IsValueType && map.TryGetValue(v, out object done)) return done;
             object copy = NewInstance(t);
-            map[v] = copy;
+            if (!t.IsValueType) map[v] = copy;
             CopyFields(v, copy, map, depth + 1);
             return copy;
         }

@@ -1,7 +1,7 @@
 // Part of the engine stand-in: prefabs are not written, so a prefab is built from its script: the root holds the
 // MonoBehaviour named by the path, and each serialized Component/GameObject field gets a child object holding it.
 // Names match without case, as Resources paths do; a prefab variant "Base_<variant>Kind" with no script of its own
-// holds the script "Base_Kind", "BaseKind" or "Base" (the longest that fits).
+// holds the script "Base_Kind", "BaseKind" or "Base" (the longest that fits). [Serializable] structs and arrays the script sizes are filled too.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -121,6 +121,16 @@ namespace UnityEngine
                     Object made = MakeReference(ft, f.Name, host, depth, path, Cloner.IsEngineType(f.DeclaringType));
                     if (made != null) f.SetValue(target, made);
                 }
+                else if (v is Array arr && depth < MaxDepth) // an array the script sizes: its elements are serialized too
+                {
+                    Type et = ft.GetElementType();
+                    for (int i = 0; i < arr.Length; i++)
+                    {
+                        object e = arr.GetValue(i);
+                        if (typeof(Object).IsAssignableFrom(et)) { if (e == null) arr.SetValue(MakeReference(et, f.Name + i, host, depth, path, false), i); }
+                        else if (IsSerializableStruct(et)) { Fill(e, host, depth + 1, path); arr.SetValue(e, i); }
+                    }
+                }
                 else if (ft.IsValueType && !ft.IsPrimitive && !ft.IsEnum && !Cloner.IsEngineType(ft) && depth < MaxDepth)
                 {
                     Fill(v, GroupHost(v, host), depth + 1, path); // a [Serializable] struct: its references are filled too
@@ -142,6 +152,11 @@ namespace UnityEngine
                     }
                 }
             }
+        }
+
+        static bool IsSerializableStruct(Type t)
+        {
+            return t.IsValueType && !t.IsPrimitive && !t.IsEnum && t.IsDefined(typeof(SerializableAttribute), false) && !Cloner.IsEngineType(t) && t.Assembly != typeof(object).Assembly;
         }
 
         static Object MakeReference(Type ft, string field, GameObject host, int depth, HashSet<Type> path, bool engineField)

@@ -1,0 +1,160 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+// Episodes, skirmish, challenge quests and newbie quests, opened as a player does, on the server stand-in's data.
+[Collection("game")]
+public class EpisodeSkirmishQuestTests
+{
+    readonly GameSession session;
+    public EpisodeSkirmishQuestTests(GameSession session) { this.session = session; }
+
+    static MyAccountInfo Account { get { return MonoBehaviourSingleton<MyAccountInfo>.Instance; } }
+
+    // Steps frames until the condition holds (the HTTP answer comes in real time).
+    static void StepUntil(System.Func<bool> done)
+    {
+        var until = System.DateTime.UtcNow.AddSeconds(10);
+        while (!done() && System.DateTime.UtcNow < until) { EngineLoop.Step(); System.Threading.Thread.Sleep(1); }
+        Assert.True(done(), "no answer");
+    }
+
+    static void Click(Component button)
+    {
+        Assert.True(EventSystem.Click(button.gameObject));
+        EngineLoop.Step();
+    }
+
+    [Fact]
+    public void EpisodeSelectUnlocksAnEpisodeWhoseConditionsAreMetForItsCost()
+    {
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.ShowPanel(MyEnum.PanelType.EpisodeSelect);
+        EngineLoop.Step();
+        var items = Object.FindObjectsOfType<EpisodeListItem>().Where(i => i.gameObject.activeInHierarchy).ToList();
+        var second = items.Single(i => i.EpisodeNameText.text == "The Sunken Keep");
+        var costButton = second.UnlockOrEnterCostButtonAttacher.Get<CostButton>();
+        Assert.Equal("100", costButton.CostText.text);
+        Assert.True(costButton.interactable);
+        Assert.False(items.Single(i => i.EpisodeNameText.text == "The Ash Peaks").UnlockOrEnterCostButtonAttacher.Get<CostButton>().interactable);
+
+        Click(costButton);
+        var popup = Object.FindObjectsOfType<EpisodeUnlockConfirmPopup>().Single();
+        Assert.Equal("The Sunken Keep", popup.EpisodeNameText.text);
+        Click(popup.ConfirmCostButtonAttacher.Get<CostButton>());
+        StepUntil(() => EpisodeManager.IsEpisodeUnlocked("Episode2") && MonoBehaviourSingleton<EpisodePanel>.Instance.gameObject.activeInHierarchy);
+        Assert.Equal("Episode2", MonoBehaviourSingleton<EpisodePanel>.Instance.EpisodeIndex);
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel();
+    }
+
+    [Fact]
+    public void EpisodePanelShowsThePointsAndReceivesTheReward()
+    {
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.ShowPanel(MyEnum.PanelType.EpisodeSelect);
+        EngineLoop.Step();
+        var first = Object.FindObjectsOfType<EpisodeListItem>().Single(i => i.gameObject.activeInHierarchy && i.EpisodeNameText.text == "The Lost Forest");
+        Click(first.UnlockOrEnterCostButtonAttacher.Get<CostButton>());   // unlocked: enters
+        var panel = MonoBehaviourSingleton<EpisodePanel>.Instance;
+        Assert.Equal("The Lost Forest", panel.EpisodeNameText.text);
+        var status = panel.EpisodeRewardsStatus;
+        Assert.Equal("12/10", status.CanReceiveText.text);
+        Assert.True(status.ReceiveRewardsButton.gameObject.activeSelf);
+
+        status.OnClickReceiveRewards();
+        StepUntil(() => EpisodeManager.GetEpisodeData("Episode1", "Normal")["UsedEpisodePoint"].AsInt == 10);
+        Assert.Contains(Object.FindObjectsOfType<CommonRewardSimplePopup>(), p => p.gameObject.activeInHierarchy);
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel();
+    }
+
+    [Fact]
+    public void ChallengeQuestChapterListsTheQuestsAndReceivesAReward()
+    {
+        // The pack item's button opens the chapter popup with the pack and its current chapter.
+        var window = MonoBehaviourSingleton<DialogManager>.Instance.CreatePopup("ChallengeQuestChapterPopup", "{ChallengeQuestPackChapterTitle}", new object[] { "Pack1", 1 });
+        EngineLoop.Step();
+        var quests = window.GetComponentsInChildren<ChallengeQuestItem>().Where(i => i.gameObject.activeInHierarchy).ToList();
+        Assert.Equal(2, quests.Count);
+        Assert.True(quests[0].ReceiveRewardButton.gameObject.activeSelf);   // CQ1 is done, not yet rewarded
+        Assert.False(quests[1].ReceiveRewardButton.gameObject.activeSelf);
+
+        Click(quests[0].ReceiveRewardButton);
+        StepUntil(() => Account.ChallengeQuestDatas.GetQuestData("CQ1").IsRewarded);
+        Assert.Contains(Object.FindObjectsOfType<CommonRewardSimplePopup>(), p => p.gameObject.activeInHierarchy);
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
+    }
+
+    [Fact]
+    public void SkirmishAddCountBuysANewSetOfTries()
+    {
+        // The skirmish panel as the lobby scene holds it, under the panel layer.
+        var go = Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/Panel/SkirmishPanel"), MonoBehaviourSingleton<PanelLayerManager>.Instance.transform);
+        EngineLoop.Step();
+        var panel = go.GetComponent<SkirmishPanel>();
+        Assert.Equal(0, Account.SkirmishInfo.Value["DailyResetCount"].AsInt);
+
+        panel.OnClickAddCount();   // the add-count button
+        EngineLoop.Step();
+        var confirm = Object.FindObjectsOfType<CostConfirmPopup>().Single(p => p.gameObject.activeInHierarchy);
+        Assert.Equal("50", confirm.ConfirmCostButtonAttacher.Get<CostButton>().CostText.text);
+        Click(confirm.ConfirmCostButtonAttacher.Get<CostButton>());
+        StepUntil(() => Account.SkirmishInfo.Value["DailyResetCount"].AsInt == 1);
+        Assert.Equal(0, Account.SkirmishInfo.Value["DailyTryCount"].AsInt);
+        Object.Destroy(go);
+        EngineLoop.Step();
+    }
+
+    [Fact]
+    public void Newbie2QuestPanelReceivesAllRewards()
+    {
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.ShowPanel(MyEnum.PanelType.Newbie2Quest);
+        EngineLoop.Step();
+        var panel = MonoBehaviourSingleton<Newbie2QuestPanel>.Instance;
+        Assert.Equal("0/2", panel.CompleteRewardContainer.ProgressText.text);
+        Assert.True(panel.AllRewardButton.interactable);
+
+        Click(panel.AllRewardButton);
+        StepUntil(() => !panel.AllRewardButton.interactable);
+        Assert.True(Account.QuestInfo.Value["Newbie2"].Childs.First(q => q["Index"].Value == "N2Q1")["Rewarded"].AsBool);
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel();
+    }
+
+    [Fact]
+    public void EpisodeUnlockAndPlayRules()
+    {
+        // Episode1 Normal is cleared (step 3 of 3): Elite opens, Episode2 (needs Episode1 Normal 3) is unlockable.
+        Assert.True(EpisodeManager.IsEpisodeCleared("Episode1", MyEnum.EpisodeDifficultyType.Normal));
+        Assert.True(EpisodeManager.IsEpisodeDifficultyUnlocked("Episode1", MyEnum.EpisodeDifficultyType.Elite));
+        Assert.True(EpisodeManager.IsEpisodeStepPlayable("Episode1", "Elite", 1));
+        Assert.False(EpisodeManager.IsEpisodeStepPlayable("Episode1", "Elite", 2));
+        Assert.True(EpisodeManager.IsUnlockableEpisodeByEpisode("Episode2"));
+        Assert.True(EpisodeManager.IsUnlockableEpisodeByCampaign("Episode2"));
+        // Episode3 needs Hard campaign 9-5 and Episode2 Normal 3: neither is met.
+        Assert.False(EpisodeManager.IsUnlockableEpisodeByCampaign("Episode3"));
+        Assert.False(EpisodeManager.IsUnlockableEpisodeByEpisode("Episode3"));
+        // Point rewards: 12 points with none used gives the 10-point reward; once used, the 20-point one is next and not yet receivable.
+        bool canReceive; int last;
+        Assert.Equal(10, EpisodeRewardsStatus.GetNextRewardsInfo("Episode1_Normal", 12, 0, out canReceive, out last)["RequirePoint"].AsInt);
+        Assert.True(canReceive);
+        Assert.Equal(20, EpisodeRewardsStatus.GetNextRewardsInfo("Episode1_Normal", 12, 10, out canReceive, out last)["RequirePoint"].AsInt);
+        Assert.False(canReceive);
+        Assert.Equal(10, last);
+    }
+
+    [Fact]
+    public void QuestRewardChecks()
+    {
+        // A quest's reward can be received once its count is reached, and only once.
+        var table = JSONManager.GetSJObject("Newbie2QuestInfo");
+        Assert.True(Util.CanReceiveQuestReward(SimpleJSON.JSON.Parse("{\"Index\":\"N2Q1\",\"CurrentCount\":1,\"Rewarded\":false}"), table));
+        Assert.False(Util.CanReceiveQuestReward(SimpleJSON.JSON.Parse("{\"Index\":\"N2Q1\",\"CurrentCount\":0,\"Rewarded\":false}"), table));
+        Assert.False(Util.CanReceiveQuestReward(SimpleJSON.JSON.Parse("{\"Index\":\"N2Q1\",\"CurrentCount\":1,\"Rewarded\":true}"), table));
+        Assert.True(new ChallengeQuestData(SimpleJSON.JSON.Parse("{\"Id\":\"x\",\"Index\":\"CQ2\",\"CurrentCount\":1}")).IsRewardEnabled);
+        Assert.False(new ChallengeQuestData(SimpleJSON.JSON.Parse("{\"Id\":\"x\",\"Index\":\"CQ2\",\"CurrentCount\":1,\"Rewarded\":true}")).IsRewardEnabled);
+        Assert.False(new ChallengeQuestData(SimpleJSON.JSON.Parse("{\"Id\":\"x\",\"Index\":\"NoSuchQuest\",\"CurrentCount\":9}")).IsRewardEnabled);
+        // A chapter's reward opens only when every quest of the chapter is rewarded.
+        var pack = Account.ChallengeQuestDatas.GetQuestPackData("Pack1");
+        Assert.Equal(Account.ChallengeQuestDatas.GetQuestData("CQ1").IsRewarded && Account.ChallengeQuestDatas.GetQuestData("CQ2").IsRewarded, pack.IsChapterRewardEnabled);
+        Assert.False(pack.IsChapterRewardEnabled);
+    }
+}
