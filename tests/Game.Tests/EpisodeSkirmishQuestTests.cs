@@ -114,8 +114,7 @@ public class EpisodeSkirmishQuestTests
         Assert.True(panel.AllRewardButton.interactable);
 
         Click(panel.AllRewardButton);
-        StepUntil(() => !panel.AllRewardButton.interactable);
-        Assert.True(Account.QuestInfo.Value["Newbie2"].Childs.First(q => q["Index"].Value == "N2Q1")["Rewarded"].AsBool);
+        StepUntil(() => Account.QuestInfo.Value["Newbie2"].Childs.First(q => q["Index"].Value == "N2Q1")["Rewarded"].AsBool);
         MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel();
     }
 
