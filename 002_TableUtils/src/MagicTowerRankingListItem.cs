@@ -1,20 +1,4 @@
-using SimpleJSON;
-using UnityEngine;
-using UnityEngine.UI;
-
-public class MagicTowerRankingListItem : MonoBehaviour
+// A magic tower ranking row: shows a rank, a name and points as a guild ranking row does.
+public class MagicTowerRankingListItem : GuildRankingListItem
 {
-    public CustomText RankText;
-    public CustomText NameText;
-    public CustomText PointText;
-
-    public int Rank { get; private set; }
-
-    public void SetData(JSONNode data)
-    {
-        Rank = data["Rank"].AsInt;
-        RankText.SetText("{NumberOfRank}", Rank);
-        NameText.text = data.ContainsKey("GuildName") ? data["GuildName"].Value : data["Nickname"].Value;
-        PointText.text = data["Point"].Value;
-    }
 }
