@@ -145,15 +145,18 @@ public class Player
     {
         if (!t.gameObject.activeInHierarchy) return;
         var parts = new List<string>();
-        var text = t.GetComponent<Text>();
+        var text = Seen<Text>(t);
         if (text != null && !string.IsNullOrEmpty(text.text)) parts.Add("\"" + text.text + "\"");
-        var image = t.GetComponent<Image>();
+        var image = Seen<Image>(t);
         if (image != null && image.sprite != null) parts.Add("image " + image.sprite.name);
-        var selectable = t.GetComponent<Selectable>();
+        var selectable = Seen<Selectable>(t);
         if (selectable != null) parts.Add((selectable is Toggle ? "toggle " + (((Toggle)selectable).isOn ? "on" : "off") : "button") + (selectable.interactable ? "" : " (disabled)"));
         if (depth == 0 || parts.Count > 0) Out.WriteLine(new string(' ', depth * 2) + t.name + (parts.Count > 0 ? ": " + string.Join(", ", parts) : ""));
         foreach (Transform child in t) Print(child, depth + 1);
     }
+
+    // What an object holds, without building on a blank object what it lacks (as GetComponent does).
+    static T Seen<T>(Transform t) where T : Component { return t.GetComponents<T>().FirstOrDefault(); }
 
     // A popup's data: the typed words as strings, the rest of its slots empty.
     static object[] PopupData(string words)

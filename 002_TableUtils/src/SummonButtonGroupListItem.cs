@@ -6,7 +6,10 @@ public class SummonButtonGroupListItem : TileListItemBase
 {
     public CustomText DescriptionText;
     public HelpPopupTrigger HelpPopupTrigger;
-    public SummonButton[] SummonButtons;
+    public SummonButton SingleSummonButton;
+    public SummonButton TenSummonButton;
+
+    public SummonButton[] SummonButtons { get { return new[] { SingleSummonButton, TenSummonButton }; } }
 
     public void SetData(JSONNode summonTempleInfo)
     {

@@ -8,6 +8,6 @@ public class SummonTempleMileageReward : MonoBehaviour
 
     public void UpdateUI(JSONNode summonTempleData, MyEnum.MileageRewardType mileageType)
     {
-        MileageText.text = summonTempleData[mileageType + "Mileage"].AsInt.ToString();
+        MileageText.text = summonTempleData[mileageType.ToString()].AsInt.ToString();
     }
 }

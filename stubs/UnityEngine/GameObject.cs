@@ -10,7 +10,7 @@ namespace UnityEngine
         [NonSerialized] internal bool m_ActiveSelf = true;
         [NonSerialized] internal bool m_Template;       // prefab asset or clone under construction: not in the live scene
         [NonSerialized] internal bool m_PrefabAsset;    // built by Resources from a script: GetComponent<T>() adds a missing T
-        [NonSerialized] internal bool m_BuildOnDemand;  // root of a blank prefab (and its clones): the same
+        [NonSerialized] internal bool m_BuildOnDemand;  // a blank prefab or GameObject field object (and its clones): the same
         [NonSerialized] internal bool m_DontDestroyOnLoad;
         [NonSerialized] internal int m_Layer;
         [NonSerialized] internal string m_Tag = "Untagged";

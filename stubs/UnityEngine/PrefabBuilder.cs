@@ -14,6 +14,7 @@ namespace UnityEngine
         const int MaxDepth = 8;
         static readonly Dictionary<string, GameObject> s_Prefabs = new Dictionary<string, GameObject>();
         static Dictionary<string, Type> s_Types;
+        static string s_Root;   // the prefab being built: its script's name picks a field's own variant
         static int s_AssemblyCount;
 
         internal static void Clear() { s_Prefabs.Clear(); Resources.Clear(); }
@@ -25,8 +26,9 @@ namespace UnityEngine
             string leaf = i < 0 ? path : path.Substring(i + 1);
             go = new GameObject(leaf, true) { m_PrefabAsset = true };
             Type type = FindScript(leaf) ?? FindVariantScript(leaf);
-            if (type != null) Build(go, type, 0, new HashSet<Type>());
-            else go.m_BuildOnDemand = true;
+            string outer = s_Root;
+            s_Root = leaf;
+            try { if (type != null) Build(go, type, 0, new HashSet<Type>()); else go.m_BuildOnDemand = true; } finally { s_Root = outer; }
             return s_Prefabs[path] = go;
         }
 
@@ -167,7 +169,8 @@ namespace UnityEngine
             {
                 GameObject asset = new GameObject(n, true) { m_PrefabAsset = true, m_BuildOnDemand = true };
                 if (ft == typeof(GameObject)) return asset;
-                return ft.IsAbstract || depth >= MaxDepth || path.Contains(ft) ? null : Build(asset, ft, depth + 1, path);
+                Type own = VariantFor(ft);
+                return own.IsAbstract || depth >= MaxDepth || path.Contains(own) ? null : Build(asset, own, depth + 1, path);
             }
             if (n.StartsWith("Parent", StringComparison.Ordinal) && (object)host.transform.m_Parent != null && typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract)
                 return Build(NewParent(host, n), ft, depth + 1, path);
@@ -213,6 +216,15 @@ namespace UnityEngine
             g.transform.m_Children.Add(host.transform);
             host.transform.m_Parent = g.transform;
             return g;
+        }
+
+        // The variant of a prefab field's type named after the referring prefab (TabButton in SummonTemplePanel:
+        // TabButtonSummonTemple) when there is one.
+        static Type VariantFor(Type ft)
+        {
+            string stem = s_Root == null ? "" : s_Root.EndsWith("Panel") || s_Root.EndsWith("Popup") ? s_Root.Substring(0, s_Root.Length - 5) : s_Root;
+            Type own = FindScript(ft.Name + stem);
+            return own != null && ft.IsAssignableFrom(own) ? own : ft;
         }
 
         static GameObject NewChild(GameObject host, string name)
