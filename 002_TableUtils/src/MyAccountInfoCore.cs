@@ -432,7 +432,7 @@ public partial class MyAccountInfo
 
     public JSONNode GetInventoryProductByIndex(string type, string index)
     {
-        return GetProducts(type).Childs.FirstOrDefault(product => product["Index"].Value == index);
+        return GetProducts(type).Childs.FirstOrDefault(product => product["Index"].Value == index) ?? new JSONClass();
     }
 
     public int GetPieceCount(string index) { return GetOwnPropertyCountByIndex("Piece", index); }

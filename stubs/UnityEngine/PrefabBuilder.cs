@@ -142,7 +142,7 @@ namespace UnityEngine
                 {
                     if (ft == typeof(string)) f.SetValue(target, "");
                     else if (ft == typeof(Sprite[]) && !Cloner.IsEngineType(f.DeclaringType)) f.SetValue(target, BlankArt(f.Name));
-                    else if (ft.IsArray) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (ft.IsArray) f.SetValue(target, MakeArray(ft.GetElementType(), f.Name, host, depth, path));
                     else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(ft));
                     else if (!ft.IsValueType && !ft.IsAbstract && depth < MaxDepth && !path.Contains(ft))
                     {
@@ -159,6 +159,27 @@ namespace UnityEngine
         static bool IsSerializableStruct(Type t)
         {
             return t.IsValueType && !t.IsPrimitive && !t.IsEnum && t.IsDefined(typeof(SerializableAttribute), false) && !Cloner.IsEngineType(t) && t.Assembly != typeof(object).Assembly;
+        }
+
+        // A serialized group of fields (a [Serializable] struct or class of the game).
+        static bool IsGroup(Type t) => !t.IsPrimitive && !t.IsEnum && t != typeof(string) && !typeof(Object).IsAssignableFrom(t) && !Cloner.IsEngineType(t) && Cloner.SerializableType(t);
+
+        // A prefab's array holds a set of what it names: three of them, each built as a field would be.
+        const int ArrayLength = 3;
+        static Array MakeArray(Type et, string field, GameObject host, int depth, HashSet<Type> path)
+        {
+            bool made = typeof(Object).IsAssignableFrom(et) || (IsGroup(et) && depth < MaxDepth && !path.Contains(et));
+            Array a = Array.CreateInstance(et, made ? ArrayLength : 0);
+            for (int i = 0; i < a.Length; i++)
+            {
+                if (typeof(Object).IsAssignableFrom(et)) { a.SetValue(MakeReference(et, field + i, host, depth, path, false), i); continue; }
+                object o = Cloner.NewInstance(et);
+                path.Add(et);
+                Fill(o, host, depth + 1, path);
+                path.Remove(et);
+                a.SetValue(o, i);
+            }
+            return a;
         }
 
         static Object MakeReference(Type ft, string field, GameObject host, int depth, HashSet<Type> path, bool engineField)

@@ -6,5 +6,6 @@ namespace MyEnum
         Gold,
         MagicGem,
         AncientGem,
+        EventToken,
     }
 }
