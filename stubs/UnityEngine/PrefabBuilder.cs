@@ -172,7 +172,13 @@ namespace UnityEngine
             Array a = Array.CreateInstance(et, made ? ArrayLength : 0);
             for (int i = 0; i < a.Length; i++)
             {
-                if (typeof(Object).IsAssignableFrom(et)) { a.SetValue(MakeReference(et, field + i, host, depth, path, false), i); continue; }
+                if (typeof(Object).IsAssignableFrom(et))
+                {
+                    Object element = MakeReference(et, field + i, host, depth, path, false);
+                    if (element == null) return Array.CreateInstance(et, 0);   // too deep to build: an empty list, not holes
+                    a.SetValue(element, i);
+                    continue;
+                }
                 object o = Cloner.NewInstance(et);
                 path.Add(et);
                 Fill(o, host, depth + 1, path);
@@ -185,8 +191,9 @@ namespace UnityEngine
         static Object MakeReference(Type ft, string field, GameObject host, int depth, HashSet<Type> path, bool engineField)
         {
             string n = field.StartsWith("m_", StringComparison.Ordinal) ? field.Substring(2) : field;
-            // A "...Prefab" (or "...PrefabInstance") field names a prefab asset (outside the tree, built on demand); a "Parent..." one an ancestor.
-            if ((n.EndsWith("Prefab", StringComparison.Ordinal) || n.EndsWith("PrefabInstance", StringComparison.Ordinal)) && (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft)))
+            // A "...Prefab" (or "...PrefabInstance", or "Prefab..." but a container) field names a prefab asset (outside the tree, built on demand); a "Parent..." one an ancestor.
+            if ((n.EndsWith("Prefab", StringComparison.Ordinal) || n.EndsWith("PrefabInstance", StringComparison.Ordinal) || (n.StartsWith("Prefab", StringComparison.Ordinal) && !n.EndsWith("Container", StringComparison.Ordinal)))
+                && (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft)))
             {
                 GameObject asset = new GameObject(n, true) { m_PrefabAsset = true, m_BuildOnDemand = true };
                 if (ft == typeof(GameObject)) return asset;
