@@ -19,6 +19,17 @@ namespace SimpleJSON
 
     public class JSONNode
     {
+        // a container handed out for a missing key: it joins the tree when something is added to it
+        internal JSONLazyCreator pending;
+
+        internal void Attach()
+        {
+            if ((object)pending == null) return;
+            var p = pending;
+            pending = null;
+            p.Materialize(this);
+        }
+
         public virtual JSONNode this[int index] { get { return new JSONLazyCreator(this, null); } set { } }
         public virtual JSONNode this[string key] { get { return new JSONLazyCreator(this, key); } set { } }
         public virtual string Value { get { return ""; } set { } }
@@ -258,16 +269,6 @@ namespace SimpleJSON
     public class JSONClass : JSONNode, IEnumerable<KeyValuePair<string, JSONNode>>
     {
         readonly OrderedDictionary<string, JSONNode> dict = new OrderedDictionary<string, JSONNode>();
-        internal JSONLazyCreator pending;
-
-        void Attach()
-        {
-            if ((object)pending == null) return;
-            var p = pending;
-            pending = null;
-            p.Materialize(this);
-        }
-
         public override JSONNode this[string key]
         {
             get
@@ -360,16 +361,6 @@ namespace SimpleJSON
     public class JSONArray : JSONNode, IEnumerable<JSONNode>
     {
         readonly List<JSONNode> list = new List<JSONNode>();
-        internal JSONLazyCreator pending;
-
-        void Attach()
-        {
-            if ((object)pending == null) return;
-            var p = pending;
-            pending = null;
-            p.Materialize(this);
-        }
-
         public override JSONNode this[int index]
         {
             get { return index >= 0 && index < list.Count ? list[index] : new JSONLazyCreator(this, null); }
