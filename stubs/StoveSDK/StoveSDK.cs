@@ -26,6 +26,7 @@ namespace StoveSDK
         ERROR_NOT_INIT = 1,
         ERROR_ALREADY_INIT = 2,
         ERROR_ALREADY_LOGIN = 3,
+        ERROR_PURCHASE_NOT_PAID = 4,
     }
 
     public enum StoveLaunchUI
@@ -63,9 +64,16 @@ public static class StoveNativeWrapper
         throw new InvalidOperationException("StoveDummy is not loaded");
     }
 
+    // Billing: a purchase is answered unpaid; only a test's own call sets this to let it through.
+    public static bool approvePurchasesForTest;
+
     /// <summary>Calls an SDK API; answers the result JSON.</summary>
     public static string invoke(StoveSDK.StoveAPI api, string param, string requestId)
     {
+        if (api == StoveSDK.StoveAPI.PURCHASE && !approvePurchasesForTest)
+            return StoveMiniJSON.Json.Serialize(new Dictionary<string, object> {
+                { "return_code", (int)StoveSDK.StoveResultCode.ERROR_PURCHASE_NOT_PAID }, { "return_message", "Not paid" },
+                { "api_id", (int)api }, { "request_id", requestId } });
         return Dummy()(api, param ?? "{}", requestId);
     }
 

@@ -70,6 +70,13 @@ public class SummonShopTests
     [Fact]
     public void AttendanceAndMonthlyShopsSellTheirPackages()
     {
+        StoveNativeWrapper.approvePurchasesForTest = true;   // the billing stand-in answers unpaid otherwise
+        try { SellPackages(); }
+        finally { StoveNativeWrapper.approvePurchasesForTest = false; }
+    }
+
+    void SellPackages()
+    {
         var attendance = Popup<AttendanceShopPopup>("AttendanceShopPopup", "Attend1");
         Assert.Equal(new[] { "1", "2", "3" }, attendance.TileList.GetComponentsInChildren<AttendanceShopItem>().Select(i => i.Day.text));
         Assert.True(attendance.BuyButton.gameObject.activeSelf);
@@ -133,6 +140,10 @@ public class SummonShopTests
             Assert.True(store.products.WithID("starter_pack").hasReceipt);
         }
         finally { Application.logMessageReceived -= listen; }
+
+        // a Stove purchase (the shops' way) is answered unpaid as well
+        var error = Assert.ThrowsAny<Exception>(() => GameSession.Await(MonoBehaviourSingleton<StoveHandler>.Instance.Purchase_AsObservable("starter_pack", MyEnum.ShopTypeForStovePurchase.Attendance, "Attend1", "")));
+        Assert.Equal("ERROR_PURCHASE_NOT_PAID", error.ToString());
     }
 
     [Fact]
