@@ -5,6 +5,7 @@ using SimpleJSON;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
+using static GameSession;
 
 // Background play and clear tickets, raid, battle UI, game ready: opened as the game opens them, on the server stand-in's data.
 [Collection("game")]
@@ -13,26 +14,12 @@ public class BattleRaidTests
     public BattleRaidTests(GameSession session) { }
 
     // Steps frames until the screen shows what a request answered (real time passes for the HTTP answer).
-    static void StepUntil(Func<bool> done)
-    {
-        var until = DateTime.UtcNow.AddSeconds(10);
-        while (!done() && DateTime.UtcNow < until) { EngineLoop.Step(); Thread.Sleep(1); }
-        Assert.True(done(), "no answer");
-    }
-
-    static T Open<T>(string name, params object[] data) where T : Component
-    {
-        var window = MonoBehaviourSingleton<DialogManager>.Instance.CreatePopup(name, "{" + name + "}", data);
-        EngineLoop.Step();
-        return window.GetComponentInChildren<T>();
-    }
-
     [Fact]
     public void ClearTicketsPlayTheStageAndShowTheRewards()
     {
         MonoBehaviourSingleton<PanelLayerManager>.Instance.ShowPanel(MyEnum.PanelType.GameReady);
         MonoBehaviourSingleton<GameReadyPanel>.Instance.Init(MyEnum.GAME_MODE.Campaign, default(LoadScene.LastSceneData), JSON.Parse("{\"Difficulty\":\"Normal\",\"Act\":1,\"Step\":2}"));
-        var popup = Open<ContinuousCampaignClearTicketConditionPopup>("ContinuousCampaignClearTicketConditionPopup");
+        var popup = Popup<ContinuousCampaignClearTicketConditionPopup>("ContinuousCampaignClearTicketConditionPopup");
         Assert.Equal("5/5", popup.TargetPlayCountText.text);
 
         EventSystem.Click(popup.MinusButton.gameObject);
@@ -50,7 +37,7 @@ public class BattleRaidTests
     public void ARaidInviteShowsTheFriendAndAcceptingJoinsTheRaid()
     {
         RaidManager.Instance.AddRaidPartyInvite(MyEnum.RaidPartyInviteType.Accept, "Lancer", 1, 1);
-        var popup = Open<RaidPartyInvitesReceivePopup>("RaidPartyInvitesReceivePopup");
+        var popup = Popup<RaidPartyInvitesReceivePopup>("RaidPartyInvitesReceivePopup");
         RaidPartyInvitesReceiveListItem item = null;
         StepUntil(() => (item = popup.GetComponentsInChildren<RaidPartyInvitesReceiveListItem>().FirstOrDefault(i => i.NicknameText.text == "Lancer")) != null);
 
@@ -84,7 +71,7 @@ public class BattleRaidTests
     [Fact]
     public void AFriendlyMatchFindsTheFriendAndOpensGameReady()
     {
-        var popup = Open<FriendlyMatchPopup>("FriendlyMatchPopup", "Lancer");
+        var popup = Popup<FriendlyMatchPopup>("FriendlyMatchPopup", "Lancer");
         Assert.Equal("Lancer", popup.NicknameInputField.text);
 
         Assert.True(EventSystem.Click(popup.StartMatchButton.gameObject));

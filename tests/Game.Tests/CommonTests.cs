@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static GameSession;
 
 // Chat, guides, rewards and common popups, notifications, ads, resources, lists and tabs.
 [Collection("game")]
@@ -13,13 +14,6 @@ public class CommonTests
     public CommonTests(GameSession session) { }
 
     static DialogManager Dialogs { get { return MonoBehaviourSingleton<DialogManager>.Instance; } }
-
-    static T Open<T>(string name, params object[] data) where T : Component
-    {
-        var window = Dialogs.CreatePopup(name, "{" + name + "}", data);
-        EngineLoop.Step();
-        return window.GetComponentInChildren<T>();
-    }
 
     static void Pump(int frames = 200)
     {
@@ -53,7 +47,7 @@ public class CommonTests
         EngineLoop.Step(); EngineLoop.Step();
         Assert.True(guide == null);
 
-        var shortCut = Open<GuideShortCut>("GuideShortCut", JSON.Parse("{\"QuickMenuIndex\":\"Episode\"}"));
+        var shortCut = Popup<GuideShortCut>("GuideShortCut", JSON.Parse("{\"QuickMenuIndex\":\"Episode\"}"));
         EventSystem.Click(shortCut.ShortCutButton.gameObject);
         EngineLoop.Step();
         Assert.True(shortCut == null);
@@ -64,14 +58,14 @@ public class CommonTests
     public void RewardPopupListsTheRewardsAndMaintenanceRefreshCloses()
     {
         var rewards = new List<JSONNode> { JSON.Parse("{\"Type\":\"Gold\",\"Index\":\"Gold\",\"Count\":500}") };
-        var popup = Open<CommonRewardSimplePopup>("CommonRewardSimplePopup", rewards, "You got", "Test");
+        var popup = Popup<CommonRewardSimplePopup>("CommonRewardSimplePopup", rewards, "You got", "Test");
         var shown = popup.ContainerList.GetComponentsInChildren<CommonRewardSimple>();
         Assert.Single(shown);
         Assert.Equal("x500", shown[0].Count.text);
         Assert.Equal("You got", popup.Message.text);
 
         var info = JSON.Parse("{\"Time\":\"2024-05-01T00:00:00\",\"Customs\":{\"Maintenance_Korean_Title\":\"Maintenance\",\"MaintenanceKorean_To\":\"2024-05-01T02:00:00\"}}");
-        var maintenance = Open<WorldMaintenancePopup>("WorldMaintenancePopup", info, null);
+        var maintenance = Popup<WorldMaintenancePopup>("WorldMaintenancePopup", info, null);
         Assert.Equal("Maintenance", maintenance.Title.text);
         Assert.Equal("2024-05-01 00:00:00", maintenance.ServerTime.text);
         EventSystem.Click(maintenance.RefreshButton.gameObject);
@@ -82,7 +76,7 @@ public class CommonTests
     [Fact]
     public void NotificationSettingTurnsStaminaAlertsOn()
     {
-        var popup = Open<LocalNotificationSettingPopup>("LocalNotificationSettingPopup");
+        var popup = Popup<LocalNotificationSettingPopup>("LocalNotificationSettingPopup");
         bool was = LocalNotificationSettingPopup.GetBool(MyEnum.LocalNotificationType.Stamina);
         EventSystem.Click((was ? popup.StaminaOffButton : popup.StaminaOnButton).gameObject);
         Assert.NotEqual(was, LocalNotificationSettingPopup.GetBool(MyEnum.LocalNotificationType.Stamina));
@@ -120,7 +114,7 @@ public class CommonTests
     [Fact]
     public void BackClosesTheTopPopup()
     {
-        var popup = Open<LocalNotificationSettingPopup>("LocalNotificationSettingPopup");
+        var popup = Popup<LocalNotificationSettingPopup>("LocalNotificationSettingPopup");
         Assert.True(MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel());
         EngineLoop.Step();
         Assert.True(popup == null);

@@ -2,6 +2,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
+using static GameSession;
 
 // Episodes, skirmish, challenge quests and newbie quests, opened as a player does, on the server stand-in's data.
 [Collection("game")]
@@ -13,13 +14,6 @@ public class EpisodeSkirmishQuestTests
     static MyAccountInfo Account { get { return MonoBehaviourSingleton<MyAccountInfo>.Instance; } }
 
     // Steps frames until the condition holds (the HTTP answer comes in real time).
-    static void StepUntil(System.Func<bool> done)
-    {
-        var until = System.DateTime.UtcNow.AddSeconds(10);
-        while (!done() && System.DateTime.UtcNow < until) { EngineLoop.Step(); System.Threading.Thread.Sleep(1); }
-        Assert.True(done(), "no answer");
-    }
-
     static void Click(Component button)
     {
         Assert.True(EventSystem.Click(button.gameObject));

@@ -4,6 +4,7 @@ using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
+using static GameSession;
 
 // Equipment list, reinforce, seals and the sub-inventory, opened as the game opens them, on the server stand-in's data.
 [Collection("game")]
@@ -14,20 +15,6 @@ public class EquipmentInventoryTests
     static MyAccountInfo Account => MonoBehaviourSingleton<MyAccountInfo>.Instance;
 
     // Steps frames until the condition holds (real time passes only for HTTP answers).
-    static void StepUntil(Func<bool> done)
-    {
-        var until = DateTime.UtcNow.AddSeconds(10);
-        while (!done() && DateTime.UtcNow < until) { EngineLoop.Step(); Thread.Sleep(1); }
-        Assert.True(done(), "no answer");
-    }
-
-    static T Popup<T>(string name, params object[] data) where T : Component
-    {
-        var window = MonoBehaviourSingleton<DialogManager>.Instance.CreatePopup(name, "{" + name + "}", data);
-        EngineLoop.Step();
-        return window.GetComponentInChildren<T>();
-    }
-
     static AllEquipmentListPanel OpenEquipmentList()
     {
         var panel = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/Panel/AllEquipmentListPanel"),

@@ -2,6 +2,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
+using static GameSession;
 
 // Mission events, job events and time rewards, opened as the lobby's scene panels hold them.
 [Collection("game")]
@@ -16,13 +17,6 @@ public class EventTests
         EngineLoop.Step();
         EngineLoop.Step();
         return panel;
-    }
-
-    static void StepUntil(System.Func<bool> done)
-    {
-        var until = System.DateTime.UtcNow.AddSeconds(10);
-        while (!done() && System.DateTime.UtcNow < until) { EngineLoop.Step(); System.Threading.Thread.Sleep(1); }
-        Assert.True(done());
     }
 
     [Fact]

@@ -21,18 +21,32 @@ public class GameSession : IDisposable
 
     public void Dispose() { Player.Stop(); }
 
-    // Steps frames until the request answers (real time passes for the HTTP answer).
+    // Steps frames until the condition holds (real time passes for HTTP answers).
+    public static void StepUntil(Func<bool> done)
+    {
+        var until = DateTime.UtcNow.AddSeconds(10);
+        while (!done() && DateTime.UtcNow < until) { EngineLoop.Step(); Thread.Sleep(1); }
+        Assert.True(done(), "no answer");
+    }
+
+    // Steps frames until the request answers.
     public static JSONNode Await(IObservable<JSONNode> request)
     {
         JSONNode result = null;
         Exception error = null;
         bool done = false;
         UniRx.ObservableExtensions.Subscribe(request, data => result = data, e => { error = e; done = true; }, () => done = true);
-        var until = DateTime.UtcNow.AddSeconds(10);
-        while (!done && DateTime.UtcNow < until) { EngineLoop.Step(); Thread.Sleep(1); }
+        StepUntil(() => done);
         if (error != null) throw error;
-        Assert.True(done, "no answer");
         return result;
+    }
+
+    // A popup opened through the game's DialogManager, with its data.
+    public static T Popup<T>(string name, params object[] data) where T : Component
+    {
+        var window = MonoBehaviourSingleton<DialogManager>.Instance.CreatePopup(name, "{" + name + "}", data);
+        EngineLoop.Step();
+        return window.GetComponentInChildren<T>();
     }
 }
 

@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static GameSession;
 
 [Collection("game")]
 public class GuildTests
@@ -14,13 +15,6 @@ public class GuildTests
     public GuildTests(GameSession session) { this.session = session; }
 
     // Steps frames until the condition holds (real time passes only for the server's answer).
-    static void StepUntil(Func<bool> condition)
-    {
-        var until = DateTime.UtcNow.AddSeconds(10);
-        while (!condition() && DateTime.UtcNow < until) { EngineLoop.Step(); Thread.Sleep(1); }
-        Assert.True(condition(), "no answer");
-    }
-
     [Fact]
     public void TheGuildWarApplicationSendsTheChosenMembers()
     {

@@ -7,6 +7,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
+using static GameSession;
 
 [Collection("game")]
 public class SummonShopTests
@@ -17,13 +18,6 @@ public class SummonShopTests
     static HTTPNetworkManager Network { get { return MonoBehaviourSingleton<HTTPNetworkManager>.Instance; } }
 
     // Steps frames (real time passes for HTTP answers) until the condition holds.
-    static void StepUntil(Func<bool> done)
-    {
-        var until = DateTime.UtcNow.AddSeconds(10);
-        while (!done() && DateTime.UtcNow < until) { EngineLoop.Step(); Thread.Sleep(1); }
-        Assert.True(done(), "timed out");
-    }
-
     // A panel the scene holds, placed under the panel layer as the Player does.
     static T ScenePanel<T>() where T : MonoBehaviour
     {
@@ -31,13 +25,6 @@ public class SummonShopTests
             UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/Panel/" + typeof(T).Name), MonoBehaviourSingleton<PanelLayerManager>.Instance.transform);
         EngineLoop.Step();
         return MonoBehaviourSingleton<T>.Instance;
-    }
-
-    static T Popup<T>(string name, params object[] data) where T : Component
-    {
-        var window = MonoBehaviourSingleton<DialogManager>.Instance.CreatePopup(name, "{" + name + "}", data);
-        EngineLoop.Step();
-        return window.GetComponentInChildren<T>();
     }
 
     static T Open<T>() where T : Component { return UnityEngine.Object.FindObjectsOfType<T>().Last(p => p.gameObject.activeInHierarchy); }
