@@ -19,14 +19,19 @@ public class PanelLayerManager : MonoBehaviourSingleton<PanelLayerManager>
 
     public void ShowPanel(MyEnum.PanelType panelType, Action onShown = null, params object[] args)
     {
-        GameObject panel = GetPanel(panelType);
+        ShowScenePanel(GetPanel(panelType), onShown, args);
+    }
 
+    // 씬이 패널 레이어 아래에 가진 패널(PanelType 이 없는 것)도 같은 방식으로 보인다.
+    public void ShowScenePanel(GameObject panel, Action onShown = null, params object[] args)
+    {
         NotifyUnfocus(false);
         _panelSettingInfos.RemoveAll(info => info.CurrentPanel == panel);
 
         panel.SendMessage("ApplyData", args, SendMessageOptions.DontRequireReceiver);
         panel.transform.SetAsLastSibling();
         panel.SetActive(true);
+        panel.SendMessage("OnEnableAfter_ByPanelLayerManager", null, SendMessageOptions.DontRequireReceiver);
         _panelSettingInfos.Add(new PanelSettingInfo(panel, true));
 
         if (onShown != null)
