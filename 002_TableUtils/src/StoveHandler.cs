@@ -60,6 +60,7 @@ public class StoveHandler : MonoBehaviourSingleton<StoveHandler>
                 JSONNode config = Invoke(StoveAPI.CONFIGINFO, null);
                 if (config.ContainsKey("market_item_infos"))
                     _marketItemInfos = config["market_item_infos"];
+                MonoBehaviourSingleton<MyIAPManager>.Instance.Init();
                 JSONNode loginResult = Invoke(StoveAPI.LOGIN, null);
                 if (loginResult.ContainsKey("login_info"))
                     LastLoginInfo = loginResult;
@@ -91,8 +92,12 @@ public class StoveHandler : MonoBehaviourSingleton<StoveHandler>
         jParam["package_index"] = packageIndex;
         jParam["extra"] = extra;
         return Invoke_AsObservable(StoveAPI.PURCHASE, jParam)
-            .Do(result => TuneManager.OnPurchased(result["order_id"].Value, _marketItemInfos.Childs.FirstOrDefault(item => item["item_id"].Value == itemId) ?? new JSONClass()),
-                MonoBehaviourSingleton<HTTPNetworkManager>.Instance.ProcessRequestError);
+            .Do(result =>
+            {
+                JSONNode marketItemInfo = _marketItemInfos.Childs.FirstOrDefault(item => item["item_id"].Value == itemId) ?? new JSONClass();
+                TuneManager.OnPurchased(result["order_id"].Value, marketItemInfo);
+                UnityAnalyticsManager.OnPurchased(result["order_id"].Value, marketItemInfo);
+            }, MonoBehaviourSingleton<HTTPNetworkManager>.Instance.ProcessRequestError);
     }
 
     private IObservable<JSONNode> LaunchUI_AsObservable(StoveLaunchUI ui)
