@@ -156,18 +156,24 @@ public partial class HTTPNetworkManager
         Request("/client-log", HTTPMethods.Post, jParams, false, true).Subscribe();
     }
 
-    // Login: Stove 인증 이후 계정 정보를 받는다.
+    // Login: Stove 인증 이후 서버 시각을 먼저 맞추고(계정의 시간 계산이 서버 시계를 따르도록) 계정 정보를 받는다.
     public IObservable<JSONNode> Login_AsObservable()
     {
         JSONNode jParams = new JSONClass();
         jParams["WorldId"] = MyAuthInfo.WorldId;
-        return Request("/user/login", HTTPMethods.Post, jParams, true, false, false)
+        IObservable<JSONNode> login = Request("/user/login", HTTPMethods.Post, jParams, true, false, false)
             .Do(data =>
             {
                 MonoBehaviourSingleton<MyAccountInfo>.Instance.SetMyAccount(data);
                 StopAllCoroutines();
                 StartCoroutine(LongIntervalCoroutine());
             }, ProcessRequestError);
+        return Observable.Create<JSONNode>(observer =>
+        {
+            var subscription = new SerialDisposable();
+            subscription.Disposable = Latency_AsObservable().Subscribe(_ => { }, () => subscription.Disposable = login.Subscribe(observer));
+            return subscription;
+        });
     }
 
     public IObservable<JSONNode> Latency_AsObservable()
@@ -384,7 +390,7 @@ public partial class HTTPNetworkManager
     // Raid
     public IObservable<JSONNode> RaidJoin_AsObservable(string nickname)
     {
-        return Post("/raid/join", Params("Nickname", nickname));
+        return Post("/raid/join", Params("Nickname", nickname)).Do(data => RaidManager.Instance.RaidPartyData.SetValueAndForceNotify(data.AsObject));
     }
 
     public IObservable<JSONNode> RaidMemberRequest_AsObservable(string nickname)
@@ -396,6 +402,13 @@ public partial class HTTPNetworkManager
     public IObservable<JSONNode> GetGuild_AsObservable()
     {
         return Request("/guild", HTTPMethods.Get).Do(data => MonoBehaviourSingleton<MyAccountInfo>.Instance.SetGuildData(data), ProcessRequestError);
+    }
+
+    // 진행 중인 길드전(GuildWarId)의 정보: 길드, 진영, 방어팀, 전투 결과
+    public IObservable<JSONNode> GetGuildWar_AsObservable()
+    {
+        return Request("/guild-war/" + GuildWarManager.Instance.GuildWarId, HTTPMethods.Get)
+            .Do(data => GuildWarManager.Instance.InitGuildWarData(data), ProcessRequestError);
     }
 
     public IObservable<JSONNode> GuildWarTeamsSet_AsObservable(JSONNode jTeams)

@@ -231,6 +231,7 @@ public partial class MyAccountInfo
             case "HeroSubInventories": HeroSubInventory.OnChangedData(value); break;
             case "EquipmentSubInventories": EquipmentSubInventory.OnChangedData(value); break;
             case "Guild": SetGuildData(value); break;
+            case "GuildWar": GuildWarManager.Instance.RefreshGuildWarData(value); break;
             case "TimeEvents": TimeEventDatas.SetValueAndForceNotify(value.Childs.ToList()); break;
             case "MissionEvents": SetDictionary(MissionEventDatas, value, "Type", bChanged); break;
             case "JobEvents": SetDictionary(JobEventDatas, value, "Index", bChanged, () => RefreshJobData(JobEventDatas.Value, DicJobDataByJobIndex, "Jobs")); break;
@@ -502,6 +503,9 @@ public partial class MyAccountInfo
     #region Guild
     public void SetGuildData(JSONNode jGuildData, bool bNotify = true)
     {
+        // GuildId 가 없으면 내 길드의 바뀐 값만 온 것이다
+        if (jGuildData != null && !jGuildData.ContainsKey("GuildId") && IsJoinedGuild())
+            jGuildData["GuildId"] = GuildInfo.Value.GuildId;
         if (jGuildData == null || string.IsNullOrEmpty(jGuildData["GuildId"].Value))
         {
             GuildInfo.Value = null;
@@ -513,10 +517,15 @@ public partial class MyAccountInfo
             GuildInfo.SetValueAndForceNotify(guildInfo);
         else
             GuildInfo.Value = guildInfo;
+        if (jGuildData.ContainsKey("GuildWarId"))
+            GuildWarManager.Instance.GuildWarId = jGuildData["GuildWarId"].Value;
         if (jGuildData.ContainsKey("GuildWarLifecycle"))
             GuildWarManager.Instance.SetGuildWarLifecycleData(jGuildData["GuildWarLifecycle"]);
         if (jGuildData.ContainsKey("GuildWarApplication"))
             GuildWarManager.Instance.SetGuildWarApplicationData(jGuildData["GuildWarApplication"], true);
+        // 길드전에 들어가 있으면 그 길드전의 정보를 받는다
+        if (!string.IsNullOrEmpty(GuildWarManager.Instance.GuildWarId) && !GuildWarManager.Instance.GuildWarDataInitialized)
+            MonoBehaviourSingleton<HTTPNetworkManager>.Instance.GetGuildWar_AsObservable().Subscribe();
     }
 
     public bool IsJoinedGuild()
