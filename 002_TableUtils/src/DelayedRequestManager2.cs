@@ -26,9 +26,10 @@ public class DelayedRequestManager2 : MonoBehaviourSingleton<DelayedRequestManag
             .Do(_ => { }, MonoBehaviourSingleton<HTTPNetworkManager>.Instance.ProcessRequestError);
     }
 
+    // 영웅 평가 요약(Index, PvpRating, PveRating, Rating). "/user/hero/rating/{index}" 는 내 평가 글이다.
     public IObservable<JSONNode> GetHeroRatingInfo_AsObservable(string heroIndex)
     {
-        return Request_AsObservable("/user/hero/rating/" + heroIndex, HTTPMethods.Get, null, true, false, false)
+        return Request_AsObservable("/hero/rating/" + heroIndex, HTTPMethods.Get, null, true, false, false)
             .Do(_ => { }, MonoBehaviourSingleton<HTTPNetworkManager>.Instance.ProcessRequestError);
     }
 }
