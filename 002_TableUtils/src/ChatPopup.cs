@@ -29,7 +29,7 @@ public class ChatPopup : PopupBase
     protected override void ApplyData()
     {
         base.ApplyData();
-        if (_data.Length > 0)
+        if (_data.Length > 0 && _data[0] != null)
         {
             _chatTabType = (MyEnum.ChatTabType)_data[0];
         }

@@ -21,6 +21,14 @@ public class CustomLayoutManager : MonoBehaviour
 
     protected virtual void Awake()
     {
+        // 쌓는 것은 ItemContainer 의 항목들: 목록 자신의 자식(스크롤, 컨테이너)은 쌓지 않는다.
+        VerticalLayoutGroup layout = GetComponent<VerticalLayoutGroup>();
+        if (layout != null && ItemContainer != transform && layout.enabled)
+        {
+            if (ItemContainer.GetComponent<LayoutGroup>() == null)
+                ItemContainer.gameObject.AddComponent<VerticalLayoutGroup>().spacing = layout.spacing;
+            layout.enabled = false;
+        }
         if (ItemPrefab != null && ItemPrefab.transform.parent != null)
             ItemPrefab.SetActive(false);
     }

@@ -13,6 +13,26 @@ public class DynamicItem : MonoBehaviourSingleton<DynamicItem>
 
     public GameObject CreateIcon(string productType, GameObject container, bool enableClickTooltip, MyEnum.RareEffectType rareEffectType, string productIndex, int count = 0, string id = "")
     {
+        // 조각, 파편, 선택 상자는 제 아이콘을 쓴다
+        switch (productType)
+        {
+            case "Piece":
+                PieceIcon pieceIcon = Create<PieceIcon>(container);
+                pieceIcon.EnableClickTooltip = enableClickTooltip;
+                pieceIcon.Init(productIndex);
+                return pieceIcon.gameObject;
+            case "Shard":
+                ShardIcon shardIcon = Create<ShardIcon>(container);
+                shardIcon.EnableClickTooltip = enableClickTooltip;
+                shardIcon.Init(productIndex);
+                return shardIcon.gameObject;
+            case "SelectBox":
+                SelectBoxIcon selectBoxIcon = Create<SelectBoxIcon>(container);
+                selectBoxIcon.EnableClickTooltip = enableClickTooltip;
+                selectBoxIcon.Init(productIndex);
+                return selectBoxIcon.gameObject;
+        }
+
         // the product's own icon (its image) that a PropertyIcon holds
         GameObject icon = new GameObject(productType + "Icon");
         icon.transform.SetParent(container.transform, false);

@@ -29,8 +29,9 @@ public static class DynamicItemName
         return name;
     }
 
-    public static void GetNameLayout(string type, JSONNode index, CustomText nameText, string name = null)
+    // index 가 없으면 문자열 index(stringIndex)의 이름을 보인다.
+    public static void GetNameLayout(string type, JSONNode index, CustomText nameText, string stringIndex = null)
     {
-        nameText.SetText("{0}", name ?? GetName(type, index == null ? string.Empty : index.Value));
+        nameText.SetText("{0}", GetName(type, index != null ? index.Value : stringIndex ?? string.Empty));
     }
 }

@@ -717,8 +717,11 @@ public static class Util
         return CMDateTime.GetLeftTimeSpan_FromUTC(expireAt, false);
     }
 
+    // 쉬고 있는 팀(EndAt 없음)은 남은 시간이 없다.
     public static TimeSpan GetJungleTeamRewardRemainingTime(JSONNode jungleTeamInfo)
     {
+        if (string.IsNullOrEmpty(jungleTeamInfo["EndAt"].Value))
+            return TimeSpan.Zero;
         return CMDateTime.GetLeftTimeSpan_FromUTC(jungleTeamInfo["EndAt"].Value);
     }
 

@@ -15,6 +15,7 @@ namespace UnityEngine.UI
 
         private event Action<bool> _acceleratePress;
         private bool _pressedByPointer;
+        private bool _clickedByPointer;   // 포인터로 누른 클릭은 누를 때 이미 알렸다
         private float _nextPressTime;
         private float _pressInterval;
 
@@ -25,7 +26,7 @@ namespace UnityEngine.UI
             {
                 if (UseDefaultClickSound)
                     MonoBehaviourSingleton<SoundManager>.Instance.Play2D(SoundManager.GetUIAudioPath("UI_Click"));
-                if (!_pressedByPointer)
+                if (!_clickedByPointer)
                     OnAcceleratePress(true);
             });
         }
@@ -60,6 +61,13 @@ namespace UnityEngine.UI
             _pressInterval = AcceleratePressFirstInterval;
             _nextPressTime = Time.unscaledTime + _pressInterval;
             OnAcceleratePress(true);
+        }
+
+        public override void OnPointerClick(PointerEventData eventData)
+        {
+            _clickedByPointer = true;
+            try { base.OnPointerClick(eventData); }
+            finally { _clickedByPointer = false; }
         }
 
         public override void OnPointerUp(PointerEventData eventData)
