@@ -11,17 +11,45 @@ namespace UniRx
     {
         public static IObservable<T> TakeUntilDestroy<T>(this IObservable<T> source, Component target)
         {
-            return Rx.TakeUntil(source, target.OnDestroyAsObservable());
+            return new TakeUntilObservable<T>(source, target.OnDestroyAsObservable());
         }
 
         public static IObservable<T> TakeUntilDestroy<T>(this IObservable<T> source, GameObject target)
         {
-            return Rx.TakeUntil(source, target.OnDestroyAsObservable());
+            return new TakeUntilObservable<T>(source, target.OnDestroyAsObservable());
         }
 
         public static IObservable<T> TakeUntilDisable<T>(this IObservable<T> source, Component target)
         {
-            return Rx.TakeUntil(source, target.OnDisableAsObservable());
+            return new TakeUntilObservable<T>(source, target.OnDisableAsObservable());
+        }
+
+        // Rx's TakeUntil loses an exception that a subscriber throws while subscribing (to a source that answers at
+        // once, as a ReactiveProperty does). UniRx lets it reach the caller, whose frame Unity then logs; so does this.
+        sealed class TakeUntilObservable<T> : IObservable<T>
+        {
+            readonly IObservable<T> source;
+            readonly IObservable<Unit> other;
+
+            internal TakeUntilObservable(IObservable<T> source, IObservable<Unit> other) { this.source = source; this.other = other; }
+
+            public IDisposable Subscribe(IObserver<T> observer)
+            {
+                var subscription = new CompositeDisposable();
+                bool stopped = false;
+                Action<Action> stop = end => { if (stopped) return; stopped = true; subscription.Dispose(); end(); };
+                subscription.Add(other.Subscribe(Observer.Create<Unit>(_ => stop(observer.OnCompleted), e => stop(() => observer.OnError(e)), ObservableExtensions.Nop)));
+                try
+                {
+                    subscription.Add(source.Subscribe(Observer.Create<T>(value => { if (!stopped) observer.OnNext(value); }, e => stop(() => observer.OnError(e)), () => stop(observer.OnCompleted))));
+                }
+                catch
+                {
+                    subscription.Dispose();
+                    throw;
+                }
+                return subscription;
+            }
         }
 
         // Subscribes again each time the source completes, until the target is destroyed; a source that

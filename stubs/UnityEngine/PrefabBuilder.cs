@@ -207,6 +207,7 @@ namespace UnityEngine
             if (typeof(Component).IsAssignableFrom(ft))
             {
                 if (ft.IsAbstract || depth >= MaxDepth || path.Contains(ft)) return null;
+                if (engineField && ft == typeof(UI.ToggleGroup)) return null; // a toggle joins a group only where a prefab puts it in one
                 return Build(NewChild(host, n), ft, depth + 1, path);
             }
             if (engineField) return null;
