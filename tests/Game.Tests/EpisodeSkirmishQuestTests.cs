@@ -99,6 +99,20 @@ public class EpisodeSkirmishQuestTests
     }
 
     [Fact]
+    public void TheSkirmishPanelShownByThePanelLayerLoadsTheSkirmish()
+    {
+        var go = Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/Panel/SkirmishPanel"), MonoBehaviourSingleton<PanelLayerManager>.Instance.transform);
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.ShowScenePanel(go);
+        var panel = go.GetComponent<SkirmishPanel>();
+        StepUntil(() => panel.MyRankPanel.activeSelf);
+        Assert.Contains("120", panel.MyRankText.text);
+        Assert.Contains("95", panel.MyRecordRank.text);
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel();
+        Object.Destroy(go);
+        EngineLoop.Step();
+    }
+
+    [Fact]
     public void Newbie2QuestPanelReceivesAllRewards()
     {
         MonoBehaviourSingleton<PanelLayerManager>.Instance.ShowPanel(MyEnum.PanelType.Newbie2Quest);

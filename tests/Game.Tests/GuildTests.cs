@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Threading;
 using SimpleJSON;
+using UniRx;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -93,6 +94,64 @@ public class GuildTests
             UnityEngine.Object.Destroy(map.gameObject);
             EngineLoop.Step();
         }
+    }
+
+    [Fact]
+    public void AGuildWarInItsBattlePhaseShowsItsCurrentState()
+    {
+        var account = MonoBehaviourSingleton<MyAccountInfo>.Instance;
+        var manager = GuildWarManager.Instance;
+        Assert.True(session.Player.Run("panel GuildWarMapPanel"));
+        var map = UnityEngine.Object.FindObjectsOfType<GuildWarMapPanel>().Single();
+        map.Init();
+        var guild = new JSONClass();
+        guild["GuildId"] = "g1";
+        guild["GuildWarId"] = "gw1";
+        guild["GuildWarLifecycle"] = JSON.Parse(manager.GuildWarLifecycleData.ToString());
+        guild["GuildWarLifecycle"]["State"] = "FirstHalf";
+        try
+        {
+            account.SetGuildData(guild);   // the guild's answer: matched, in the first half
+            StepUntil(() => manager.GuildWarDataInitialized && map.GuildWarMapScoreB.GuildNameText.text == "Storm Riders");
+            Assert.Equal(MyEnum.GuildWarTeamType.A, manager.MyGuildWarTeamType);
+            Assert.True(map.GuildWarMapTimer.gameObject.activeSelf);
+            Assert.True(EventSystem.Click(map.ShowGuildWarCurrentStatePopupButton.gameObject));
+            EngineLoop.Step();
+            var rows = UnityEngine.Object.FindObjectsOfType<GuildWarCurrentStateListItem>().Where(i => i.gameObject.activeInHierarchy).ToList();
+            Assert.Equal(new[] { "160", "150" }, rows.Select(r => r.ContributePointText.text));   // IamStove (me) first, then Lancer
+        }
+        finally
+        {
+            guild["GuildWarId"] = "";
+            guild["GuildWarLifecycle"]["State"] = "Prepare";
+            account.SetGuildData(guild);
+            MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
+            UnityEngine.Object.Destroy(map.gameObject);
+            EngineLoop.Step();
+        }
+        Assert.False(manager.GuildWarDataInitialized);
+    }
+
+    [Fact]
+    public void TheGuildWarStatesAreComputedOnTheServerClock()
+    {
+        var network = MonoBehaviourSingleton<HTTPNetworkManager>.Instance;
+        var clockAtLogin = default(DateTime);
+        CMDateTime.SetServerTime(DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ"));   // the device's clock, as before any answer
+        GameSession.Await(network.Login_AsObservable().Do(_ => clockAtLogin = TimeManager.GetServerNow()));   // the account (and its guild war) applied
+        GameSession.Await(network.Latency_AsObservable());
+        Assert.InRange((TimeManager.GetServerNow() - clockAtLogin).TotalMinutes, -1, 1);
+        Assert.InRange(TimeManager.GetLeftServerTimeTo(GuildWarManager.Instance.GuildWarState.Value.EndAt).TotalDays, 0, 7);
+    }
+
+    [Fact]
+    public void AnotherGuildsInfoIsRequestedWhenItsPopupOpens()
+    {
+        var popup = Popup<OtherGuildInfoPopup>("OtherGuildInfoPopup", "g2");
+        StepUntil(() => popup.GuildInfo.GuildNameText.text == "Storm Riders");
+        Assert.Equal("Rook", popup.GuildInfo.GuildMasterNickText.text);
+        Assert.Equal("We ride the storm", popup.GuildInfo.GuildIntroduceText.text);
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
     }
 
     [Fact]

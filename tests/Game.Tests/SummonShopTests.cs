@@ -109,7 +109,7 @@ public class SummonShopTests
         if (!items.Childs.Any(i => i["market_item_id"].Value == "starter_pack"))
             items.Add(JSON.Parse("{\"market_item_id\":\"starter_pack\",\"item_id\":\"starter_pack\",\"market_id\":\"GOOGLE_PLAY\"}"));
         var iap = MonoBehaviourSingleton<MyIAPManager>.Instance;
-        iap.Init();
+        GameSession.Await(MonoBehaviourSingleton<StoveHandler>.Instance.Login_AsObservable());   // the sign-in starts the store
         EngineLoop.Step();
         Assert.Equal("(G)", StoveHandler.GetMarketItemCostString("starter_pack"));
 
@@ -125,22 +125,29 @@ public class SummonShopTests
             Assert.False(store.products.WithID("starter_pack").hasReceipt);
             Assert.Equal(PurchaseProcessingResult.Complete, UnityPurchasing.TestApprovePurchase("starter_pack", "t1", "receipt"));
             Assert.True(store.products.WithID("starter_pack").hasReceipt);
-        }
-        finally { Application.logMessageReceived -= listen; }
 
-        // a Stove purchase (the shops' way) is answered unpaid as well
-        var error = Assert.ThrowsAny<Exception>(() => GameSession.Await(MonoBehaviourSingleton<StoveHandler>.Instance.Purchase_AsObservable("starter_pack", MyEnum.ShopTypeForStovePurchase.Attendance, "Attend1", "")));
-        Assert.Equal("ERROR_PURCHASE_NOT_PAID", error.ToString());
+            // a Stove purchase (the shops' way) is answered unpaid as well; a paid one reaches the analytics
+            var error = Assert.ThrowsAny<Exception>(() => GameSession.Await(MonoBehaviourSingleton<StoveHandler>.Instance.Purchase_AsObservable("starter_pack", MyEnum.ShopTypeForStovePurchase.Attendance, "Attend1", "")));
+            Assert.Equal("ERROR_PURCHASE_NOT_PAID", error.ToString());
+            Assert.DoesNotContain("[Analytics] Transaction", log);
+            StoveNativeWrapper.approvePurchasesForTest = GlobalVariable.UseUnityAnalytics = true;
+            GameSession.Await(MonoBehaviourSingleton<StoveHandler>.Instance.Purchase_AsObservable("starter_pack", MyEnum.ShopTypeForStovePurchase.Attendance, "Attend1", ""));
+            Assert.Contains("[Analytics] Transaction starter_pack", log);
+        }
+        finally
+        {
+            Application.logMessageReceived -= listen;
+            StoveNativeWrapper.approvePurchasesForTest = GlobalVariable.UseUnityAnalytics = false;
+        }
     }
 
     [Fact]
     public void PurchaseLimitsMarkSoldOutProductsAndFinishedPackageEvents()
     {
-        GameSession.Await(Network.GetEventShop_AsObservable("Event1"));
         var shop = ScenePanel<EventShopPanel>();
-        shop.Init("Event1", Account.GetTimeEventsBy(MyEnum.TimeEventWhat.EventShop, true)[0]);
-        EngineLoop.Step();
-        var products = shop.NormalShopListCustomLayoutManager.GetComponentsInChildren<EventShopListItem>();
+        shop.Init("Event1", Account.GetTimeEventsBy(MyEnum.TimeEventWhat.EventShop, true)[0]);   // fetches the event shops
+        EventShopListItem[] products = null;
+        StepUntil(() => (products = shop.NormalShopListCustomLayoutManager.GetComponentsInChildren<EventShopListItem>())[0].PurchaseLimitText.text == "(0/3)");
         Assert.Equal(new[] { "(0/3)", "(2/3)" }, products.Select(p => p.PurchaseLimitText.text));
         Assert.Equal(new[] { false, true }, products.Select(p => p.BuyButton.interactable));
         Assert.True(products[0].SoldOutObject.activeSelf);
