@@ -32,8 +32,7 @@ public class PropertyIcon : MonoBehaviour
         _productType = productType;
         _productIndex = productIndex ?? string.Empty;
 
-        MonoBehaviourSingleton<DynamicItem>.Instance.CreateIcon(productType, DynamicItemContainer, EnableClickTooltip, rareEffectType, _productIndex, count, id);
-        DynamicItemGameObject = DynamicItemContainer.transform.childCount > 0 ? DynamicItemContainer.transform.GetChild(0).gameObject : null;
+        DynamicItemGameObject = MonoBehaviourSingleton<DynamicItem>.Instance.CreateIcon(productType, DynamicItemContainer, EnableClickTooltip, rareEffectType, _productIndex, count, id);
 
         Count.text = count > 0 ? count.ToString() : string.Empty;
     }
