@@ -22,7 +22,8 @@ public class BattleRaidTests
         var popup = Popup<ContinuousCampaignClearTicketConditionPopup>("ContinuousCampaignClearTicketConditionPopup");
         Assert.Equal("5/5", popup.TargetPlayCountText.text);
 
-        EventSystem.Click(popup.MinusButton.gameObject);
+        EventSystem.Click(popup.MinusButton.gameObject);   // one tap, one less
+        Assert.Equal("4/5", popup.TargetPlayCountText.text);
         Assert.True(EventSystem.Click(popup.GameStartButton.gameObject));
         BackgroundPlayRewardPopup reward = null;
         StepUntil(() => (reward = UnityEngine.Object.FindObjectsOfType<BackgroundPlayRewardPopup>().FirstOrDefault()) != null);
@@ -44,6 +45,13 @@ public class BattleRaidTests
         Assert.True(EventSystem.Click(item.AcceptButton.gameObject));
         Assert.False(RaidManager.Instance.IsAleadyInvite(MyEnum.RaidPartyInviteType.Accept, "Lancer"));
         StepUntil(() => popup == null);
+        // the raid game ready screen shows the party joined
+        var ready = MonoBehaviourSingleton<RaidGameReadyPanel>.Instance;
+        StepUntil(() => ready.gameObject.activeInHierarchy && ready.PartyMembersText.text == "Lancer\nIamStove");
+        Assert.True(RaidManager.Instance.AmIInRaidParty());
+        Assert.False(RaidManager.Instance.AmIRaidPartyHost());
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel();
+        RaidManager.Instance.ClearRaidPartyData();
     }
 
     [Fact]
@@ -78,5 +86,7 @@ public class BattleRaidTests
         StepUntil(() => popup == null);
         Assert.Equal(MyEnum.GAME_MODE.Friend, MonoBehaviourSingleton<GameReadyPanel>.Instance.GameMode);
         Assert.True(MonoBehaviourSingleton<GameReadyPanel>.Instance.gameObject.activeInHierarchy);
+        var gameInfo = (JSONNode)typeof(GameReadyPanel).GetField("_jGameInfo", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(MonoBehaviourSingleton<GameReadyPanel>.Instance);
+        Assert.Equal("RandomArena", gameInfo["FriendModeType"].Value);   // what the match start sends
     }
 }

@@ -66,6 +66,8 @@ public class EquipmentInventoryTests
 
         Assert.True(EventSystem.Click(panel.EquipmentListSortUpDownToggleButton.gameObject));   // lowest first
         Assert.Equal(ListedIds(panel).Select(level).OrderBy(l => l), ListedIds(panel).Select(level));
+        EngineLoop.Step();
+        Assert.True(panel.EquipmentListDisplayedLayout.GetUsingItemByIndex<AllEquipmentListItem>(0).EquipmentIconAttacher.gameObject.activeSelf);   // the rows still show
         Assert.True(EventSystem.Click(panel.EquipmentListSortUpDownToggleButton.gameObject));
 
         var tabs = panel.EquipmentFilterTabList.GetComponentsInChildren<TabButton>();
@@ -102,6 +104,22 @@ public class EquipmentInventoryTests
         Assert.True(EventSystem.Click(popup.CostButton.gameObject));
         StepUntil(() => Account.Equipments.Value["e1"]["Seals"].Count == 1);
         Assert.Equal("Type1", Account.Equipments.Value["e1"]["Seals"][0]["Type"].Value);
+        Assert.EndsWith("Dragon Armor", popup.EquipmentName.text);
+    }
+
+    [Fact]
+    public void PiecesShardsAndSelectBoxesShowTheirOwnIcons()
+    {
+        var icon = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/PropertyIcon")).GetComponent<PropertyIcon>();
+        icon.Init("Piece", "Hero001", 12);
+        Assert.Equal("Hero001", icon.DynamicItemGameObject.GetComponent<PieceIcon>().PieceIndex);
+        icon.Init("Shard", "Hero002", 30);
+        Assert.True(icon.DynamicItemGameObject.GetComponent<ShardIcon>().Icon.gameObject.activeSelf);
+        icon.Init("SelectBox", "SelectBox1", 1);
+        Assert.Equal("SelectBox1", icon.DynamicItemGameObject.GetComponent<SelectBoxIcon>().SelectBoxIndex);
+        Assert.Equal("1", icon.Count.text);
+        UnityEngine.Object.Destroy(icon.gameObject);
+        EngineLoop.Step();
     }
 
     [Fact]
@@ -120,6 +138,11 @@ public class EquipmentInventoryTests
         Assert.True(EventSystem.Click(panel.EquipmentContainer.BatchManageSelectPopupButton.gameObject));   // select by rarity, slot, grade
         EngineLoop.Step();
         var select = MonoBehaviourSingleton<DialogManager>.Instance.GetPopupWindow("EquipmentBatchSelectPopup").GetComponentInChildren<EquipmentBatchSelectPopup>();
+        var filter = select.RarityToggleTileList.GetComponentsInChildren<UnityEngine.UI.Toggle>().First(t => t.isOn);
+        Assert.True(EventSystem.Click(filter.gameObject));   // a filter is unchecked, then checked again
+        Assert.False(filter.isOn);
+        Assert.True(EventSystem.Click(filter.gameObject));
+        Assert.True(select.ConfirmButton.interactable);
         Assert.True(EventSystem.Click(select.ConfirmButton.gameObject));
         Assert.Equal("Selected Equipment Count 1", panel.EquipmentContainer.SelectedCountText.text);
         Assert.True(EventSystem.Click(panel.EquipmentContainer.WithDrawButton.gameObject));

@@ -35,6 +35,8 @@ public class HeroTests
         var window = MonoBehaviourSingleton<DialogManager>.Instance.CreatePopup("HeroRatingBoardPopup", "{HeroRatingBoard}", new object[] { "Hero001" });
         Frames();
         var board = window.GetComponentInChildren<HeroRatingBoardPopup>();
+        GameSession.StepUntil(() => board.HeroRatingInfoSet.Info.gameObject.activeSelf);   // the hero's rating summary
+        Assert.Equal(new[] { "4.2", "3.5", "4" }, new[] { board.HeroRatingInfoSet.PVPInfo, board.HeroRatingInfoSet.PVEInfo, board.HeroRatingInfoSet.Info }.Select(i => i.Rating.text));
         Assert.True(EventSystem.Click(board.WriteButton.gameObject));
         EngineLoop.Step();
         var write = Object.FindObjectsOfType<HeroRatingBoardWritePopup>().Single();
