@@ -33,6 +33,56 @@ public class CommonTests
     }
 
     [Fact]
+    public void ChatOpensOnThePublicTabWhenNoTabIsGiven()
+    {
+        var chat = Popup<ChatPopup>("ChatPopup", (object)null);
+        Assert.False(chat.PublicTabButton.interactable);
+        Assert.True(EventSystem.Click(chat.GuildTabButton.gameObject));   // the account has a guild
+        Assert.False(chat.GuildTabButton.interactable);
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
+    }
+
+    [Fact]
+    public void TheEpisodeGuideLeadsFromAStageToTheBattleStartOnce()
+    {
+        var account = MonoBehaviourSingleton<MyAccountInfo>.Instance;
+        var guides = MonoBehaviourSingleton<GuideManager>.Instance;
+        var panels = MonoBehaviourSingleton<PanelLayerManager>.Instance;
+        System.Func<string> guideText = () => Dialogs.GetComponentsInChildren<GuideFocusButtonPanel>().Select(g => g.text.text).SingleOrDefault();
+        account.DeleteKey("GuideFinished_EpisodeGuide");
+        try
+        {
+            panels.ShowPanel(MyEnum.PanelType.EpisodeSelect);
+            EngineLoop.Step();
+            var first = Object.FindObjectsOfType<EpisodeListItem>().Single(i => i.gameObject.activeInHierarchy && i.EpisodeNameText.text == "The Lost Forest");
+            Assert.True(EventSystem.Click(first.UnlockOrEnterCostButtonAttacher.Get<CostButton>().gameObject));   // EpisodePanel raises EpisodePanelInited
+            Pump(5);
+            Assert.Equal("Pick a stage of the episode.", guideText());
+            Assert.True(guides.IsButtonFocused());
+
+            var stage = Object.FindObjectsOfType<GameListItem>().First(i => i.gameObject.activeInHierarchy);
+            Assert.True(EventSystem.Click(stage.StartButton.gameObject));   // the focused button ends the step
+            Pump(5);
+            Assert.Equal("Start the battle with your team.", guideText());
+            Assert.True(EventSystem.Click(MonoBehaviourSingleton<GameReadyPanel>.Instance.GameStartButton_.gameObject));
+            Pump(5);
+            Assert.Null(guideText());
+            Assert.False(guides.IsButtonFocused());
+            Assert.True(account.GetBool("GuideFinished_EpisodeGuide"));
+
+            guides.CheckAndStartMainGuide("EpisodePanelInited");   // a finished guide does not start again
+            Pump(5);
+            Assert.Null(guideText());
+        }
+        finally
+        {
+            account.DeleteKey("GuideFinished_EpisodeGuide");
+            panels.HideAllPopupWindows();
+            for (int i = 0; i < 3; i++) panels.HideCurrentPanel();
+        }
+    }
+
+    [Fact]
     public void GuidesPointAtAButtonAndTheShortCutOpensItsPanel()
     {
         var path = ResourceManager.GetGuidePrefabPath(MyEnum.GuidePrefabType.FocusBtn);
@@ -81,7 +131,15 @@ public class CommonTests
         EventSystem.Click((was ? popup.StaminaOffButton : popup.StaminaOnButton).gameObject);
         Assert.NotEqual(was, LocalNotificationSettingPopup.GetBool(MyEnum.LocalNotificationType.Stamina));
         Assert.Equal(was, popup.StaminaOnButton.gameObject.activeSelf);
-        MonoBehaviourSingleton<UTNotificationsManager>.Instance.RefreshAllNotifications();
+
+        // with jungle alerts on, the account's idle jungle team (no EndAt) schedules nothing and stops nothing
+        bool jungle = LocalNotificationSettingPopup.GetBool(MyEnum.LocalNotificationType.Jungle);
+        LocalNotificationSettingPopup.SetBool(MyEnum.LocalNotificationType.Jungle, true);
+        var notifications = MonoBehaviourSingleton<UTNotificationsManager>.Instance;
+        try { notifications.RefreshAllNotifications(); }
+        finally { LocalNotificationSettingPopup.SetBool(MyEnum.LocalNotificationType.Jungle, jungle); }
+        Assert.DoesNotContain(notifications.LastPostedSchedules, schedule => schedule["Type"].Value == "Jungle");
+        Assert.Contains(notifications.LastPostedSchedules, schedule => schedule["Type"].Value == "TimeReward");   // scheduled after the jungle's
     }
 
     [Fact]
