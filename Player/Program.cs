@@ -90,8 +90,9 @@ public class Player
     public bool Run(string command)
     {
         if (command.Length == 0) return true;
-        var words = command.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
-        string arg = words.Length > 1 ? words[1] : null, rest = words.Length > 2 ? words[2] : null;
+        var words = Words(command);
+        string arg = words.Count > 1 ? words[1] : null;
+        var rest = words.Skip(2).ToList();
         try
         {
             switch (words[0])
@@ -99,25 +100,22 @@ public class Player
                 case "popup":
                     if (Call(Singleton("DialogManager"), "CreatePopup", arg, "{" + arg + "}", PopupData(rest)) == null) return true;
                     break;
-                case "panel":
-                    var panelType = Game.GetType("MyEnum.PanelType");
-                    object type;
-                    if (Enum.TryParse(panelType, arg, out type))
-                        Call(Singleton("PanelLayerManager"), "ShowPanel", type, null, new object[0]);
-                    else // a panel the title scene holds: as the scene would, under the panel layer
-                        UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/Panel/" + arg), ((Component)Singleton("PanelLayerManager")).transform).name = arg;
-                    break;
+                case "panel": ShowPanel(arg, words.Skip(2).ToList()); break;
                 case "back": Call(Singleton("PanelLayerManager"), "HideCurrentPanel", true); break;
-                case "click": Out.WriteLine(EventSystem.Click(Find<Selectable>(arg).gameObject) ? "clicked " + arg : arg + " did not react"); break;
-                case "toggle": Find<Toggle>(arg).isOn = !Find<Toggle>(arg).isOn; break;
-                case "type": EventSystem.Type(Find<InputField>(arg).gameObject, rest ?? ""); break;
-                case "pick": Find<Dropdown>(arg).value = int.Parse(rest); break;
-                case "wait": EngineLoop.Advance(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
+                case "click": Click(arg, rest.Count > 0 ? int.Parse(rest[0]) : 1); break;
+                case "toggle": var toggle = Find<Toggle>(arg); toggle.isOn = !toggle.isOn; break;
+                case "type": EventSystem.Type(Find<InputField>(arg).gameObject, string.Join(" ", rest.Select(Unquote))); break;
+                case "pick": Find<Dropdown>(arg).value = int.Parse(rest[0]); break;
+                case "key":
+                    Input.Press((KeyCode)Enum.Parse(typeof(KeyCode), arg));
+                    EngineLoop.Step();
+                    break;
+                case "wait": Pump((int)Math.Ceiling(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture) * 30)); break;
                 case "show": break;
                 case "quit": return false;
-                default: Out.WriteLine("commands: popup NAME [DATA...], panel TYPE-OR-PANEL, back, click NAME, toggle NAME, type NAME TEXT, pick NAME INDEX, wait SECONDS, show, quit"); return true;
+                default: Out.WriteLine("commands: popup NAME [DATA...], panel TYPE-OR-PANEL [DATA...], back, click NAME [N], key KEY, toggle NAME, type NAME TEXT, pick NAME INDEX, wait SECONDS, show, quit"); return true;
             }
-            Pump(0.2f);
+            Pump(FramesPerCommand);
             Show();
         }
         catch (Exception e)
@@ -127,18 +125,166 @@ public class Player
         return true;
     }
 
+    // A command's words: a quoted phrase, or a JSON value with its spaces, is one word.
+    static List<string> Words(string command)
+    {
+        var words = new List<string>();
+        int i = 0;
+        while (i < command.Length)
+        {
+            if (command[i] == ' ') { i++; continue; }
+            int start = i, depth = 0;
+            bool quoted = false;
+            for (; i < command.Length; i++)
+            {
+                char c = command[i];
+                if (c == '"' && (i == 0 || command[i - 1] != '\\')) quoted = !quoted;
+                else if (!quoted && (c == '{' || c == '[')) depth++;
+                else if (!quoted && (c == '}' || c == ']')) depth--;
+                else if (c == ' ' && !quoted && depth <= 0) break;
+            }
+            words.Add(command.Substring(start, i - start));
+        }
+        return words;
+    }
+
+    static string Unquote(string word) { return word.Length > 1 && word[0] == '"' && word[word.Length - 1] == '"' ? word.Substring(1, word.Length - 2) : word; }
+
+    // A typed word as the value a screen reads: a number, true/false, JSON, a game enum's Type.Member, a quoted phrase,
+    // or @ID (@ID,@ID...) the account's record(s) with that id.
+    static object Value(string word)
+    {
+        int number;
+        bool flag;
+        if (word.StartsWith("\"")) return Unquote(word);
+        if (word.StartsWith("{") || word.StartsWith("[")) return SimpleJSON.JSON.Parse(word);
+        if (word.StartsWith("@"))
+        {
+            var records = word.Split(',').Select(id => Record(id.TrimStart('@'))).ToList();
+            if (!word.Contains(",")) return records[0];
+            var list = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(records[0].GetType()));
+            foreach (var r in records) list.Add(r);
+            return list;
+        }
+        if (int.TryParse(word, out number)) return number;
+        if (bool.TryParse(word, out flag)) return flag;
+        int dot = word.LastIndexOf('.');
+        if (dot > 0)
+        {
+            var type = Game.GetTypes().FirstOrDefault(t => t.IsEnum && t.Name == word.Substring(0, dot) && Enum.IsDefined(t, word.Substring(dot + 1)));
+            if (type != null) return Enum.Parse(type, word.Substring(dot + 1));
+        }
+        return word;
+    }
+
+    // The account's record with that id: a hero, an equipment, a time event.
+    static object Record(string id)
+    {
+        var account = MyAccountInfo.Instance;
+        var hero = account.GetAllHeroDatas().ContainsKey(id) ? account.GetHeroData(id) : null;
+        if (hero != null) return hero;
+        var equipment = account.GetEquipment(id);
+        if (equipment != null && equipment.Count > 0) return equipment;
+        var timeEvent = account.GetTimeEventDataById(id);
+        if (timeEvent != null) return timeEvent;
+        throw new ArgumentException("the account holds no record " + id);
+    }
+
+    // A word as a method's parameter of that type.
+    static object Value(string word, Type type)
+    {
+        if (type == typeof(string)) return Unquote(word);
+        if (type.IsEnum) return Enum.Parse(type, word.Substring(word.LastIndexOf('.') + 1));
+        if (type == typeof(TimeEventState)) return Util.GetTimeEventState(MyAccountInfo.Instance.GetTimeEventDataById(word.TrimStart('@')));
+        if (type == typeof(HeroData)) return Record(word.TrimStart('@'));
+        var value = Value(word);
+        return value is IConvertible && !type.IsInstanceOfType(value) ? Convert.ChangeType(value, type) : value;
+    }
+
+    // A panel of PanelType through PanelLayerManager; any other panel as the title scene holds it, under the panel layer,
+    // its public Init handed the words as the missing opener would.
+    void ShowPanel(string name, List<string> words)
+    {
+        var panelType = Game.GetType("MyEnum+PanelType") ?? Game.GetType("MyEnum.PanelType");
+        object type;
+        if (Enum.TryParse(panelType, name, out type) && Enum.IsDefined(panelType, type))
+        {
+            Call(Singleton("PanelLayerManager"), "ShowPanel", type, null, words.Select(Value).ToArray());
+            return;
+        }
+        var panel = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/Panel/" + name), ((Component)Singleton("PanelLayerManager")).transform);
+        panel.name = name;
+        EngineLoop.Step();
+        foreach (var script in panel.GetComponents<MonoBehaviour>())
+        {
+            var init = script.GetType().GetMethods().FirstOrDefault(m => m.Name == "Init" && m.GetParameters().Count(p => !p.IsOptional) <= words.Count && m.GetParameters().Length >= words.Count);
+            if (init == null) continue;
+            var ps = init.GetParameters();
+            init.Invoke(script, ps.Select((p, i) => i < words.Count ? Value(words[i], p.ParameterType) : p.DefaultValue).ToArray());
+            return;
+        }
+    }
+
+    // Presses the n-th open button (or toggle) of that name; else the immediate-mode GUI button of that label.
+    void Click(string name, int n)
+    {
+        var target = Open().Where(t => t.name == name && Seen<Selectable>(t) != null).Skip(n - 1).FirstOrDefault()
+            ?? UnityEngine.Object.FindObjectsOfType<Selectable>().Where(c => c.gameObject.activeInHierarchy && c.name == name).Select(c => c.transform).Skip(n - 1).FirstOrDefault();
+        if (target != null)
+        {
+            Out.WriteLine(EventSystem.Click(target.gameObject) ? "clicked " + name : name + " did not react");
+            return;
+        }
+        GUI.Press(name);
+        EngineLoop.Step();
+        if (GUI.Pressing(name)) { GUI.Press(null); throw new ArgumentException("no open Selectable named " + name); }
+        Out.WriteLine("clicked " + name);
+    }
+
+    // The open screens' objects in the order Show prints them.
+    IEnumerable<Transform> Open()
+    {
+        foreach (var screen in Screens())
+            foreach (var t in Tree(screen)) yield return t;
+    }
+    static IEnumerable<Transform> Tree(Transform t)
+    {
+        if (!t.gameObject.activeInHierarchy) yield break;
+        yield return t;
+        foreach (Transform child in t)
+            foreach (var x in Tree(child)) yield return x;
+    }
+
+    const int FramesPerCommand = 10;
+
+    // Advances the game by that many frames; before each, real time passes until the network answers what was sent.
+    static void Pump(int frames)
+    {
+        var until = DateTime.UtcNow.AddSeconds(15);
+        for (int i = 0; i < frames || (BestHTTP.HTTPManager.Pending > 0 && i < frames + 30); i++)
+        {
+            while (BestHTTP.HTTPManager.InFlight > 0 && DateTime.UtcNow < until) Thread.Sleep(1);
+            EngineLoop.Step();
+        }
+    }
+
     // Prints every open screen: its texts, images' sprite names, buttons and whether they can be pressed.
     public void Show()
     {
-        var roots = new List<GameObject>();
-        foreach (var name in new[] { "PanelLayerManager", "DialogManager" })
+        foreach (var screen in Screens()) Print(screen, 0);
+    }
+
+    // The open screens: the panels, the popups and the tooltips.
+    IEnumerable<Transform> Screens()
+    {
+        foreach (var name in new[] { "PanelLayerManager", "DialogManager", "TooltipManager" })
         {
-            var manager = Singleton(name) as Component;
-            if (manager != null) roots.Add(manager.gameObject);
+            var type = Game.GetType(name);
+            var created = type == null ? null : Game.GetType("MonoBehaviourSingleton`1").MakeGenericType(type).GetMethod("IsCreated");
+            if (created == null || !(bool)created.Invoke(null, null)) continue;
+            foreach (Transform screen in ((Component)Singleton(name)).transform.Cast<Transform>().ToArray())
+                if (screen.gameObject.activeInHierarchy) yield return screen;
         }
-        foreach (var root in roots)
-            foreach (Transform screen in root.transform)
-                if (screen.gameObject.activeInHierarchy) Print(screen, 0);
     }
 
     void Print(Transform t, int depth)
@@ -158,17 +304,18 @@ public class Player
     // What an object holds, without building on a blank object what it lacks (as GetComponent does).
     static T Seen<T>(Transform t) where T : Component { return t.GetComponents<T>().FirstOrDefault(); }
 
-    // A popup's data: the typed words as strings, the rest of its slots empty.
-    static object[] PopupData(string words)
+    // A popup's data: the typed words as the values it reads, the rest of its slots empty.
+    static object[] PopupData(List<string> words)
     {
-        var data = new object[8];
-        if (words != null) words.Split(' ').CopyTo(data, 0);
+        var data = new object[Math.Max(8, words.Count)];
+        words.Select(Value).ToArray().CopyTo(data, 0);
         return data;
     }
 
-    static T Find<T>(string name) where T : Component
+    T Find<T>(string name) where T : Component
     {
-        var found = UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy && c.name == name);
+        var found = Open().Where(t => t.name == name).Select(t => Seen<T>(t)).FirstOrDefault(c => c != null)
+            ?? UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy && c.name == name);
         if (found == null) throw new ArgumentException("no open " + typeof(T).Name + " named " + name);
         return found;
     }
@@ -187,13 +334,6 @@ public class Player
         var m = target.GetType().GetMethods().First(x => x.Name == method && x.GetParameters().Length >= args.Length);
         var all = m.GetParameters().Select((p, i) => i < args.Length ? args[i] : p.DefaultValue).ToArray();
         return m.Invoke(target, all);
-    }
-
-    // Steps frames while real time lets network answers arrive.
-    static void Pump(float seconds)
-    {
-        var until = DateTime.UtcNow.AddSeconds(seconds);
-        do { EngineLoop.Step(); Thread.Sleep(1); } while (DateTime.UtcNow < until);
     }
 
     bool Await(object observable, string what)

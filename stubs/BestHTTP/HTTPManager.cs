@@ -59,9 +59,16 @@ namespace BestHTTP
             delegator = go.AddComponent<HTTPUpdateDelegator>();
         }
 
+        static int inFlight;
+        // For the host (not BestHTTP API): requests sent whose answer has not arrived, and those not yet delivered.
+        public static int InFlight => Volatile.Read(ref inFlight);
+        public static int Pending => InFlight + finished.Count;
+        internal static void Sent() { Interlocked.Increment(ref inFlight); }
+
         internal static void Enqueue(Action callback)
         {
             finished.Enqueue(callback);
+            Interlocked.Decrement(ref inFlight);
         }
 
         // Delivers the callbacks of the requests that finished since the last call; to be called on the main thread.

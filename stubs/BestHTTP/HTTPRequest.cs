@@ -69,6 +69,7 @@ namespace BestHTTP
             cancel = new CancellationTokenSource();
             HTTPManager.EnsureDelegator();
             var message = BuildMessage();
+            HTTPManager.Sent();
             Task.Run(() => Run(message, cancel.Token));
             return this;
         }

@@ -93,7 +93,12 @@ namespace UnityEngine
     public static class Input
     {
         public static Vector3 mousePosition => Vector3.zero;
-        public static bool GetKeyDown(KeyCode key) => false;
+        static KeyCode s_Pressed;
+        static int s_PressedFrame = -1;
+        public static bool GetKeyDown(KeyCode key) => key == s_Pressed && Time.frameCount == s_PressedFrame;
+        public static bool GetKey(KeyCode key) => GetKeyDown(key);
+        // For the host (not Unity API): the key is held down during the next frame.
+        public static void Press(KeyCode key) { s_Pressed = key; s_PressedFrame = Time.frameCount + 1; }
     }
     public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32 }
 }

@@ -160,10 +160,19 @@ namespace UnityEngine
         public static Color color { get; set; } = Color.white;
         public static void DrawCube(Vector3 center, Vector3 size) { }
     }
-    // Immediate-mode GUI: no screen here, so no button is ever pressed.
+    // Immediate-mode GUI: nothing is drawn; a button answers true on the OnGUI pass after the host pressed its label.
     public static class GUI
     {
-        public static bool Button(Rect position, string text) => false;
+        static string s_Pressed;
+        public static bool Button(Rect position, string text)
+        {
+            if (text == null || text != s_Pressed) return false;
+            s_Pressed = null;
+            return true;
+        }
+        // For the host (not Unity API): the button of that label is pressed on the next OnGUI; Pressing until then.
+        public static void Press(string label) { s_Pressed = label; }
+        public static bool Pressing(string label) => label != null && s_Pressed == label;
     }
 
     public struct Plane

@@ -53,6 +53,7 @@ namespace UnityEngine
             RunCoroutines(false);
             RunStarts();
             ForEachBehaviour("LateUpdate");
+            ForEachBehaviour("OnGUI");
             s_PastEndOfFrame = true;
             RunCoroutines(true);
             RunDestroys();

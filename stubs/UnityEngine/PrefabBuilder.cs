@@ -28,7 +28,7 @@ namespace UnityEngine
             Type type = FindScript(leaf) ?? FindVariantScript(leaf);
             string outer = s_Root;
             s_Root = leaf;
-            try { if (type != null) Build(go, type, 0, new HashSet<Type>()); else go.m_BuildOnDemand = true; } finally { s_Root = outer; }
+            try { if (type != null) Build(go, type, 0, new HashSet<Type>()); else go.m_BuildOnDemand = true; PrefabFile.Apply(go, path); } finally { s_Root = outer; }
             return s_Prefabs[path] = go;
         }
 
@@ -57,7 +57,7 @@ namespace UnityEngine
             foreach (Transform t in g.transform.m_Children) Collect(t.m_GameObject, into);
         }
 
-        static Type FindScript(string name)
+        internal static Type FindScript(string name)
         {
             Assembly[] all = AppDomain.CurrentDomain.GetAssemblies();
             if (s_Types == null || (!s_Types.ContainsKey(name) && all.Length != s_AssemblyCount))
@@ -77,6 +77,46 @@ namespace UnityEngine
                 s_Types = map;
             }
             return s_Types.TryGetValue(name, out Type r) ? r : null;
+        }
+
+        // A prefab file's component: built on its object as the script would be.
+        internal static Component BuildOn(GameObject go, Type type) => Build(go, type, 1, new HashSet<Type>());
+
+        // A prefab file's "$type": the field's component is built as that type where the old one stood.
+        internal static Component Replace(GameObject host, string field, Component old, Type type)
+        {
+            if (type == null) return old;
+            GameObject was = old?.m_GameObject, go;
+            if (was != null && was.m_PrefabAsset && (object)was.transform.m_Parent == null) go = new GameObject(was.m_Name, true) { m_PrefabAsset = true };
+            else
+            {
+                go = NewChild(host, was != null ? was.m_Name : field);
+                if (was != null && (object)was.transform.m_Parent != null)
+                {
+                    List<Transform> siblings = was.transform.m_Parent.m_Children;
+                    go.transform.m_Parent.m_Children.Remove(go.transform);
+                    siblings[siblings.IndexOf(was.transform)] = go.transform;
+                    go.transform.m_Parent = was.transform.m_Parent;
+                    was.transform.m_Parent = null;
+                }
+            }
+            return Build(go, type, 1, new HashSet<Type>());
+        }
+
+        // A prefab file's array of a length: the elements there are kept, new ones built as a field's are.
+        internal static Array MakeElements(Type et, string field, GameObject host, int length, IList old)
+        {
+            Array a = Array.CreateInstance(et, length);
+            for (int i = 0; i < length; i++)
+            {
+                if (old != null && i < old.Count && old[i] != null) { a.SetValue(old[i], i); continue; }
+                if (typeof(Object).IsAssignableFrom(et)) { a.SetValue(MakeReference(et, field + i, host, 1, new HashSet<Type>(), false), i); continue; }
+                if (et.IsPrimitive || et.IsEnum || et == typeof(string)) { a.SetValue(et == typeof(string) ? "" : Activator.CreateInstance(et), i); continue; }
+                object o = Cloner.NewInstance(et);
+                Fill(o, IsSerializableStruct(et) ? GroupHost(o, host) : host, 1, new HashSet<Type>());
+                a.SetValue(o, i);
+            }
+            return a;
         }
 
         static Type FindVariantScript(string leaf)
@@ -255,7 +295,7 @@ namespace UnityEngine
             return own != null && ft.IsAssignableFrom(own) ? own : ft;
         }
 
-        static GameObject NewChild(GameObject host, string name)
+        internal static GameObject NewChild(GameObject host, string name)
         {
             GameObject g = new GameObject(name, true) { m_PrefabAsset = host.m_PrefabAsset };
             g.transform.m_Parent = host.transform;

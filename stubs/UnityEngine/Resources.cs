@@ -18,7 +18,7 @@ namespace UnityEngine
             if (path == null) return null;
             Type type = systemTypeInstance ?? typeof(Object);
             string leaf = Leaf(path);
-            if (type == typeof(TextAsset) || type == typeof(Object))
+            if (type == typeof(TextAsset) || (type == typeof(Object) && !path.StartsWith("Prefabs/", StringComparison.Ordinal))) // a prefab's file is not the prefab
             {
                 TextAsset ta = LoadText(path);
                 if (ta != null || type == typeof(TextAsset)) return ta;
@@ -77,14 +77,33 @@ namespace UnityEngine
         }
         static TextAsset LoadText(string path)
         {
-            string root = EngineLoop.ResourcesRoot;
-            if (root == null) return null;
             foreach (string ext in s_Extensions)
             {
-                string f = Path.Combine(root, path + ext);
-                if (File.Exists(f)) return (TextAsset)Cached("a:" + path, () => new TextAsset(File.ReadAllBytes(f), Leaf(path)));
+                string f = FindFile(path + ext);
+                if (f != null) return (TextAsset)Cached("a:" + path, () => new TextAsset(File.ReadAllBytes(f), Leaf(path)));
             }
             return null;
+        }
+
+        // The file at a path under the Resources folder, its case ignored as Unity's Resources does.
+        internal static string FindFile(string path)
+        {
+            string dir = EngineLoop.ResourcesRoot;
+            if (dir == null) return null;
+            string[] parts = path.Split('/');
+            for (int i = 0; i < parts.Length; i++)
+            {
+                string exact = Path.Combine(dir, parts[i]);
+                bool last = i == parts.Length - 1;
+                if (last ? File.Exists(exact) : Directory.Exists(exact)) { dir = exact; continue; }
+                if (!Directory.Exists(dir)) return null;
+                string found = null;
+                foreach (string e in last ? Directory.GetFiles(dir) : Directory.GetDirectories(dir))
+                    if (string.Equals(Path.GetFileName(e), parts[i], StringComparison.OrdinalIgnoreCase)) { found = e; break; }
+                if (found == null) return null;
+                dir = found;
+            }
+            return dir;
         }
         internal static void Clear() { s_Cache.Clear(); }
     }
