@@ -51,6 +51,7 @@ public class Player
         var events = new GameObject("EventSystem");
         events.AddComponent<EventSystem>();
         if (Game.GetType("CustomEventSystem") != null) events.AddComponent(Game.GetType("CustomEventSystem"));
+        foreach (var manager in TitleSceneManagers) Singleton(manager);
         EngineLoop.Step();
 
         var stove = Singleton("StoveHandler");
@@ -65,8 +66,24 @@ public class Player
         if (!Await(Call(network, "Login_AsObservable"), "account")) return false;
         var tables = Game.GetType("TableUtils.Tables");
         if (tables != null) Out.WriteLine("tables: " + tables.GetProperties(BindingFlags.Public | BindingFlags.Static).Count(p => p.GetValue(null) != null) + " loaded");
+        foreach (var atlas in Atlases)
+        {
+            MonoBehaviourSingleton<ResourceManager>.Instance.Load("Atlas/" + atlas.Value);
+            Singleton<TextureAtlasManager>.Instance.Add(atlas.Key, atlas.Value);
+        }
         return true;
     }
+
+    // The managers the title scene holds and nothing else creates.
+    static readonly string[] TitleSceneManagers = { "TuneManager", "TapjoyManager", "CrashReport", "UTNotificationsManager" };
+
+    // The texture atlases the game asks for, as the title scene loads them (blank art, its rect info in the tables' folder).
+    static readonly Dictionary<TextureAtlasManager.KIND, string> Atlases = new Dictionary<TextureAtlasManager.KIND, string>
+    {
+        { TextureAtlasManager.KIND.PORTRAIT, "Portrait" }, { TextureAtlasManager.KIND.SKILL, "Skill" }, { TextureAtlasManager.KIND.BUFF, "Buff" },
+        { TextureAtlasManager.KIND.ALPHA, "Alpha" }, { TextureAtlasManager.KIND.GRADE, "Grade" }, { TextureAtlasManager.KIND.ETC, "Etc" },
+        { TextureAtlasManager.KIND.RANDOMBOX, "RandomBox" },
+    };
 
     void StartServer()
     {

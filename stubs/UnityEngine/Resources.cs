@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Resources: data files under EngineLoop.ResourcesRoot become TextAssets; prefabs, which are
-// not written, are built from the script named by the path (PrefabBuilder); missing art is a blank Sprite/Texture.
+// not written, are built from the script named by the path (PrefabBuilder); missing art is a blank Sprite/Texture, and a
+// placeholder image file (.png) makes an untyped load of its path a texture.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -24,7 +25,7 @@ namespace UnityEngine
                 if (ta != null || type == typeof(TextAsset)) return ta;
             }
             if (type == typeof(Sprite)) return Cached("s:" + path, () => Sprite.Blank(leaf));
-            if (type == typeof(Texture2D) || type == typeof(Texture)) return Cached("t:" + path, () => new Texture2D(2, 2) { name = leaf });
+            if (type == typeof(Texture2D) || type == typeof(Texture) || (type == typeof(Object) && FindFile(path + ".png") != null)) return Cached("t:" + path, () => new Texture2D(2, 2) { name = leaf });
             if (type == typeof(Material)) return Cached("m:" + path, () => new Material((Shader)null) { name = leaf });
             if (type == typeof(Font)) return Cached("f:" + path, () => new Font(leaf));
             if (type == typeof(GameObject) || type == typeof(Object)) return PrefabBuilder.Get(path);

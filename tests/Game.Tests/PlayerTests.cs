@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 [Collection("game")]
@@ -12,5 +13,18 @@ public class PlayerTests
         Assert.True(session.Started, session.Output.ToString());
         Assert.Contains("signed in as 10000123456", session.Output.ToString());
         Assert.Equal("10000123456", MyAuthInfo.AccountId);
+    }
+
+    // Typed words reach the popup as the values it reads; the back key closes the top popup.
+    [Fact]
+    public void APopupOpensWithTypedDataAndTheBackKeyClosesIt()
+    {
+        session.Player.Run("popup ChatClickPopup \"Lancer\" false");
+        var popup = UnityEngine.Object.FindObjectsOfType<ChatClickPopup>().Single();
+        Assert.Contains("NicknameText: \"Lancer\"", session.Output.ToString());
+
+        session.Player.Run("key Escape");
+        Assert.True(popup == null);
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<ChatClickPopup>());
     }
 }
