@@ -168,11 +168,12 @@ public class Player
     static string Unquote(string word) { return word.Length > 1 && word[0] == '"' && word[word.Length - 1] == '"' ? word.Substring(1, word.Length - 2) : word; }
 
     // A typed word as the value a screen reads: a number, true/false, JSON, a game enum's Type.Member, a quoted phrase,
-    // or @ID (@ID,@ID...) the account's record(s) with that id.
+    // null, or @ID (@ID,@ID...) the account's record(s) with that id.
     static object Value(string word)
     {
         int number;
         bool flag;
+        if (word == "null") return null;
         if (word.StartsWith("\"")) return Unquote(word);
         if (word.StartsWith("{") || word.StartsWith("[")) return SimpleJSON.JSON.Parse(word);
         if (word.StartsWith("@"))
