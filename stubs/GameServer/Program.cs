@@ -3,12 +3,19 @@
 // one JSON account document (account.json beside it). A route's path names the part of the
 // document it answers: "/user/hero" is document["user"]["hero"]; a segment the document does not
 // hold (an id) matches the key "*". POST answers from document["post"] first, then the same tree.
+// A node that answers itself and holds child routes too keeps its own answer under the key "=":
+// with "sub-inventory": { "=": [...], "expand": {...} }, "/user/equipment/sub-inventory" answers
+// the list and "/user/equipment/sub-inventory/expand" the "expand" part.
+// An answer may name the request's fields, filled from the request's JSON body: a string
+// "{{EquipmentId}}" becomes the body's EquipmentId value (a number stays a number), so that the
+// answer is about the item the client asked about. A field the body lacks stays as written.
 // A route the document does not hold answers 404 with an error body.
 using System;
 using System.IO;
 using System.Net;
 using System.Text;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 
 public static class GameServer
 {
@@ -31,7 +38,15 @@ public static class GameServer
             if (obj == null) return null;
             node = obj.ContainsKey(segment) ? obj[segment] : obj.ContainsKey("*") ? obj["*"] : null;
         }
-        return node;
+        var own = node as JsonObject;
+        return own != null && own.ContainsKey("=") ? own["="] : node;
+    }
+
+    // Each string "{{Field}}" of the answer becomes the request body's value of Field.
+    static string Fill(string answer, JsonObject fields)
+    {
+        if (fields == null) return answer;
+        return Regex.Replace(answer, "\"\\{\\{(\\w+)\\}\\}\"", m => fields[m.Groups[1].Value] != null ? fields[m.Groups[1].Value].ToJsonString() : m.Value);
     }
 
     public static void Main(string[] args)
@@ -51,11 +66,21 @@ public static class GameServer
         }
     }
 
+    static JsonObject Fields(HttpListenerRequest request)
+    {
+        if (!request.HasEntityBody) return null;
+        using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
+        {
+            try { return JsonNode.Parse(reader.ReadToEnd()) as JsonObject; }
+            catch (System.Text.Json.JsonException) { return null; }
+        }
+    }
+
     static void Answer(JsonNode document, HttpListenerContext context)
     {
         var request = context.Request;
         var answer = Find(document, request.HttpMethod, request.Url.AbsolutePath);
-        string body = answer != null ? answer.ToJsonString()
+        string body = answer != null ? Fill(answer.ToJsonString(), Fields(request))
             : "{\"ErrorCode\":\"NotFound\",\"Message\":\"no route " + request.Url.AbsolutePath + "\"}";
         Console.WriteLine(request.HttpMethod + " " + request.Url.AbsolutePath + " -> " + (answer != null ? 200 : 404));
         context.Response.StatusCode = answer != null ? 200 : 404;

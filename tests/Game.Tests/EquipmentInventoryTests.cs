@@ -30,13 +30,13 @@ public class EquipmentInventoryTests
     [Fact]
     public void EquipmentIsReinforcedTranscendedAndTransformed()
     {
-        var reinforce = Popup<EquipmentReinforcePopup>("EquipmentReinforcePopup", Account.Equipments.Value["e1"]);
+        var reinforce = Popup<EquipmentReinforcePopup>("EquipmentReinforcePopup", Account.Equipments.Value["e6"]);
         Assert.True(EventSystem.Click(reinforce.InstantReinforceButton.gameObject));
         EngineLoop.Step();
         var confirm = MonoBehaviourSingleton<DialogManager>.Instance.GetPopupWindow("EquipmentInstantReinforceConfirmPopup").GetComponentInChildren<EquipmentInstantReinforceConfirmPopup>();
-        Assert.Equal("Lv.7", confirm.LevelText_After.text);
+        Assert.Equal("Lv.12", confirm.LevelText_After.text);
         Assert.True(EventSystem.Click(confirm.CostButtonAttacher.Get<CostButton>().gameObject));
-        StepUntil(() => Account.Equipments.Value["e1"]["Level"].AsInt == 7);
+        StepUntil(() => Account.Equipments.Value["e6"]["Level"].AsInt == 12);
         Assert.NotNull(MonoBehaviourSingleton<DialogManager>.Instance.GetPopupWindow("EquipmentInstantReinforceResultPopup"));
 
         // transcend e4 (Mythic) with the unequipped e8 of the same kind
@@ -94,14 +94,16 @@ public class EquipmentInventoryTests
     [Fact]
     public void ManageSealPopupPutsASealIntoTheSelectedSlot()
     {
-        var popup = Popup<EquipmentManageSealPopup>("EquipmentManageSealPopup", "e1");
+        // the answer names the request's equipment and slot: the seal lands on e5, in the slot the popup shows changed
+        var popup = Popup<EquipmentManageSealPopup>("EquipmentManageSealPopup", "e5");
         var seal = popup.TileList.GetItem<EquipmentSealListItem>(0, false);
         Assert.Equal("s1", seal.Id);
         Assert.True(EventSystem.Click(seal.gameObject));
         EngineLoop.Step();
         Assert.True(EventSystem.Click(popup.CostButton.gameObject));
-        StepUntil(() => Account.Equipments.Value["e1"]["Seals"].Count == 1);
-        Assert.Equal("Type1", Account.Equipments.Value["e1"]["Seals"][0]["Type"].Value);
+        StepUntil(() => Account.Equipments.Value["e5"]["Seals"].Count == 1);
+        Assert.Equal("Type1", Account.Equipments.Value["e5"]["Seals"][0]["Type"].Value);
+        Assert.Equal("500%", popup.SealSlotContainer.GetComponentInChildren<EquipmentSealSlotItem_ForManageSeal>().StatValue.text);
     }
 
     [Fact]
