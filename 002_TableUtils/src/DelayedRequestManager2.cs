@@ -26,9 +26,10 @@ public class DelayedRequestManager2 : MonoBehaviourSingleton<DelayedRequestManag
             .Do(_ => { }, MonoBehaviourSingleton<HTTPNetworkManager>.Instance.ProcessRequestError);
     }
 
+    // 영웅 평가 요약 (모든 유저의 평점). 내 평가는 /user/hero/rating/{영웅}
     public IObservable<JSONNode> GetHeroRatingInfo_AsObservable(string heroIndex)
     {
-        return Request_AsObservable("/user/hero/rating/" + heroIndex, HTTPMethods.Get, null, true, false, false)
+        return Request_AsObservable("/hero/rating/" + heroIndex, HTTPMethods.Get, null, true, false, false)
             .Do(_ => { }, MonoBehaviourSingleton<HTTPNetworkManager>.Instance.ProcessRequestError);
     }
 }
