@@ -20,7 +20,8 @@ public class BattleProgressManager : MonoBehaviourSingleton<BattleProgressManage
 
     private readonly Queue<JSONNode> _microCmds = new Queue<JSONNode>();
 
-    // 서버가 준 전투 진행 명령들을 PlayTime 에 맞춰 차례로 실행 ({ Time, Cmd, HeroId, ... })
+    // 서버가 준 전투 진행 명령들을 PlayTime 에 맞춰 차례로 실행 ({ Time, Cmd, HeroId, ... }).
+    // Damage { Damage }, Buff { BuffId, BeginTime, EndTime, Params: { BuffIndex, ActionInterval, ActionParams } }, RemoveBuff { BuffId }, GameEnd { Win }
     public void Play(JSONNode jMicroCmds)
     {
         _microCmds.Clear();
@@ -49,8 +50,17 @@ public class BattleProgressManager : MonoBehaviourSingleton<BattleProgressManage
                     if (MicroCmds_EndSkill_Handler != null) MicroCmds_EndSkill_Handler(microCmd);
                     break;
                 case "WaitOrder": if (WaitOrder_Handler != null && hero != null) WaitOrder_Handler(hero); break;
+                case "Damage": if (hero != null) hero.Damage(microCmd["Damage"].AsInt); break;
+                case "Buff":
+                    if (hero != null) hero.AddBuff(new Hero.BuffAuraData { _buffId = microCmd["BuffId"].Value, _buffBeginTime = microCmd["BeginTime"].AsDouble, _buffEndTime = microCmd["EndTime"].AsDouble, _buffParams = microCmd["Params"] });
+                    break;
+                case "RemoveBuff":
+                    Hero.BuffAuraData bad = hero == null ? null : hero.Buffs.Find(b => b._buffId == microCmd["BuffId"].Value);
+                    if (bad != null) hero.RemoveBuff(bad);
+                    break;
                 case "Die": if (hero != null) MonoBehaviourSingleton<SkillActionManager>.Instance.Die(hero); break;
                 case "NextWave": battleSceneManager.GoToNextWave(); break;
+                case "GameEnd": battleSceneManager.EndBattle(microCmd["Win"].AsBool); break;
             }
         }
     }

@@ -1,7 +1,10 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
+using BestHTTP;
 using SimpleJSON;
 using UniRx;
 
@@ -27,6 +30,7 @@ public class BattleSceneManager : MonoBehaviourSingleton<BattleSceneManager>
     private readonly Dictionary<string, Hero> _fieldHeroes = new Dictionary<string, Hero>();
     private JSONNode _jStages;
     private int _wave;
+    private bool _bReplay;
 
     protected override void Awake()
     {
@@ -54,26 +58,44 @@ public class BattleSceneManager : MonoBehaviourSingleton<BattleSceneManager>
             _fieldHeroes[pos] = hero;
     }
 
-    // data: { Stages: [ { UserA: { Nickname, IsAi }, UserB: {...} } ... ], MicroCmds: [...] }
-    public void StartBattle(MyEnum.GAME_MODE gameMode, JSONNode data)
+    // 모드의 서버 경로: GuildWar, "end" -> /guild-war/end
+    public static string GetRoute(MyEnum.GAME_MODE gameMode, string action)
+    {
+        return "/" + Regex.Replace(gameMode.ToString(), "(?<!^)([A-Z])", "-$1").ToLower() + "/" + action;
+    }
+
+    // data: { Stages: [ { UserA: { Nickname, IsAi, Heroes: [ { Id, Index, Level, Hp, MaxHp, Position(열) } ] }, UserB: {...} } ... ], MicroCmds: [...] }
+    // 전투 화면을 열고, 화면의 부품들이 준비된 다음 프레임에 첫 스테이지를 세워 진행한다. 리플레이는 결과를 받지 않는다
+    public void StartBattle(MyEnum.GAME_MODE gameMode, JSONNode data, bool bReplay = false)
     {
         GameMode = gameMode;
         _jStages = data["Stages"];
         _wave = 0;
+        _bReplay = bReplay;
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.ShowPanel(MyEnum.PanelType.BattlePlay);
+        StartCoroutine(Play(data["MicroCmds"]));
+    }
+
+    IEnumerator Play(JSONNode jMicroCmds)
+    {
+        yield return null;
+        PlayTime.Value = 0;
         SetStage(_jStages[0]);
-        MonoBehaviourSingleton<BattleProgressManager>.Instance.Play(data["MicroCmds"]);
+        MonoBehaviourSingleton<BattleProgressManager>.Instance.Play(jMicroCmds);
     }
 
     public void GoToNextWave()
     {
         if (GoToNextWaveStart_Handler != null) GoToNextWaveStart_Handler();
-        _fieldHeroes.Clear();
         SetStage(_jStages[++_wave]);
         if (GoToNextWaveEnd_Handler != null) GoToNextWaveEnd_Handler();
     }
 
     void SetStage(JSONNode stageData)
     {
+        foreach (Hero hero in _fieldHeroes.Values)
+            Destroy(hero.gameObject);
+        _fieldHeroes.Clear();
         if (StartSetStage_Handler != null) StartSetStage_Handler(stageData);
 
         MyTeam = stageData["UserB"]["Nickname"].Value == MonoBehaviourSingleton<MyAccountInfo>.Instance.Nickname.Value ? "B" : "A";
@@ -81,10 +103,48 @@ public class BattleSceneManager : MonoBehaviourSingleton<BattleSceneManager>
         MyTeamNicknames = new List<string> { stageData["User" + MyTeam]["Nickname"].Value };
         EnemyTeamNicknames = new List<string> { stageData["User" + enemyTeam]["Nickname"].Value };
         AllEnemyIsAi = stageData["User" + enemyTeam]["IsAi"].AsBool;
-        PlayTime.Value = 0;
+
+        BattleMap battleMap = MonoBehaviourSingleton<BattleMap>.Instance;
+        foreach (string team in new[] { "A", "B" })
+        {
+            foreach (JSONNode jHero in stageData["User" + team]["Heroes"].Childs)
+            {
+                Hero hero = Instantiate(battleMap.HeroPrefab, battleMap.transform);
+                hero.Init(jHero, team == MyTeam ? MyEnum.ALLIANCE_TYPE.ME : MyEnum.ALLIANCE_TYPE.ENEMY, team + jHero["Position"].Value);
+                hero.SetPosition(hero.CurrentPos);
+            }
+        }
 
         if (CompleteSetStage_Handler != null) CompleteSetStage_Handler(stageData);
         if (UIShow_Handler != null) UIShow_Handler(true);
+    }
+
+    // 마지막 명령: 승패를 알리고 모드의 결과(보상)를 받아 결과 화면에 보인다. 결과는 로비의 모드 화면들이 읽도록 남긴다
+    public void EndBattle(bool win)
+    {
+        MonoBehaviourSingleton<Battle_Panel_Play>.Instance.ShowEffectMessage(win ? "{BattleResult_Win}" : "{BattleResult_Lose}", 2f);
+        if (_bReplay)
+            return;
+        MonoBehaviourSingleton<HTTPNetworkManager>.Instance.Request(GetRoute(GameMode, "end"), HTTPMethods.Post).TakeUntilDestroy(this).Subscribe(result =>
+        {
+            if (GameMode == MyEnum.GAME_MODE.Skirmish)
+                MonoBehaviourSingleton<MyAccountInfo>.Instance.LastSkirmishGameResult = result;
+            LoadScene.SetLastGameResultData(GameMode, result);
+            MonoBehaviourSingleton<PanelLayerManager>.Instance.ShowPanel(MyEnum.PanelType.BattleResult, null, result);
+        }, MonoBehaviourSingleton<HTTPNetworkManager>.Instance.ProcessRequestError);
+    }
+
+    // 전투 씬을 닫고 로비로: 전투 화면들이 사라지고, 승리 팝업이 있는 모드의 화면이 결과를 보인다
+    public void ExitBattle()
+    {
+        MonoBehaviourSingleton<BattleProgressManager>.Instance.Play(new JSONArray());
+        PanelLayerManager panelLayer = MonoBehaviourSingleton<PanelLayerManager>.Instance;
+        if (Battle_Panel_Result.IsCreated()) { panelLayer.RemovePanel(Battle_Panel_Result.Instance.gameObject); Destroy(Battle_Panel_Result.Instance.gameObject); }
+        if (Battle_Panel_Play.IsCreated()) { panelLayer.RemovePanel(Battle_Panel_Play.Instance.gameObject); Destroy(Battle_Panel_Play.Instance.gameObject); }
+        if (GameMode == MyEnum.GAME_MODE.Skirmish && SkirmishPanel.IsCreated())
+            SkirmishPanel.Instance.CheckResultPopup();
+        if (GameMode == MyEnum.GAME_MODE.GuildWar && GuildWarMapPanel.IsCreated())
+            GuildWarMapPanel.Instance.Init();
     }
 
     public Hero GetFieldHero(string pos, bool aliveOnly)

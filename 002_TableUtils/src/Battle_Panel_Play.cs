@@ -24,6 +24,7 @@ public class Battle_Panel_Play : MonoBehaviourSingleton<Battle_Panel_Play>
 
     public PausePanel PausePanel_;
     public TopButtons _topButtons;
+    public EffectMessage EffectMessagePrefab;
     public ReactiveProperty<bool> AutoMode = new ReactiveProperty<bool>(false);
 
     protected override void Awake()
@@ -43,8 +44,14 @@ public class Battle_Panel_Play : MonoBehaviourSingleton<Battle_Panel_Play>
         PausePanel_.ExitButton.OnClickAsObservable().TakeUntilDestroy(this).Subscribe(_ =>
         {
             Time.timeScale = 1f;
-            MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel();
+            MonoBehaviourSingleton<BattleSceneManager>.Instance.ExitBattle();
         });
         _topButtons.AutoButton.OnClickAsObservable().TakeUntilDestroy(this).Subscribe(_ => AutoMode.Value = !AutoMode.Value);
+    }
+
+    // 화면 가운데 잠시 떠오르는 알림 (승패 ...)
+    public void ShowEffectMessage(string message, float duration)
+    {
+        Instantiate(EffectMessagePrefab, transform).Init(CustomText.translateText(message), duration);
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 using SimpleJSON;
@@ -163,11 +162,10 @@ public class GameReadyPanel : MonoBehaviourSingleton<GameReadyPanel>
 
         JSONNode jParams = JSON.Parse(_jGameInfo.ToString());
         jParams["Heroes"] = GetSelectedHeroesJson();
-        string route = "/" + Regex.Replace(GameMode.ToString(), "(?<!^)([A-Z])", "-$1").ToLower() + "/start";
-        MonoBehaviourSingleton<HTTPNetworkManager>.Instance.Request(route, HTTPMethods.Post, jParams).TakeUntilDestroy(this).Subscribe(data =>
+        MonoBehaviourSingleton<HTTPNetworkManager>.Instance.Request(BattleSceneManager.GetRoute(GameMode, "start"), HTTPMethods.Post, jParams).TakeUntilDestroy(this).Subscribe(data =>
         {
             LoadScene.SetLastGameData(GameMode, _jGameInfo);
-            MonoBehaviourSingleton<BattleSceneManager>.Instance.StartBattle(GameMode, data);
+            MonoBehaviourSingleton<MyRoomInfo>.Instance.OnStartMatchSuccess(data);
         }, MonoBehaviourSingleton<HTTPNetworkManager>.Instance.ProcessRequestError);
     }
 

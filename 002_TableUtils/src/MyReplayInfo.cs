@@ -15,6 +15,6 @@ public class MyReplayInfo : MonoBehaviourSingleton<MyReplayInfo>
         else
             jBattle["Stages"].Add(data["Stage"]);
         jBattle["MicroCmds"] = data["MicroCmds"];
-        MonoBehaviourSingleton<BattleSceneManager>.Instance.StartBattle((MyEnum.GAME_MODE)Enum.Parse(typeof(MyEnum.GAME_MODE), data["RoomType"].Value), jBattle);
+        MonoBehaviourSingleton<BattleSceneManager>.Instance.StartBattle((MyEnum.GAME_MODE)Enum.Parse(typeof(MyEnum.GAME_MODE), data["RoomType"].Value), jBattle, true);
     }
 }

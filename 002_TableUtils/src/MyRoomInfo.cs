@@ -1,7 +1,7 @@
 using UniRx;
 using SimpleJSON;
 
-// 현재 게임 방 정보: 서버가 매치를 만들면 그 응답으로 채워진다.
+// 현재 게임 방 정보: 서버가 매치를 만들면 그 응답으로 채워지고, 그 방의 전투가 시작된다.
 public class MyRoomInfo : MonoBehaviourSingleton<MyRoomInfo>
 {
     public MyEnum.GAME_MODE GameMode { get; private set; }
@@ -24,6 +24,7 @@ public class MyRoomInfo : MonoBehaviourSingleton<MyRoomInfo>
         MoreThanOneAllyIsUser = userAllies > 1;
         if (jData.ContainsKey("PveGameIndex"))
             SetCurrentPveGameIndex(jData["PveGameIndex"].Value);
+        MonoBehaviourSingleton<BattleSceneManager>.Instance.StartBattle(GameMode, jData);
     }
 
     public void SetCurrentPveGameIndex(string pveGameIndex)

@@ -9,6 +9,8 @@ public class PanelLayerManager : MonoBehaviourSingleton<PanelLayerManager>
     private static readonly Dictionary<MyEnum.PanelType, string> _panelNames = new Dictionary<MyEnum.PanelType, string>
     {
         { MyEnum.PanelType.TranscendenceSuccess, "HeroTranscendenceSuccessPanel" },
+        { MyEnum.PanelType.BattlePlay, "Battle_Panel_Play" },
+        { MyEnum.PanelType.BattleResult, "Battle_Panel_Result" },
     };
 
     public static event Action<GameObject, bool> FocusHandler;

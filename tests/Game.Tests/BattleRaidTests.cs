@@ -49,23 +49,20 @@ public class BattleRaidTests
     [Fact]
     public void TheBossBarShowsTheBossTheBattleHoldsUntilItDies()
     {
-        var bossUI = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/Panel/BossUI"), MonoBehaviourSingleton<PanelLayerManager>.Instance.transform).GetComponent<BossUI>();
-        EngineLoop.Step();
-        var boss = new GameObject("Boss").AddComponent<Hero>();
-        boss.Init(JSON.Parse("{\"Id\":\"b1\",\"Index\":\"Hero002\",\"IsBoss\":true}"), MyEnum.ALLIANCE_TYPE.ENEMY);
         var battle = MonoBehaviourSingleton<BattleSceneManager>.Instance;
-        boss.SetPosition("B1");
         battle.StartBattle(MyEnum.GAME_MODE.Campaign, JSON.Parse(
-            "{\"Stages\":[{\"UserA\":{\"Nickname\":\"IamStove\"},\"UserB\":{\"Nickname\":\"Boss\",\"IsAi\":true}}],\"MicroCmds\":[{\"Time\":0.5,\"Cmd\":\"Die\",\"HeroId\":\"b1\"}]}"));
-        var bar = bossUI.GetComponentInChildren<BossUIBar>();
+            "{\"Stages\":[{\"UserA\":{\"Nickname\":\"IamStove\"},\"UserB\":{\"Nickname\":\"Boss\",\"IsAi\":true,\"Heroes\":[{\"Id\":\"b1\",\"Index\":\"Hero002\",\"IsBoss\":true,\"Position\":1}]}}],\"MicroCmds\":[{\"Time\":0.5,\"Cmd\":\"Die\",\"HeroId\":\"b1\"}]}"));
+        EngineLoop.Step();
+        var bar = MonoBehaviourSingleton<Battle_Panel_Play>.Instance.GetComponentInChildren<BossUIBar>();
+        var boss = battle.GetFieldHeroById("b1");
         Assert.Equal("{HeroName_Hero002}", bar._name.text);
         Assert.Same(boss, bar.Hero);
 
         EngineLoop.Advance(1f);
         Assert.True(boss.Death);
         Assert.Null(bar.Hero);
-        UnityEngine.Object.Destroy(bossUI.gameObject);
-        UnityEngine.Object.Destroy(boss.gameObject);
+        battle.ExitBattle();
+        EngineLoop.Step();
     }
 
     [Fact]
@@ -78,5 +75,42 @@ public class BattleRaidTests
         StepUntil(() => popup == null);
         Assert.Equal(MyEnum.GAME_MODE.Friend, MonoBehaviourSingleton<GameReadyPanel>.Instance.GameMode);
         Assert.True(MonoBehaviourSingleton<GameReadyPanel>.Instance.gameObject.activeInHierarchy);
+    }
+
+    // The start's answer is shown as the battle, its commands move the bars, and its end answer's rewards are the result.
+    [Fact]
+    public void AFriendlyMatchIsPlayedToItsResult()
+    {
+        var popup = Popup<FriendlyMatchPopup>("FriendlyMatchPopup", "Lancer");
+        Assert.True(EventSystem.Click(popup.StartMatchButton.gameObject));
+        var ready = MonoBehaviourSingleton<GameReadyPanel>.Instance;
+        StepUntil(() => popup == null);
+        EngineLoop.Step();
+        Assert.True(EventSystem.Click(ready.GetComponentsInChildren<GameReadyHeroIcon>().First().Button.gameObject));
+        Assert.True(EventSystem.Click(ready.GameStartButton_.gameObject));
+        StepUntil(() => Battle_Panel_Play.IsCreated() && Battle_Panel_Play.Instance.GetComponentsInChildren<HeroUIBar>().Length == 4);
+        EngineLoop.Step();
+        var play = Battle_Panel_Play.Instance;
+        Func<string, UI_HPBar> bar = name => play.GetComponentsInChildren<UI_HPBar>().SingleOrDefault(b => b._nameText.text == name);
+        Assert.Equal("1500/1500", bar("Arthur Lv.28")._hpText.text);
+        Assert.NotNull(bar("Lena Lv.45"));
+
+        EngineLoop.Advance(3.2f);
+        Assert.Equal(new[] { "IamStove", "Lancer" }, play.GetComponentsInChildren<GodHeroes>().Select(g => g.Nickname.text).ToArray());
+        Assert.Equal("600/1500", bar("Arthur Lv.28")._hpText.text);
+        Assert.Single(bar("Kai Lv.30").GetComponentInParent<HeroUIBar>()._buffList.GetComponentsInChildren<BattleSkillIcon>());
+
+        StepUntil(() => Battle_Panel_Result.IsCreated() && Battle_Panel_Result.Instance.isActiveAndEnabled);
+        Assert.Null(bar("Arthur Lv.28"));
+        Assert.Equal("800/1200", bar("Kai Lv.30")._hpText.text);
+        var result = Battle_Panel_Result.Instance;
+        Assert.Equal("Victory", result.ResultText.text);
+        Assert.Equal("200", result.RewardContainer.GetComponentInChildren<CurrencyRewardInBattleResult>().RewardText.text);
+        Assert.Equal("1", result.RewardContainer.GetComponentInChildren<BattleResultRewardItem>()._productIcon.Count.text);
+
+        Assert.True(EventSystem.Click(result._exitButton.gameObject));
+        EngineLoop.Step();
+        Assert.False(Battle_Panel_Play.IsCreated());
+        Assert.Same(ready.gameObject, MonoBehaviourSingleton<PanelLayerManager>.Instance.GetCurrentPanel());
     }
 }

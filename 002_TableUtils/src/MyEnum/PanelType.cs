@@ -2,6 +2,8 @@ namespace MyEnum
 {
     public enum PanelType
     {
+        BattlePlay,
+        BattleResult,
         ChallengeQuest,
         Collection,
         CombinationSystem,
