@@ -1,5 +1,6 @@
 // Part of the engine stand-in: what only a prefab holds, applied to a prefab built from its script (PrefabBuilder).
-// A prefab file is "<Resources>/<prefab path>.json": an object whose keys are paths of objects inside the prefab
+// A prefab file is "<Resources>/<prefab path>.json" ("<Resources>/Prefabs/<prefab path>.json" for a prefab loaded by a path
+// outside Prefabs/, as "MyPrefabs/MissionEvents/...", whose own .json would be read as its data): an object whose keys are paths of objects inside the prefab
 // ("" the root, "A/B" the child B of A; a segment that names no child but a field of the object's scripts follows
 // that field, as to a prefab asset it holds; an object not there is made blank). Each object's entry holds
 // "name", "active", "parent" (a path to move it under) and, by type name, a component (added when missing) with the
@@ -22,7 +23,7 @@ namespace UnityEngine
     {
         internal static void Apply(GameObject root, string path)
         {
-            string file = Resources.FindFile(path + ".json");
+            string file = Resources.FindFile((path.StartsWith("Prefabs/", StringComparison.OrdinalIgnoreCase) ? path : "Prefabs/" + path) + ".json");
             if (file == null) return;
             JsonObject doc;
             try { doc = JsonNode.Parse(System.IO.File.ReadAllText(file)) as JsonObject; }

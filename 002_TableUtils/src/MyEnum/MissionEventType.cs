@@ -6,5 +6,6 @@ namespace MyEnum
         Flame,
         RaidClear,
         Thanksgiving,
+        Type007,
     }
 }
