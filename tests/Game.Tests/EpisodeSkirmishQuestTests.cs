@@ -101,6 +101,7 @@ public class EpisodeSkirmishQuestTests
     [Fact]
     public void Newbie2QuestPanelReceivesAllRewards()
     {
+        Account.SetString("Newbie2QuestState", "Ready");   // as on a device that never started it
         MonoBehaviourSingleton<PanelLayerManager>.Instance.ShowPanel(MyEnum.PanelType.Newbie2Quest);
         EngineLoop.Step();
         var panel = MonoBehaviourSingleton<Newbie2QuestPanel>.Instance;
@@ -109,6 +110,10 @@ public class EpisodeSkirmishQuestTests
 
         Click(panel.AllRewardButton);
         StepUntil(() => Account.QuestInfo.Value["Newbie2"].Childs.First(q => q["Index"].Value == "N2Q1")["Rewarded"].AsBool);
+        Click(panel.StartPanelContainer.StartButton);
+        Assert.False(panel.StartPanelContainer.Container.activeSelf);
+        Click(panel.TabList.GetTabButton(1).Button);   // day 2
+        Assert.Equal(new[] { "Quest 3" }, panel.Newbie2QuestInfoButtonContainer.GetComponentsInChildren<QuestInfoButton>().Select(b => b.NameText.text));
         MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel();
     }
 

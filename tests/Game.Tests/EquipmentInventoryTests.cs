@@ -79,6 +79,36 @@ public class EquipmentInventoryTests
     }
 
     [Fact]
+    public void TheSetSortListsEachSetWithItsPieces()
+    {
+        var panel = OpenEquipmentList();
+        panel.EquipmentListSortDropdown.value = (int)MyEnum.EquipmentSortType.Set;
+        var set = panel.EquipmentSetListCustomLayout.GetUsingItemByIndex<AllEquipmentSetListItem>(0);
+        int pieces = Account.Equipments.Value.Values.Count(e => e["Index"].Value == "Eq001" || e["Index"].Value == "Eq002");
+        Assert.Equal("Dragon Set(" + pieces + ")", set.SetNameText.text);
+        Assert.Equal(pieces, set.EquipmentSetListCustomLayout.ItemCount);
+        panel.EquipmentListSortDropdown.value = 0;
+        UnityEngine.Object.Destroy(panel.gameObject);
+    }
+
+    [Fact]
+    public void SealCollectionFiltersTheSealsByColor()
+    {
+        var panel = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/Panel/EquipmentSealCollectionPanel"),
+            MonoBehaviourSingleton<PanelLayerManager>.Instance.transform).GetComponent<EquipmentSealCollectionPanel>();
+        EngineLoop.Step();
+        Func<string[]> shown = () => panel.GetComponentsInChildren<EquipmentSealCollectionItem>().Select(i => i.EquipmentSealName.text).ToArray();
+        Assert.Equal(new[] { "Seal 1", "Seal 2" }, shown());
+        var tabs = panel.FilterTabList.GetComponentsInChildren<TabButton>();
+        Assert.True(EventSystem.Click(tabs[2].gameObject));   // Blue
+        Assert.Equal(new[] { "Seal 2" }, shown());
+        Assert.True(EventSystem.Click(tabs[1].gameObject));   // Red
+        Assert.Equal(new[] { "Seal 1" }, shown());
+        UnityEngine.Object.Destroy(panel.gameObject);
+        EngineLoop.Step();
+    }
+
+    [Fact]
     public void MaxLevelRisesWithTranscendenceUpToTheLastGrade()
     {
         Assert.Equal(10, Util.GetMaxEquipmentLevel("0", "Mythic", MyEnum.EquipmentSlot.Weapon));

@@ -25,6 +25,8 @@ public class EventTests
         var account = MonoBehaviourSingleton<MyAccountInfo>.Instance;
         var panel = Open<MissionEventPanel>();
         var sub = panel.GetComponentInChildren<MissionEventType008_Panel>();
+        Assert.Equal(1, sub.GetComponent<CanvasGroup>().alpha);   // the first tab with a reward to receive is shown
+        Assert.Equal("{MissionEvent_Mission8_WinCount}", sub.ProgressCustomText.name);
         var items = sub.RewardContainer.GetComponentsInChildren<MissionEventType008_RewardItem>();
         Assert.Equal(new[] { "Win 5 battles", "Win 10 battles" }, items.Select(i => i.Desc.text));
         Assert.True(items[0].ReceiveRewardButton.interactable);
@@ -42,7 +44,10 @@ public class EventTests
     {
         var account = MonoBehaviourSingleton<MyAccountInfo>.Instance;
         var panel = Open<JobEventPanel>();
-        var world = panel.GetComponentInChildren<WorldJobEventSubPanelBase>();
+        var world = panel.GetComponentInChildren<WorldJobEventSubPanel>();
+        Assert.IsType<TabButtonAlarm>(panel.VerticalTabList.GetSelectedTabButton());
+        Assert.Equal("te4", panel.VerticalTabList.GetSelectedTabButtonEventValue());   // the job event, whose reward waits
+        Assert.Equal(3, world.GetComponentsInChildren<WorldJobRankRewardItem>().Length);
         Assert.Equal("Rebuild", world.WorldJobEventName.text);
         Assert.Contains(world.GetComponentsInChildren<WorldJobListItem>(), i => i.Name.text == "World Job 1" && i.Count.text == "2/10");
         var job = panel.GetComponentsInChildren<JobListItem>().First(i => i.Name.text == "Hunt 3 wolves");
@@ -51,6 +56,25 @@ public class EventTests
         Assert.True(EventSystem.Click(job.ReceiveRewardButton.gameObject));
         StepUntil(() => account.GetJobEventDataByJobInfoIndex("Job1")["UsedCount"].AsInt == 3);
         Assert.False(Util.CheckJobRewardEnabled("Job1"));
+        Object.Destroy(panel.gameObject);
+        EngineLoop.Step();
+    }
+
+    [Fact]
+    public void MissionEventTabsShowTheSevenDaysAndTheBattleflagEvents()
+    {
+        var panel = Open<MissionEventPanel>();
+        var tabs = panel.VerticalTabList;
+        Assert.True(EventSystem.Click(tabs.GetTabButton(tabs.GetIndexByEventValue("te5")).gameObject));
+        var days = panel.GetComponentInChildren<MissionEventType007_Panel>();
+        Assert.Equal(1, days.GetComponent<CanvasGroup>().alpha);
+        Assert.Equal(new[] { "Win 3 battles", "Log in" }, days.CustomLayoutManager_.ItemContainer.GetComponentsInChildren<MissionEventType007_RewardItem>().Select(i => i.Desc.text));
+        Assert.True(EventSystem.Click(days.TabList_.GetTabButton(1).gameObject));   // day 2
+        Assert.Equal(new[] { "Summon a hero" }, days.CustomLayoutManager_.ItemContainer.GetComponentsInChildren<MissionEventType007_RewardItem>().Select(i => i.Desc.text));
+
+        var flags = panel.GetComponentInChildren<MissionEventBattleflagPanel>();
+        Assert.Equal(new[] { "4/6", "1/2" }, flags.ItemContainer.Select(c => c.GetComponentInChildren<MissionEventBattleflagItem>().Count.text));
+        Assert.Equal("1/4", flags.MissionEventBattleflagProgressItem_.ProgressText.text);   // one flag raised of four
         Object.Destroy(panel.gameObject);
         EngineLoop.Step();
     }

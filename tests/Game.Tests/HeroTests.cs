@@ -53,8 +53,6 @@ public class HeroTests
         MonoBehaviourSingleton<PanelLayerManager>.Instance.ShowPanel(MyEnum.PanelType.CombinationSystem);
         EngineLoop.Step();
         var panel = MonoBehaviourSingleton<CombinationSystemPanel>.Instance;
-        panel.OnClickTab("Piece"); // the tab list's changed function
-        EngineLoop.Step();
         var items = panel.GetComponentsInChildren<CombinationSystemItem>().Where(i => i.CombinationSystemTableInfo.Count > 0).ToList();
         Assert.Equal(new[] { "Comb1", "Comb2" }, items.Select(i => i.CombinationSystemTableInfo["Index"].Value));
         Assert.True(items[0].Alarm.activeSelf);
