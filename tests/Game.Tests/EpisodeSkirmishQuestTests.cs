@@ -112,8 +112,12 @@ public class EpisodeSkirmishQuestTests
         StepUntil(() => Account.QuestInfo.Value["Newbie2"].Childs.First(q => q["Index"].Value == "N2Q1")["Rewarded"].AsBool);
         Click(panel.StartPanelContainer.StartButton);
         Assert.False(panel.StartPanelContainer.Container.activeSelf);
-        Click(panel.TabList.GetTabButton(1).Button);   // day 2
-        Assert.Equal(new[] { "Quest 3" }, panel.Newbie2QuestInfoButtonContainer.GetComponentsInChildren<QuestInfoButton>().Select(b => b.NameText.text));
+        int messages = Object.FindObjectsOfType<MessageWindow>().Length;
+        Click(panel.TabList.GetTabButton(1).Button);   // day 2 is not open yet: its tab is locked
+        Assert.True(((TabButtonNewbieQuest)panel.TabList.GetTabButton(1)).LockContainer.activeSelf);
+        Assert.Equal(messages + 1, Object.FindObjectsOfType<MessageWindow>().Length);
+        Assert.Equal(new[] { "Quest 2", "Quest 1" }, panel.Newbie2QuestInfoButtonContainer.GetComponentsInChildren<QuestInfoButton>().Select(b => b.NameText.text));
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel();
         MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel();
     }
 
