@@ -49,7 +49,7 @@ namespace UnityEngine
         public static string productName { get; set; } = "Game";
         public static string companyName { get; set; } = "Company";
         public static string unityVersion => "2017.4.0f1";
-        public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.Korean;
+        public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static int targetFrameRate { get; set; } = -1;
         public static bool runInBackground { get; set; }
