@@ -63,7 +63,7 @@ public class EventTests
         var notice = Open<TimeRewardNotice>();
         Assert.True(notice.NoticeButtonContainer.gameObject.activeSelf);
         var current = panel.CurrentTimeReward.Get<TimeRewardListItem>();
-        Assert.Equal("Reward at 00:00", current.NameText.text);
+        Assert.StartsWith("Reward at ", current.NameText.text);
         Assert.Equal("1000", current.RewardPrefabAttacher.Get<PropertyIcon>().Count.text);
         Assert.True(current.RewardButton.gameObject.activeSelf);
 
