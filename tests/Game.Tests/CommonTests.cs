@@ -64,7 +64,7 @@ public class CommonTests
         Assert.Equal("x500", shown[0].Count.text);
         Assert.Equal("You got", popup.Message.text);
 
-        var info = JSON.Parse("{\"Time\":\"2024-05-01T00:00:00\",\"Customs\":{\"Maintenance_Korean_Title\":\"Maintenance\",\"MaintenanceKorean_To\":\"2024-05-01T02:00:00\"}}");
+        var info = JSON.Parse("{\"Time\":\"2024-05-01T00:00:00\",\"Customs\":{\"Maintenance_English_Title\":\"Maintenance\",\"MaintenanceKorean_To\":\"2024-05-01T02:00:00\"}}");
         var maintenance = Popup<WorldMaintenancePopup>("WorldMaintenancePopup", info, null);
         Assert.Equal("Maintenance", maintenance.Title.text);
         Assert.Equal("2024-05-01 00:00:00", maintenance.ServerTime.text);

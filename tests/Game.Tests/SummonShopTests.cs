@@ -36,7 +36,7 @@ public class SummonShopTests
     {
         GameSession.Await(Network.GetSummonTemple_AsObservable());
         var panel = ScenePanel<SummonTemplePanel>();
-        Assert.Equal(new[] { "SummonTemple_Tab_Hero", "SummonTemple_Tab_Equipment" }, panel.TabList._tabButtonList.Select(t => t.Text.text));
+        Assert.Equal(new[] { "Heroes", "Equipment" }, panel.TabList._tabButtonList.Select(t => t.Text.text));
         Assert.IsType<TabButtonSummonTemple>(panel.TabList.GetTabButton(0));
         Assert.Equal("12", panel.SummonTempleMileageReward_.MileageText.text);
         var single = panel.SummonButtonGroupTileList.GetComponentInChildren<SummonButton>();

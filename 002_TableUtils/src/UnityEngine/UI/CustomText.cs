@@ -10,6 +10,13 @@ namespace UnityEngine.UI
 
         private string _format;
 
+        // 대입한 문자열의 {Key} 도 번역됨 (text = "{GuildSecession}")
+        public override string text
+        {
+            get { return base.text; }
+            set { base.text = translateText(value); }
+        }
+
         public void SetText(string text, params object[] args)
         {
             _format = text ?? string.Empty;
