@@ -121,7 +121,7 @@ public class EquipmentInventoryTests
         EngineLoop.Step();
         var select = MonoBehaviourSingleton<DialogManager>.Instance.GetPopupWindow("EquipmentBatchSelectPopup").GetComponentInChildren<EquipmentBatchSelectPopup>();
         Assert.True(EventSystem.Click(select.ConfirmButton.gameObject));
-        Assert.Equal("Selected Equipment Count 1", panel.EquipmentContainer.SelectedCountText.text);
+        Assert.Equal("Selected 1", panel.EquipmentContainer.SelectedCountText.text);
         Assert.True(EventSystem.Click(panel.EquipmentContainer.WithDrawButton.gameObject));
         StepUntil(() => Account.Equipments.Value.ContainsKey("e7"));
         Assert.Equal(0, Account.EquipmentSubInventory.GetDataCount(1));
@@ -129,7 +129,7 @@ public class EquipmentInventoryTests
 
         // jungle maps: sell all of the checked difficulties and grades
         var sell = Popup<JungleMapBatchSellPopup>("JungleMapBatchSellPopup");
-        Assert.Equal("Number Of Total 1", sell.DescText.text);
+        Assert.Equal("Total 1", sell.DescText.text);
         Assert.True(EventSystem.Click(sell.BatchSellButton.gameObject));
         StepUntil(() => !Account.InventoryJungleMaps.Value.ContainsKey("j1"));
         Assert.NotNull(MonoBehaviourSingleton<DialogManager>.Instance.GetPopupWindow("CommonRewardSimplePopup"));

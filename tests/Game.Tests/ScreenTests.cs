@@ -26,6 +26,6 @@ public class ScreenTests
     {
         var text = new GameObject("Text").AddComponent<CustomText>();
         text.SetText("{AttendanceShop_LeftTime_NextReward}", "3h");
-        Assert.Equal("Attendance Shop Left Time Next Reward 3h", text.text);
+        Assert.Equal("Next reward in 3h", text.text);
     }
 }
