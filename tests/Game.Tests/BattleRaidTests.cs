@@ -40,6 +40,7 @@ public class BattleRaidTests
         var popup = Popup<RaidPartyInvitesReceivePopup>("RaidPartyInvitesReceivePopup");
         RaidPartyInvitesReceiveListItem item = null;
         StepUntil(() => (item = popup.GetComponentsInChildren<RaidPartyInvitesReceiveListItem>().FirstOrDefault(i => i.NicknameText.text == "Lancer")) != null);
+        Assert.Equal("Dragon Raid", item.RaidNameText.text);   // act 1's raid, step 1
 
         Assert.True(EventSystem.Click(item.AcceptButton.gameObject));
         Assert.False(RaidManager.Instance.IsAleadyInvite(MyEnum.RaidPartyInviteType.Accept, "Lancer"));
