@@ -38,6 +38,12 @@ public class HeroTests
         Assert.True(EventSystem.Click(board.WriteButton.gameObject));
         EngineLoop.Step();
         var write = Object.FindObjectsOfType<HeroRatingBoardWritePopup>().Single();
+        EventSystem.Type(write.InputFieldContent.gameObject, "Strong hack");   // a banned word is refused
+        Assert.True(EventSystem.Click(write.ConfirmButton.gameObject));
+        var refused = Object.FindObjectsOfType<MessageWindow>().Single();
+        Assert.Equal("The review contains a banned word: hack", refused.MessageText.text);
+        Object.Destroy(refused.gameObject);
+        write.InputFieldContent.text = string.Empty;
         EventSystem.Type(write.InputFieldContent.gameObject, "Strong hero");
         Assert.True(EventSystem.Click(write.ConfirmButton.gameObject));
         for (int i = 0; i < 500 && write != null; i++) Frames(1);
