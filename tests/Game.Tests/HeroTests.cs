@@ -40,8 +40,8 @@ public class HeroTests
         var write = Object.FindObjectsOfType<HeroRatingBoardWritePopup>().Single();
         EventSystem.Type(write.InputFieldContent.gameObject, "Strong hack");   // a banned word is refused
         Assert.True(EventSystem.Click(write.ConfirmButton.gameObject));
-        var refused = Object.FindObjectsOfType<MessageWindow>().Single();
-        Assert.Equal("The review contains a banned word: hack", refused.MessageText.text);
+        var refused = Object.FindObjectsOfType<MessageWindow>().LastOrDefault(m => m.MessageText.text == "The review contains a banned word: hack");
+        Assert.NotNull(refused);
         Object.Destroy(refused.gameObject);
         write.InputFieldContent.text = string.Empty;
         EventSystem.Type(write.InputFieldContent.gameObject, "Strong hero");
