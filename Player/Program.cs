@@ -48,7 +48,6 @@ public class Player
     public bool Start()
     {
         if (Environment.GetEnvironmentVariable("GAME_SERVER_URL") == null) StartServer();
-        Application.systemLanguage = SystemLanguage.English;   // the device's language: the game reads its translations
         var events = new GameObject("EventSystem");
         events.AddComponent<EventSystem>();
         if (Game.GetType("CustomEventSystem") != null) events.AddComponent(Game.GetType("CustomEventSystem"));
