@@ -91,9 +91,16 @@ namespace UnityEngine
         {
             foreach (Component c in m_Components)
                 if (!c.m_Destroyed && type.IsInstanceOfType(c)) return c;
-            if ((m_BuildOnDemand || m_PrefabAsset) && !m_Destroyed && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
+            if ((m_BuildOnDemand || m_PrefabAsset) && !m_Destroyed && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !HoldsOtherScript(type))
                 return PrefabBuilder.AddBuilt(this, type);
             return null;
+        }
+        // A screen's script (a ...Window, ...Panel or ...Popup) is the root of its own prefab, never a part built onto another object.
+        bool HoldsOtherScript(Type type)
+        {
+            if (!typeof(MonoBehaviour).IsAssignableFrom(type) || Cloner.IsEngineType(type) || !(type.Name.EndsWith("Window") || type.Name.EndsWith("Panel") || type.Name.EndsWith("Popup"))) return false;
+            foreach (Component c in m_Components) if (c is MonoBehaviour && !Cloner.IsEngineType(c.GetType())) return true;
+            return false;
         }
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(string type)
