@@ -2,5 +2,7 @@ namespace MyEnum
 {
     public enum FriendModeType
     {
+        Arena,
+        RandomArena,
     }
 }
