@@ -1,7 +1,8 @@
 // Part of the engine stand-in: what only a prefab holds, applied to a prefab built from its script (PrefabBuilder).
 // A prefab file is "<Resources>/<prefab path>.json": an object whose keys are paths of objects inside the prefab
 // ("" the root, "A/B" the child B of A; a segment that names no child but a field of the object's scripts follows
-// that field, as to a prefab asset it holds; an object not there is made blank). Each object's entry holds
+// that field, as to a prefab asset it holds, and into an array's element by its index or a [Serializable] group's
+// field, as "Packages/0/BuyButton"; an object not there is made blank). Each object's entry holds
 // "name", "active", "parent" (a path to move it under) and, by type name, a component (added when missing) with the
 // values of its fields or properties. A value is a number, string or bool; "@path" an object of the prefab (or the
 // component of the field's type on it); an array (a number: its length, new elements built as the builder builds
@@ -64,11 +65,18 @@ namespace UnityEngine
         {
             GameObject go = root;
             if (string.IsNullOrEmpty(path)) return go;
-            foreach (string segment in path.Split('/'))
+            object group = null;   // a field's array or [Serializable] group that the next segment (an index or a field) goes into
+            string[] segments = path.Split('/');
+            for (int i = 0; i < segments.Length; i++)
             {
+                string segment = segments[i];
                 GameObject next = null;
-                foreach (Transform t in go.transform.m_Children) if (t.m_GameObject.m_Name == segment) { next = t.m_GameObject; break; }
-                if (next == null) next = FieldObject(go, segment);
+                object value = group != null ? Member(group, segment) : null;
+                if (group == null) foreach (Transform t in go.transform.m_Children) if (t.m_GameObject.m_Name == segment) { next = t.m_GameObject; break; }
+                if (next == null && group == null) value = FieldValue(go, segment);
+                if (next == null) next = value as GameObject ?? (value as Component)?.m_GameObject;
+                group = next == null && i < segments.Length - 1 && (value is IList || value != null && !(value is Object) && !(value is string) && !value.GetType().IsPrimitive) ? value : null;
+                if (group != null) continue;
                 if (next == null)
                 {
                     if (!create) return null;
@@ -78,17 +86,20 @@ namespace UnityEngine
             }
             return go;
         }
-        static GameObject FieldObject(GameObject go, string name)
+        static object FieldValue(GameObject go, string name)
         {
             foreach (Component c in go.m_Components)
             {
                 FieldInfo f = FindField(c.GetType(), name);
-                if (f == null) continue;
-                object v = f.GetValue(c);
-                if (v is GameObject g) return g;
-                if (v is Component x) return x.m_GameObject;
+                object v = f?.GetValue(c);
+                if (v != null) return v;
             }
             return null;
+        }
+        static object Member(object group, string name)
+        {
+            if (group is IList list) return int.TryParse(name, out int i) && i >= 0 && i < list.Count ? list[i] : null;
+            return FindField(group.GetType(), name)?.GetValue(group);
         }
 
         static FieldInfo FindField(Type type, string name)

@@ -73,10 +73,47 @@ public class BattleRaidTests
     {
         var popup = Popup<FriendlyMatchPopup>("FriendlyMatchPopup", "Lancer");
         Assert.Equal("Lancer", popup.NicknameInputField.text);
+        // each mode's toggle is named by its mode, which the choice saves
+        Assert.Equal(new[] { "RandomArena", "Arena" }, new[] { popup.RandomArenaToggle.name, popup.ArenaToggle.name });
+        popup.ArenaToggle.isOn = true;
+        Assert.Equal("Arena", MonoBehaviourSingleton<MyAccountInfo>.Instance.GetString("Setting_FriendModeType"));
+        Assert.False(popup.RandomArenaToggle.isOn);
+        popup.RandomArenaToggle.isOn = true;
+        Assert.Equal("RandomArena", MonoBehaviourSingleton<MyAccountInfo>.Instance.GetString("Setting_FriendModeType"));
 
         Assert.True(EventSystem.Click(popup.StartMatchButton.gameObject));
         StepUntil(() => popup == null);
         Assert.Equal(MyEnum.GAME_MODE.Friend, MonoBehaviourSingleton<GameReadyPanel>.Instance.GameMode);
         Assert.True(MonoBehaviourSingleton<GameReadyPanel>.Instance.gameObject.activeInHierarchy);
+    }
+
+    [Fact]
+    public void TheRaidStaminaPlusButtonChargesStaminaForGems()
+    {
+        var info = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/Panel/RaidStaminaInfo"), MonoBehaviourSingleton<PanelLayerManager>.Instance.transform).GetComponent<RaidStaminaInfo>();
+        EngineLoop.Step();
+        Assert.True(EventSystem.Click(info.PlusButton.gameObject));   // wired in the prefab to OnClick
+        var confirm = UnityEngine.Object.FindObjectsOfType<CostConfirmPopup>().Single(p => p.gameObject.activeInHierarchy);
+        var cost = confirm.ConfirmCostButtonAttacher.Get<CostButton>();
+        Assert.Equal("50", cost.CostText.text);
+        Assert.True(EventSystem.Click(cost.gameObject));
+        StepUntil(() => MonoBehaviourSingleton<MyAccountInfo>.Instance.RaidStamina.Value == 10);
+        Assert.StartsWith("10<", info.StaminaText.text);
+        UnityEngine.Object.Destroy(info.gameObject);
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
+    }
+
+    [Fact]
+    public void TheMagicTowerRankingListsTheRanksAndMyRecord()
+    {
+        var popup = Popup<MagicTowerRankingListPopup>("MagicTowerRankingListPopup");
+        StepUntil(() => popup.MagicTowerRankingList.ItemCount == 2);
+        Assert.Equal("Sage", popup.MagicTowerRankingList.GetComponentInChildren<MagicTowerRankingListItem>().NameText.text);
+        StepUntil(() => MonoBehaviourSingleton<MagicTowerPanel>.Instance.MagicTowerData["Floor"].AsInt == 12);
+        Assert.True(EventSystem.Click(popup.TabList.GetTabButton(1).Button.gameObject));   // the friends' tab, then back
+        Assert.True(EventSystem.Click(popup.TabList.GetTabButton(0).Button.gameObject));
+        Assert.True(popup.MyRankingContainer.activeSelf);
+        Assert.Equal("IamStove", popup.MyNicknameText.text);
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
     }
 }

@@ -54,9 +54,17 @@ public class EpisodeSkirmishQuestTests
         Assert.Equal("12/10", status.CanReceiveText.text);
         Assert.True(status.ReceiveRewardsButton.gameObject.activeSelf);
 
-        status.OnClickReceiveRewards();
+        Click(status.ReceiveRewardsButton);   // wired in the prefab to OnClickReceiveRewards
         StepUntil(() => EpisodeManager.GetEpisodeData("Episode1", "Normal")["UsedEpisodePoint"].AsInt == 10);
         Assert.Contains(Object.FindObjectsOfType<CommonRewardSimplePopup>(), p => p.gameObject.activeInHierarchy);
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
+
+        // the next reward is not yet reached: its gauge's frame shows, the status stays, the list opens
+        Assert.True(status.gameObject.activeInHierarchy && status.CannotReceiveStatus.gameObject.activeInHierarchy);
+        Assert.Equal("12/20", status.CannotReceiveText.text);
+        Click(status.DisplayRewardsButton);
+        var list = Object.FindObjectsOfType<EpisodeRewardsListPopup>().Single(p => p.gameObject.activeInHierarchy);
+        Assert.Equal(new[] { "20", "10" }, list.Content.GetComponentsInChildren<CampaignRewardsListItem>().Select(i => i.RequirePointText.text));
         MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
         MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel();
     }
@@ -64,9 +72,14 @@ public class EpisodeSkirmishQuestTests
     [Fact]
     public void ChallengeQuestChapterListsTheQuestsAndReceivesAReward()
     {
-        // The pack item's button opens the chapter popup with the pack and its current chapter.
-        var window = MonoBehaviourSingleton<DialogManager>.Instance.CreatePopup("ChallengeQuestChapterPopup", "{ChallengeQuestPackChapterTitle}", new object[] { "Pack1", 1 });
+        // The panel shows the pack with its chapter rewards (each icon with its "Completed" mark); the pack's button opens the chapter.
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.ShowPanel(MyEnum.PanelType.ChallengeQuest);
         EngineLoop.Step();
+        var pack = MonoBehaviourSingleton<ChallengeQuestPanel>.Instance.GetComponentsInChildren<ChallengeQuestPackItem>().Single();
+        Assert.Equal("0/2", pack.SequenceProgressText.text);
+        Assert.False(pack.RewardContainer.GetChild(0).Find("Completed").gameObject.activeSelf);
+        Click(pack.Button);
+        var window = MonoBehaviourSingleton<DialogManager>.Instance.GetPopupWindow("ChallengeQuestChapterPopup");
         var quests = window.GetComponentsInChildren<ChallengeQuestItem>().Where(i => i.gameObject.activeInHierarchy).ToList();
         Assert.Equal(2, quests.Count);
         Assert.True(quests[0].ReceiveRewardButton.gameObject.activeSelf);   // CQ1 is done, not yet rewarded
@@ -76,6 +89,7 @@ public class EpisodeSkirmishQuestTests
         StepUntil(() => Account.ChallengeQuestDatas.GetQuestData("CQ1").IsRewarded);
         Assert.Contains(Object.FindObjectsOfType<CommonRewardSimplePopup>(), p => p.gameObject.activeInHierarchy);
         MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel();
     }
 
     [Fact]
@@ -85,9 +99,26 @@ public class EpisodeSkirmishQuestTests
         var go = Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/Panel/SkirmishPanel"), MonoBehaviourSingleton<PanelLayerManager>.Instance.transform);
         EngineLoop.Step();
         var panel = go.GetComponent<SkirmishPanel>();
+        panel.OnEnableAfter_ByPanelLayerManager();   // as the panel layer does once the panel is shown
+        StepUntil(() => panel.AddCountButton.gameObject.activeSelf && panel.OpponentInfo_[0].gameObject.activeSelf);   // all five tries are used
         Assert.Equal(0, Account.SkirmishInfo.Value["DailyResetCount"].AsInt);
+        Assert.Equal(5, panel.DefenceHeroIcon.Length);
+        Assert.Equal(2, panel.DefenceHeroIcon.Count(i => i.gameObject.activeSelf));
 
-        panel.OnClickAddCount();   // the add-count button
+        // an opponent's attack button with no try left offers to add tries; the history button lists the battles
+        Click(panel.OpponentInfo_[0].transform.Find("AttackButton").GetComponent<UnityEngine.UI.ExtendButton>());
+        Assert.Contains(Object.FindObjectsOfType<MessageWindow>(), m => m.gameObject.activeInHierarchy);
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
+        Click(go.transform.Find("HistoryButton").GetComponent<UnityEngine.UI.ExtendButton>());
+        Assert.Equal("Rogue", Object.FindObjectsOfType<SkirmishHistoryListPopup>().Single().GetComponentInChildren<SkirmishHistoryListItem>().Nickname.text);
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
+        Click(panel.RankInfo.ShowRaningButton);   // the ranking's first tab requests the ranks
+        var ranking = Object.FindObjectsOfType<SkirmishRankingListPopup>().Single();
+        StepUntil(() => ranking.RankingList.ItemCount == 3);
+        Assert.Equal("Sage", ranking.RankingList.GetComponentInChildren<SkirmishRankingListItem>().NameText.text);
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
+
+        Click(panel.AddCountButton);
         EngineLoop.Step();
         var confirm = Object.FindObjectsOfType<CostConfirmPopup>().Single(p => p.gameObject.activeInHierarchy);
         Assert.Equal("50", confirm.ConfirmCostButtonAttacher.Get<CostButton>().CostText.text);

@@ -142,4 +142,21 @@ public class EquipmentInventoryTests
         Assert.True(EventSystem.Click(piece.Button.gameObject));
         Assert.Equal("Arthur Piece", UnityEngine.Object.FindObjectOfType<TooltipPiece>().Name.text);
     }
+
+    [Fact]
+    public void SelectBoxMarksThePickedRewardAndAsksToConfirmIt()
+    {
+        var popup = Popup<SelectBoxPopup>("SelectBoxPopup", MyEnum.SelectBoxPopupType.Income, "p1", "SelectBox1", null);
+        var items = popup.Container.GetComponentsInChildren<PropertyIconAndName>();
+        Assert.Equal(3, items.Length);
+        Assert.Single(items, i => i.transform.Find("Recommended").gameObject.activeSelf);
+        Assert.True(EventSystem.Click(items[1].gameObject));
+        Assert.Equal(new[] { false, true, false }, items.Select(i => i.transform.Find("Selected").gameObject.activeSelf));
+        Assert.Equal(items[1].GetPropertyIcon()._productIndex, popup._SelectedPropertyIconAndName.GetPropertyIcon()._productIndex);
+
+        Assert.True(EventSystem.Click(popup.SelectItemButton.gameObject));
+        EngineLoop.Step();
+        Assert.NotNull(MonoBehaviourSingleton<DialogManager>.Instance.GetPopupWindow("PropertyIconConfirmPopup"));
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
+    }
 }

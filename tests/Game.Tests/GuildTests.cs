@@ -107,4 +107,44 @@ public class GuildTests
         Assert.False(viceMaster.IsRoleAuthorityMoreThan(MyEnum.GuildMemberRoleType.Master));
         Assert.False(guild.GetGuildMemberInfo("Mage").IsRoleAuthorityMoreThan(MyEnum.GuildMemberRoleType.ViceMaster));
     }
+
+    [Fact]
+    public void GuildWarAutoSelectFillsTheTeamSlotsAndSavesTheTeams()
+    {
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.ShowPanel(MyEnum.PanelType.GuildWarGameReady);
+        EngineLoop.Step();
+        var panel = MonoBehaviourSingleton<GuildWarGameReadyPanel>.Instance;
+        Assert.True(panel.SelectedHeroList.CanAdd(29));   // ten teams of three slots, each under its team's SlotContainer
+        Assert.False(panel.SelectedHeroList.CanAdd(30));
+
+        Assert.True(EventSystem.Click(panel.AutoSelectHeroButton.gameObject));
+        StepUntil(() => panel.SelectedHeroList.SelectedHeroCount.Value == 4);   // one hero of each kind: four of the six
+        var teams = panel.SelectedHeroList.GetTeams();
+        Assert.Equal(3, teams[0]["Heroes"].Count);
+        Assert.Equal(1, teams[1]["Heroes"].Count);
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel();
+    }
+
+    [Fact]
+    public void GuildRankingTabsListThisAndLastWeeksRanks()
+    {
+        var popup = Popup<GuildRankingPopup>("GuildRankingPopup");
+        StepUntil(() => popup.ThisWeekRankingTileList.ItemCount == 3);
+        Assert.True(popup.ThisWeekRankingContainer.activeInHierarchy);
+        Assert.True(EventSystem.Click(popup.TabList.GetTabButton(1).Button.gameObject));
+        StepUntil(() => popup.MyLastWeekGuildRankingListItem.gameObject.activeSelf);
+        Assert.False(popup.ThisWeekRankingContainer.activeInHierarchy);
+        Assert.Equal("2300", popup.MyLastWeekGuildRankingListItem.PointText.text);   // our guild's row of last week
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
+
+        // the mark select lists the marks of the picked tab, and confirms the selected one
+        JSONNode chosen = null;
+        var marks = Popup<GuildMarkIconSelectPopup>("GuildMarkIconSelectPopup", (Action<JSONNode>)(mark => chosen = mark));
+        Assert.True(EventSystem.Click(marks.TabList.GetTabButton(1).Button.gameObject));
+        Assert.Equal(2, marks.GuildMarkIconTileList.ItemCount);
+        Assert.True(EventSystem.Click(marks.GuildMarkIconTileList.GetComponentInChildren<GuildMarkIconListItem>().Button.gameObject));
+        Assert.True(EventSystem.Click(marks.ConfirmButton.gameObject));
+        Assert.Equal("Mark4", chosen["Index"].Value);
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
+    }
 }

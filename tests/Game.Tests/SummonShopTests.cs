@@ -52,6 +52,11 @@ public class SummonShopTests
         Assert.Contains(notice.Container.GetComponentsInChildren<CustomText>(), t => t.text == "{SummonTempleTimeEventName_SummonTempleMileageMultiply}");
         var next = Popup<NextSummonTempleHeroPopup>("NextSummonTempleHeroPopup", "SummonEvent1");
         Assert.Equal(new[] { "Arthur", "Lena" }, next.GetComponentsInChildren<SummonHeroItem>().Select(i => i.HeroName.text));
+
+        // the Equipment tab reaches the panel's OnClickTab: it lists the equipment summons for gold
+        Click(panel.TabList.GetTabButton(1).Button);
+        Assert.Equal("10,000", panel.SummonButtonGroupTileList.GetComponentInChildren<SummonButton>().CostButton.CostText.text);
+        Click(panel.TabList.GetTabButton(0).Button);
     }
 
     [Fact]
@@ -76,10 +81,17 @@ public class SummonShopTests
 
         var monthly = Popup<MonthlyShopPopup>("MonthlyShopPopup");
         Assert.Equal(new[] { "Monthly Gems", "Monthly Stamina", "Monthly Gold" }, monthly.PackageContainer.Select(p => p.PackageName.text));
+        Assert.False(monthly.PackageContainer[0].ReserveContainer.ReserveButton.gameObject.activeInHierarchy);   // nothing bought: no reserve
         Click(monthly.PackageContainer[0].BuyButton);
         StepUntil(() => Account.MonthlyShopInfo.Value["PackagePurchases"].Count > 0);
         StepUntil(() => monthly.PackageContainer[0].ReceiveRewardButton.gameObject.activeSelf);
         Assert.False(monthly.PackageContainer[0].BuyButton.gameObject.activeSelf);
+        // once a package is bought it can be reserved; once reserved, the other packages' reserve hides
+        Assert.True(monthly.PackageContainer[0].ReserveContainer.ReserveButton.gameObject.activeInHierarchy);
+        Click(monthly.PackageContainer[0].ReserveContainer.ReserveButton);
+        StepUntil(() => monthly.PackageContainer[0].ReserveContainer.ReservedTitle.activeInHierarchy);
+        Assert.False(monthly.PackageContainer[0].ReserveContainer.ReserveButton.gameObject.activeInHierarchy);
+        Assert.False(monthly.PackageContainer[1].ReserveContainer.ReserveButton.gameObject.activeInHierarchy);
 
         // a cost or a ticket: the cost button runs the purchase it was given
         bool paid = false;
