@@ -9,7 +9,7 @@ public class HeroData
 {
     public class Stat_
     {
-        private static readonly string[] Keys = { "Hp", "Atk", "Spd", "MpSpd", "CriProbability", "CriTimes", "DamageReduceRate", "VampiricRate", "BlockProbability", "BlockRate", "DirectHitProbability", "DirectHitTimes" };
+        public static readonly string[] Keys = { "Hp", "Atk", "Spd", "MpSpd", "CriProbability", "CriTimes", "DamageReduceRate", "VampiricRate", "BlockProbability", "BlockRate", "DirectHitProbability", "DirectHitTimes" };
         private readonly double[] _values = new double[Keys.Length];
 
         public int Hp { get { return (int)_values[0]; } }
