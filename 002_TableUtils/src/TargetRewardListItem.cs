@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class TargetRewardListItem : MonoBehaviour
+{
+    public ExtendButton SelectButton;
+    public PropertyIcon RewardIcon;
+    public GameObject Selected;
+}
