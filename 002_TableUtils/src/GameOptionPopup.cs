@@ -47,11 +47,6 @@ public class GameOptionPopup : PopupBase
         });
     }
 
-    void OnDestroy()
-    {
-        MonoBehaviourSingleton<UTNotificationsManager>.Instance.RefreshAllNotifications();
-    }
-
     private void UpdateButtons()
     {
         bool isOn = MonoBehaviourSingleton<MyAccountInfo>.Instance.GetStoveMemberPushInfo();

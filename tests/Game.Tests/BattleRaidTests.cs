@@ -33,6 +33,48 @@ public class BattleRaidTests
         EngineLoop.Step();
     }
 
+    static T Place<T>() where T : Component
+    {
+        var t = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/Panel/" + typeof(T).Name), MonoBehaviourSingleton<PanelLayerManager>.Instance.transform).GetComponent<T>();
+        EngineLoop.Step();
+        return t;
+    }
+
+    [Fact]
+    public void TheContinuousGamesTargetRewardIsPickedFromTheBoxRewards()
+    {
+        var panel = Place<ContinuousGameConditionPanel>();
+        panel.MyAwake();   // as ContinuousBackgroundPopup wakes it
+        panel.WhenGetRewardToggle.isOn = true;
+        Assert.True(EventSystem.Click(panel.WhenGetRewardContainer.ChangeTargetRewardButton.gameObject));
+        EngineLoop.Step();
+        var popup = MonoBehaviourSingleton<DialogManager>.Instance.GetPopupWindow("ChangeTargetRewardPopup").GetComponentInChildren<ChangeTargetRewardPopup>();
+        var items = popup.Content.GetComponentsInChildren<TargetRewardListItem>();
+        Assert.Equal(2, items.Length);   // the gold and the rune of the box
+        Assert.True(EventSystem.Click(items[1].SelectButton.gameObject));
+        Assert.Equal("Rune1", panel.TargetRewardInfo.Value.Index);
+        Assert.Equal(30, panel.TargetRewardInfo.Value.Count);   // the box's count for each of the 30 plays
+        EngineLoop.Step();
+        Assert.True(popup == null);
+        UnityEngine.Object.Destroy(panel.gameObject);
+    }
+
+    [Fact]
+    public void TheRampartUnlockRewardListShowsWhichDifficultyRewardsWereReceived()
+    {
+        var reward = Place<RampartUnlockReward>();
+        reward.SetData(JSON.Parse("{\"UnlockedDifficultyLevel\":6,\"UsedUnlockedDifficultyLevel\":5}"));   // as RampartPanel hands it the rampart
+        Assert.True(EventSystem.Click(reward.ShowRewardPopupButton.gameObject));
+        EngineLoop.Step();
+        var popup = MonoBehaviourSingleton<DialogManager>.Instance.GetPopupWindow("RampartUnlockRewardListPopup").GetComponentInChildren<RampartUnlockRewardListPopup>();
+        var items = popup.Content.GetComponentsInChildren<RampartUnlockRewardListItem>();
+        Assert.Equal(new[] { "Difficulty 5", "Difficulty 10" }, items.Select(item => item.NameText.text));
+        Assert.Equal(new[] { true, false }, items.Select(item => item.AlphaCover.activeSelf));   // difficulty 5's was received
+        UnityEngine.Object.Destroy(reward.gameObject);
+        MonoBehaviourSingleton<DialogManager>.Instance.DestroyAllPopupWindow();
+        EngineLoop.Step();
+    }
+
     [Fact]
     public void ARaidInviteShowsTheFriendAndAcceptingJoinsTheRaid()
     {

@@ -73,15 +73,80 @@ public class CommonTests
         Assert.True(maintenance == null);
     }
 
-    [Fact]
-    public void NotificationSettingTurnsStaminaAlertsOn()
+    // The navigation menu as the lobby opens it, under the panel layer.
+    static TooltipNavigationMenu OpenNavigationMenu()
     {
-        var popup = Popup<LocalNotificationSettingPopup>("LocalNotificationSettingPopup");
-        bool was = LocalNotificationSettingPopup.GetBool(MyEnum.LocalNotificationType.Stamina);
-        EventSystem.Click((was ? popup.StaminaOffButton : popup.StaminaOnButton).gameObject);
-        Assert.NotEqual(was, LocalNotificationSettingPopup.GetBool(MyEnum.LocalNotificationType.Stamina));
-        Assert.Equal(was, popup.StaminaOnButton.gameObject.activeSelf);
+        var menu = Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/Panel/TooltipNavigationMenu"),
+            MonoBehaviourSingleton<PanelLayerManager>.Instance.transform).GetComponent<TooltipNavigationMenu>();
+        EngineLoop.Step();
+        return menu;
+    }
+
+    [Fact]
+    public void GameOptionsTurnPushOnAndTheNotificationSettingsThenScheduleAnAlert()
+    {
+        var menu = OpenNavigationMenu();
+        Assert.True(EventSystem.Click(menu.GameOptionButton.gameObject));
+        EngineLoop.Step();
+        var options = Dialogs.GetPopupWindow("GameOptionPopup").GetComponentInChildren<GameOptionPopup>();
+        LocalNotificationSettingPopup.SetBool(MyEnum.LocalNotificationType.Jungle, false);
+        LocalNotificationSettingPopup.SetBool(MyEnum.LocalNotificationType.TimeReward, false);
+        if (!options.PushOnButton.gameObject.activeSelf) EventSystem.Click(options.PushOffButton.gameObject);
+        if (!options.PushNightOffButton.gameObject.activeSelf) EventSystem.Click(options.PushNightOnButton.gameObject);
+
+        EventSystem.Click(options.LocalNotificationSettingButton.gameObject);
+        EngineLoop.Step();
+        var popup = Dialogs.GetPopupWindow("LocalNotificationSettingPopup").GetComponentInChildren<LocalNotificationSettingPopup>();
+        EventSystem.Click(popup.TimeRewardOnButton.gameObject);
+        Assert.True(LocalNotificationSettingPopup.GetBool(MyEnum.LocalNotificationType.TimeReward));
+        Assert.True(popup.TimeRewardOffButton.gameObject.activeSelf);
         MonoBehaviourSingleton<UTNotificationsManager>.Instance.RefreshAllNotifications();
+        Assert.Empty(UTNotifications.Manager.Instance.ScheduledNotifications);   // push is off
+
+        EventSystem.Click(options.PushOnButton.gameObject);
+        Assert.True(options.PushOffButton.gameObject.activeSelf);
+        Assert.Contains(UTNotifications.Manager.Instance.ScheduledNotifications, n => n.notificationProfile == "timereward_profile");
+        Object.Destroy(menu.gameObject);
+        Dialogs.DestroyAllPopupWindow();
+        EngineLoop.Step();
+    }
+
+    [Fact]
+    public void UserLevelRewardsListTheLevelsAndMarkThoseReceived()
+    {
+        var usedLevel = MonoBehaviourSingleton<MyAccountInfo>.Instance.UsedLevel;
+        int was = usedLevel.Value;
+        usedLevel.Value = 5;   // the rewards up to level 5 were received
+        var menu = OpenNavigationMenu();
+        Assert.True(EventSystem.Click(menu.UserLevelRewardButton.gameObject));
+        EngineLoop.Step();
+        var popup = Dialogs.GetPopupWindow("UserLevelRewardListPopup").GetComponentInChildren<UserLevelRewardListPopup>();
+        var items = popup.Content.GetComponentsInChildren<UserLevelRewardListItem>(true);
+        Assert.Equal(TableUtils.Tables.UserLevelInfo.GetTable().Count, items.Length);
+        Assert.Equal("Lv.5", items[4].LevelText.text);
+        Assert.True(items[4].ReceivedText.gameObject.activeSelf);
+        Assert.False(items[5].ReceivedText.gameObject.activeSelf);
+        usedLevel.Value = was;
+        Object.Destroy(menu.gameObject);
+        Dialogs.DestroyAllPopupWindow();
+        EngineLoop.Step();
+    }
+
+    [Fact]
+    public void TheWorldMapsSpecialQuestButtonShowsTheQuestInProgressAndItsReward()
+    {
+        var info = Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/Panel/SpecialQuestInfoInWorldMap"),
+            MonoBehaviourSingleton<PanelLayerManager>.Instance.transform).GetComponent<SpecialQuestInfoInWorldMap>();
+        EngineLoop.Step();
+        Assert.True(EventSystem.Click(info.ShowSpecialQuestPopupButton.gameObject));
+        EngineLoop.Step();
+        var popup = Dialogs.GetPopupWindow("SpecialQuestPopup").GetComponentInChildren<SpecialQuestPopup>();
+        Assert.Equal("Clear 5 campaign stages", popup.QuestName.text);   // 1_1 was rewarded: 1_2 is in progress
+        Assert.Equal("2/5", popup.ProgressText.text);
+        Assert.Equal("50", popup.RewardIcon.Count.text);
+        Object.Destroy(info.gameObject);
+        Dialogs.DestroyAllPopupWindow();
+        EngineLoop.Step();
     }
 
     [Fact]

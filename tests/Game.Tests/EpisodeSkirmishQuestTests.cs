@@ -99,6 +99,21 @@ public class EpisodeSkirmishQuestTests
     }
 
     [Fact]
+    public void SkirmishWeeklyRankingRewardsListTheFixedRanksThenTheTopPercents()
+    {
+        var go = Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/Panel/SkirmishPanel"), MonoBehaviourSingleton<PanelLayerManager>.Instance.transform);
+        EngineLoop.Step();
+        Click(go.GetComponent<SkirmishPanel>().RankInfo.ShowWeeklyRankingRewardButton);
+        var popup = MonoBehaviourSingleton<DialogManager>.Instance.GetPopupWindow("RankingRewardListPopup").GetComponentInChildren<RankingRewardListPopup>();
+        var items = popup.Content.GetComponentsInChildren<RankingRewardListItem>();
+        Assert.Equal(new[] { "300", "200", "100", "50", "10000" }, items.Select(item => item.RT_RewardPanel.GetComponentInChildren<PropertyIcon>().Count.text).ToArray());
+        Assert.EndsWith("1", items[0].RankText.text);
+        Object.Destroy(go);
+        MonoBehaviourSingleton<DialogManager>.Instance.DestroyAllPopupWindow();
+        EngineLoop.Step();
+    }
+
+    [Fact]
     public void Newbie2QuestPanelReceivesAllRewards()
     {
         MonoBehaviourSingleton<PanelLayerManager>.Instance.ShowPanel(MyEnum.PanelType.Newbie2Quest);

@@ -30,7 +30,17 @@ public class EquipmentInventoryTests
     [Fact]
     public void EquipmentIsReinforcedTranscendedAndTransformed()
     {
-        var reinforce = Popup<EquipmentReinforcePopup>("EquipmentReinforcePopup", Account.Equipments.Value["e1"]);
+        // the list's item opens the equipment's info, whose reinforce button leads to its instant reinforce
+        var list = OpenEquipmentList();
+        var item = list.EquipmentListDisplayedLayout.GetUsingItemByIndex<AllEquipmentListItem>(Array.IndexOf(ListedIds(list), "e1"));
+        Assert.True(EventSystem.Click(item.EquipmentIconAttacher.Get<EquipmentIcon>().Button.gameObject));
+        EngineLoop.Step();
+        var info = MonoBehaviourSingleton<DialogManager>.Instance.GetPopupWindow("EquipmentInfoPopup").GetComponentInChildren<EquipmentInfoPopup>();
+        Assert.Equal("Lv.6", info.LevelText.text);
+        Assert.Equal(2, info.SealSlotContainer.childCount);
+        Assert.True(EventSystem.Click(info.ReinforceButton.gameObject));
+        EngineLoop.Step();
+        var reinforce = MonoBehaviourSingleton<DialogManager>.Instance.GetPopupWindow("EquipmentReinforcePopup").GetComponentInChildren<EquipmentReinforcePopup>();
         Assert.True(EventSystem.Click(reinforce.InstantReinforceButton.gameObject));
         EngineLoop.Step();
         var confirm = MonoBehaviourSingleton<DialogManager>.Instance.GetPopupWindow("EquipmentInstantReinforceConfirmPopup").GetComponentInChildren<EquipmentInstantReinforceConfirmPopup>();
@@ -38,6 +48,8 @@ public class EquipmentInventoryTests
         Assert.True(EventSystem.Click(confirm.CostButtonAttacher.Get<CostButton>().gameObject));
         StepUntil(() => Account.Equipments.Value["e1"]["Level"].AsInt == 7);
         Assert.NotNull(MonoBehaviourSingleton<DialogManager>.Instance.GetPopupWindow("EquipmentInstantReinforceResultPopup"));
+        Assert.Equal("Lv.7", info.LevelText.text);
+        UnityEngine.Object.Destroy(list.gameObject);
 
         // transcend e4 (Mythic) with the unequipped e8 of the same kind
         var transcend = Popup<EquipmentTranscendencePopup>("EquipmentTranscendencePopup", Account.Equipments.Value["e4"]);

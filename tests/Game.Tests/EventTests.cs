@@ -56,12 +56,15 @@ public class EventTests
     }
 
     [Fact]
-    public void TimeRewardPanelReceivesTheCurrentReward()
+    public void TimeRewardNoticeOpensTheAccountPopupsTimeRewardTabThatReceivesTheCurrentReward()
     {
-        var account = MonoBehaviourSingleton<MyAccountInfo>.Instance;
-        var panel = Open<TimeRewardPanel>();
         var notice = Open<TimeRewardNotice>();
-        Assert.True(notice.NoticeButtonContainer.gameObject.activeSelf);
+        Assert.True(EventSystem.Click(notice.NoticeButtonContainer.gameObject));
+        EngineLoop.Step();
+        var popup = MonoBehaviourSingleton<DialogManager>.Instance.GetPopupWindow("AccountPopup").GetComponentInChildren<AccountPopup>();
+        Assert.Equal((int)MyEnum.AccountPopupTabType.TimeReward, popup.TabList.SelectedButtonIndex);
+        var panel = popup.TimeRewardPanel;
+        Assert.True(panel.gameObject.activeInHierarchy);
         var current = panel.CurrentTimeReward.Get<TimeRewardListItem>();
         Assert.StartsWith("Time Reward Title", current.NameText.text);
         Assert.Equal("1000", current.RewardPrefabAttacher.Get<PropertyIcon>().Count.text);
@@ -73,7 +76,7 @@ public class EventTests
         notice.UpdateUI();
         Assert.False(notice.NoticeButtonContainer.gameObject.activeSelf);
         Object.Destroy(notice.gameObject);
-        Object.Destroy(panel.gameObject);
+        MonoBehaviourSingleton<DialogManager>.Instance.Destroy("AccountPopup");
         EngineLoop.Step();
     }
 

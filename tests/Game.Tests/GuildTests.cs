@@ -39,6 +39,22 @@ public class GuildTests
     }
 
     [Fact]
+    public void TheGuildRankingShowsItsWeeklyRewardsAndHowGuildPointsAreEarned()
+    {
+        var ranking = MonoBehaviourSingleton<DialogManager>.Instance.CreatePopup("GuildRankingPopup", "{GuildRanking}").GetComponentInChildren<GuildRankingPopup>();
+        EngineLoop.Step();
+        Assert.True(EventSystem.Click(ranking.ShowRankingRewardListPopupButton.gameObject));
+        Assert.True(EventSystem.Click(ranking.ShowWayToGetGuildPointPopup.gameObject));
+        EngineLoop.Step();
+        var rewards = MonoBehaviourSingleton<DialogManager>.Instance.GetPopupWindow("RankingRewardListPopup").GetComponentInChildren<RankingRewardListPopup>();
+        Assert.Equal(5, rewards.Content.GetComponentsInChildren<RankingRewardListItem>().Length);   // ranks 1 to 3, top 10% and 50%
+        var ways = MonoBehaviourSingleton<DialogManager>.Instance.GetPopupWindow("WayToGetGuildPointPopup").GetComponentInChildren<WayToGetGuildPointPopup>();
+        Assert.Equal(3, ways.Content.childCount);
+        MonoBehaviourSingleton<DialogManager>.Instance.DestroyAllPopupWindow();
+        EngineLoop.Step();
+    }
+
+    [Fact]
     public void TheGuildNameChangeRenamesTheGuild()
     {
         var account = MonoBehaviourSingleton<MyAccountInfo>.Instance;

@@ -47,6 +47,11 @@ public class SummonShopTests
         Assert.Equal(13, Account.SummonTemple.Value["Mileage"].AsInt);
         Assert.Equal("13", panel.SummonTempleMileageReward_.MileageText.text);
 
+        // the temple's help
+        Click(panel.SummonButtonGroupTileList.GetComponentInChildren<HelpPopupTrigger>());
+        EngineLoop.Step();
+        Assert.Equal("Hero summon", Open<HelpPopup>().HelpTitleText.text);
+
         // the time events of the temple and the heroes of the next summon event
         var notice = ScenePanel<SummonTempleEventNotice>();
         Assert.Contains(notice.Container.GetComponentsInChildren<CustomText>(), t => t.text == "{SummonTempleTimeEventName_SummonTempleMileageMultiply}");
@@ -156,6 +161,25 @@ public class SummonShopTests
         item.Init("CashEvent1");
         Assert.Equal("0/2", item.Count.text);
         Assert.True(item.Completed.activeSelf);
+    }
+
+    [Fact]
+    public void TheEventShopBuysAProductOnceItsBuyIsConfirmed()
+    {
+        GameSession.Await(Network.GetEventShop_AsObservable("Event1"));
+        var shop = ScenePanel<EventShopPanel>();
+        shop.Init("Event1", Account.GetTimeEventsBy(MyEnum.TimeEventWhat.EventShop, true)[0]);
+        EngineLoop.Step();
+        Click(shop.NormalShopListCustomLayoutManager.GetComponentsInChildren<EventShopListItem>()[1].BuyButton);
+        EngineLoop.Step();
+        var confirm = Open<BuyShopProductConfirmPopup>();
+        Assert.Equal("20", confirm.ConfirmButton.CostText.text);
+        Assert.Equal("1000", confirm.ProductIcon.Count.text);
+        Click(confirm.ConfirmButton);
+        StepUntil(() => Account.AllEventShopPurchases.Value["Event1"]["EventProduct2"]["TotalPurchaseCount"].AsInt == 2);
+        Assert.Equal("(1/3)", shop.NormalShopListCustomLayoutManager.GetComponentsInChildren<EventShopListItem>()[1].PurchaseLimitText.text);
+        MonoBehaviourSingleton<DialogManager>.Instance.DestroyAllPopupWindow();
+        EngineLoop.Step();
     }
 
     [Fact]
