@@ -27,22 +27,22 @@ public class EquipmentInfoPopup : PopupBase
 
         ReinforceButton.OnClickAsObservable().TakeUntilDestroy(this).Subscribe(_ =>
         {
-            MonoBehaviourSingleton<DialogManager>.Instance.CreatePopup("EquipmentReinforcePopup", "{EquipmentReinforce}", new object[] { _jEquipment });
+            MonoBehaviourSingleton<DialogManager>.Instance.CreatePopup("EquipmentReinforcePopup", "{EquipmentReinforcePopup}", new object[] { _jEquipment });
         });
 
         TranscendenceButton.OnClickAsObservable().TakeUntilDestroy(this).Subscribe(_ =>
         {
-            MonoBehaviourSingleton<DialogManager>.Instance.CreatePopup("EquipmentTranscendencePopup", "{EquipmentTranscendence}", new object[] { _jEquipment });
+            MonoBehaviourSingleton<DialogManager>.Instance.CreatePopup("EquipmentTranscendencePopup", "{EquipmentTranscendencePopup}", new object[] { _jEquipment });
         });
 
         TransformButton.OnClickAsObservable().TakeUntilDestroy(this).Subscribe(_ =>
         {
-            MonoBehaviourSingleton<DialogManager>.Instance.CreatePopup("EquipmentTransformPopup", "{EquipmentTransform}", new object[] { _jEquipment });
+            MonoBehaviourSingleton<DialogManager>.Instance.CreatePopup("EquipmentTransformPopup", "{EquipmentTransformPopup}", new object[] { _jEquipment });
         });
 
         ManageSealButton.OnClickAsObservable().TakeUntilDestroy(this).Subscribe(_ =>
         {
-            MonoBehaviourSingleton<DialogManager>.Instance.CreatePopup("EquipmentManageSealPopup", "{EquipmentManageSeal}", new object[] { _jEquipment["Id"].Value });
+            MonoBehaviourSingleton<DialogManager>.Instance.CreatePopup("EquipmentManageSealPopup", "{EquipmentManageSealPopup}", new object[] { _jEquipment["Id"].Value });
         });
     }
 

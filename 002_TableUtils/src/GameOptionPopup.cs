@@ -43,7 +43,7 @@ public class GameOptionPopup : PopupBase
 
         LocalNotificationSettingButton.OnClickAsObservable().TakeUntilDestroy(this).Subscribe(_ =>
         {
-            MonoBehaviourSingleton<DialogManager>.Instance.CreatePopup("LocalNotificationSettingPopup", "{LocalNotificationSetting}");
+            MonoBehaviourSingleton<DialogManager>.Instance.CreatePopup("LocalNotificationSettingPopup", "{LocalNotificationSettingPopup}");
         });
     }
 

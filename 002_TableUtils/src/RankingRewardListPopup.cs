@@ -30,7 +30,7 @@ public class RankingRewardListPopup : PopupBase
         }
         foreach (JSONNode jRewardInfo in JSONManager.GetSJObject(_ratedRankRewardsTableName, true).Childs)
         {
-            Instantiate(RankingRewardListItemPrefab, Content).SetData("{RankingRewardPercent}", jRewardInfo["Percent"].AsInt, jRewardInfo["Rewards"]);
+            Instantiate(RankingRewardListItemPrefab, Content).SetData("{HighRankingPercentile}", jRewardInfo["Percent"].AsInt, jRewardInfo["Rewards"]);
         }
     }
 }

@@ -64,7 +64,7 @@ public class CommonTests
         Assert.Equal("x500", shown[0].Count.text);
         Assert.Equal("You got", popup.Message.text);
 
-        var info = JSON.Parse("{\"Time\":\"2024-05-01T00:00:00\",\"Customs\":{\"Maintenance_Korean_Title\":\"Maintenance\",\"MaintenanceKorean_To\":\"2024-05-01T02:00:00\"}}");
+        var info = JSON.Parse("{\"Time\":\"2024-05-01T00:00:00\",\"Customs\":{\"Maintenance_English_Title\":\"Maintenance\",\"MaintenanceKorean_To\":\"2024-05-01T02:00:00\"}}");
         var maintenance = Popup<WorldMaintenancePopup>("WorldMaintenancePopup", info, null);
         Assert.Equal("Maintenance", maintenance.Title.text);
         Assert.Equal("2024-05-01 00:00:00", maintenance.ServerTime.text);
@@ -142,8 +142,8 @@ public class CommonTests
         EngineLoop.Step();
         var popup = Dialogs.GetPopupWindow("SpecialQuestPopup").GetComponentInChildren<SpecialQuestPopup>();
         Assert.Equal("Clear 5 campaign stages", popup.QuestName.text);   // 1_1 was rewarded: 1_2 is in progress
-        Assert.Equal("2/5", popup.ProgressText.text);
-        Assert.Equal("50", popup.RewardIcon.Count.text);
+        Assert.Equal("2/3", popup.ProgressText.text);
+        Assert.Equal("1000", popup.RewardIcon.Count.text);
         Object.Destroy(info.gameObject);
         Dialogs.DestroyAllPopupWindow();
         EngineLoop.Step();

@@ -116,6 +116,7 @@ public class EpisodeSkirmishQuestTests
     [Fact]
     public void Newbie2QuestPanelReceivesAllRewards()
     {
+        Account.SetString("Newbie2QuestState", "Ready");   // as on a device that never started it
         MonoBehaviourSingleton<PanelLayerManager>.Instance.ShowPanel(MyEnum.PanelType.Newbie2Quest);
         EngineLoop.Step();
         var panel = MonoBehaviourSingleton<Newbie2QuestPanel>.Instance;
@@ -124,6 +125,14 @@ public class EpisodeSkirmishQuestTests
 
         Click(panel.AllRewardButton);
         StepUntil(() => Account.QuestInfo.Value["Newbie2"].Childs.First(q => q["Index"].Value == "N2Q1")["Rewarded"].AsBool);
+        Click(panel.StartPanelContainer.StartButton);
+        Assert.False(panel.StartPanelContainer.Container.activeSelf);
+        int messages = Object.FindObjectsOfType<MessageWindow>().Length;
+        Click(panel.TabList.GetTabButton(1).Button);   // day 2 is not open yet: its tab is locked
+        Assert.True(((TabButtonNewbieQuest)panel.TabList.GetTabButton(1)).LockContainer.activeSelf);
+        Assert.Equal(messages + 1, Object.FindObjectsOfType<MessageWindow>().Length);
+        Assert.Equal(new[] { "Quest 2", "Quest 1" }, panel.Newbie2QuestInfoButtonContainer.GetComponentsInChildren<QuestInfoButton>().Select(b => b.NameText.text));
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel();
         MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel();
     }
 

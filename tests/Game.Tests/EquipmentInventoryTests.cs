@@ -32,11 +32,11 @@ public class EquipmentInventoryTests
     {
         // the list's item opens the equipment's info, whose reinforce button leads to its instant reinforce
         var list = OpenEquipmentList();
-        var item = list.EquipmentListDisplayedLayout.GetUsingItemByIndex<AllEquipmentListItem>(Array.IndexOf(ListedIds(list), "e1"));
+        var item = list.EquipmentListDisplayedLayout.GetUsingItemByIndex<AllEquipmentListItem>(Array.IndexOf(ListedIds(list), "e6"));
         Assert.True(EventSystem.Click(item.EquipmentIconAttacher.Get<EquipmentIcon>().Button.gameObject));
         EngineLoop.Step();
         var info = MonoBehaviourSingleton<DialogManager>.Instance.GetPopupWindow("EquipmentInfoPopup").GetComponentInChildren<EquipmentInfoPopup>();
-        Assert.Equal("Lv.6", info.LevelText.text);
+        Assert.Equal("Lv.11", info.LevelText.text);
         Assert.Equal(2, info.SealSlotContainer.childCount);
         Assert.True(EventSystem.Click(info.ReinforceButton.gameObject));
         EngineLoop.Step();
@@ -44,11 +44,11 @@ public class EquipmentInventoryTests
         Assert.True(EventSystem.Click(reinforce.InstantReinforceButton.gameObject));
         EngineLoop.Step();
         var confirm = MonoBehaviourSingleton<DialogManager>.Instance.GetPopupWindow("EquipmentInstantReinforceConfirmPopup").GetComponentInChildren<EquipmentInstantReinforceConfirmPopup>();
-        Assert.Equal("Lv.7", confirm.LevelText_After.text);
+        Assert.Equal("Lv.12", confirm.LevelText_After.text);
         Assert.True(EventSystem.Click(confirm.CostButtonAttacher.Get<CostButton>().gameObject));
-        StepUntil(() => Account.Equipments.Value["e1"]["Level"].AsInt == 7);
+        StepUntil(() => Account.Equipments.Value["e6"]["Level"].AsInt == 12);
         Assert.NotNull(MonoBehaviourSingleton<DialogManager>.Instance.GetPopupWindow("EquipmentInstantReinforceResultPopup"));
-        Assert.Equal("Lv.7", info.LevelText.text);
+        Assert.Equal("Lv.12", info.LevelText.text);
         UnityEngine.Object.Destroy(list.gameObject);
 
         // transcend e4 (Mythic) with the unequipped e8 of the same kind
@@ -91,6 +91,36 @@ public class EquipmentInventoryTests
     }
 
     [Fact]
+    public void TheSetSortListsEachSetWithItsPieces()
+    {
+        var panel = OpenEquipmentList();
+        panel.EquipmentListSortDropdown.value = (int)MyEnum.EquipmentSortType.Set;
+        var set = panel.EquipmentSetListCustomLayout.GetUsingItemByIndex<AllEquipmentSetListItem>(0);
+        int pieces = Account.Equipments.Value.Values.Count(e => e["Index"].Value == "Eq001" || e["Index"].Value == "Eq002");
+        Assert.Equal("Dragon Set(" + pieces + ")", set.SetNameText.text);
+        Assert.Equal(pieces, set.EquipmentSetListCustomLayout.ItemCount);
+        panel.EquipmentListSortDropdown.value = 0;
+        UnityEngine.Object.Destroy(panel.gameObject);
+    }
+
+    [Fact]
+    public void SealCollectionFiltersTheSealsByColor()
+    {
+        var panel = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/Panel/EquipmentSealCollectionPanel"),
+            MonoBehaviourSingleton<PanelLayerManager>.Instance.transform).GetComponent<EquipmentSealCollectionPanel>();
+        EngineLoop.Step();
+        Func<string[]> shown = () => panel.GetComponentsInChildren<EquipmentSealCollectionItem>().Select(i => i.EquipmentSealName.text).ToArray();
+        Assert.Equal(new[] { "Seal 1", "Seal 2" }, shown());
+        var tabs = panel.FilterTabList.GetComponentsInChildren<TabButton>();
+        Assert.True(EventSystem.Click(tabs[2].gameObject));   // Blue
+        Assert.Equal(new[] { "Seal 2" }, shown());
+        Assert.True(EventSystem.Click(tabs[1].gameObject));   // Red
+        Assert.Equal(new[] { "Seal 1" }, shown());
+        UnityEngine.Object.Destroy(panel.gameObject);
+        EngineLoop.Step();
+    }
+
+    [Fact]
     public void MaxLevelRisesWithTranscendenceUpToTheLastGrade()
     {
         Assert.Equal(10, Util.GetMaxEquipmentLevel("0", "Mythic", MyEnum.EquipmentSlot.Weapon));
@@ -106,14 +136,16 @@ public class EquipmentInventoryTests
     [Fact]
     public void ManageSealPopupPutsASealIntoTheSelectedSlot()
     {
-        var popup = Popup<EquipmentManageSealPopup>("EquipmentManageSealPopup", "e1");
+        // the answer names the request's equipment and slot: the seal lands on e5, in the slot the popup shows changed
+        var popup = Popup<EquipmentManageSealPopup>("EquipmentManageSealPopup", "e5");
         var seal = popup.TileList.GetItem<EquipmentSealListItem>(0, false);
         Assert.Equal("s1", seal.Id);
         Assert.True(EventSystem.Click(seal.gameObject));
         EngineLoop.Step();
         Assert.True(EventSystem.Click(popup.CostButton.gameObject));
-        StepUntil(() => Account.Equipments.Value["e1"]["Seals"].Count == 1);
-        Assert.Equal("Type1", Account.Equipments.Value["e1"]["Seals"][0]["Type"].Value);
+        StepUntil(() => Account.Equipments.Value["e5"]["Seals"].Count == 1);
+        Assert.Equal("Type1", Account.Equipments.Value["e5"]["Seals"][0]["Type"].Value);
+        Assert.Equal("500%", popup.SealSlotContainer.GetComponentInChildren<EquipmentSealSlotItem_ForManageSeal>().StatValue.text);
     }
 
     [Fact]
@@ -133,7 +165,7 @@ public class EquipmentInventoryTests
         EngineLoop.Step();
         var select = MonoBehaviourSingleton<DialogManager>.Instance.GetPopupWindow("EquipmentBatchSelectPopup").GetComponentInChildren<EquipmentBatchSelectPopup>();
         Assert.True(EventSystem.Click(select.ConfirmButton.gameObject));
-        Assert.Equal("Selected Equipment Count 1", panel.EquipmentContainer.SelectedCountText.text);
+        Assert.Equal("Selected 1", panel.EquipmentContainer.SelectedCountText.text);
         Assert.True(EventSystem.Click(panel.EquipmentContainer.WithDrawButton.gameObject));
         StepUntil(() => Account.Equipments.Value.ContainsKey("e7"));
         Assert.Equal(0, Account.EquipmentSubInventory.GetDataCount(1));
@@ -141,7 +173,7 @@ public class EquipmentInventoryTests
 
         // jungle maps: sell all of the checked difficulties and grades
         var sell = Popup<JungleMapBatchSellPopup>("JungleMapBatchSellPopup");
-        Assert.Equal("Number Of Total 1", sell.DescText.text);
+        Assert.Equal("Total 1", sell.DescText.text);
         Assert.True(EventSystem.Click(sell.BatchSellButton.gameObject));
         StepUntil(() => !Account.InventoryJungleMaps.Value.ContainsKey("j1"));
         Assert.NotNull(MonoBehaviourSingleton<DialogManager>.Instance.GetPopupWindow("CommonRewardSimplePopup"));

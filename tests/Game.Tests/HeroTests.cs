@@ -38,6 +38,12 @@ public class HeroTests
         Assert.True(EventSystem.Click(board.WriteButton.gameObject));
         EngineLoop.Step();
         var write = Object.FindObjectsOfType<HeroRatingBoardWritePopup>().Single();
+        EventSystem.Type(write.InputFieldContent.gameObject, "Strong hack");   // a banned word is refused
+        Assert.True(EventSystem.Click(write.ConfirmButton.gameObject));
+        var refused = Object.FindObjectsOfType<MessageWindow>().LastOrDefault(m => m.MessageText.text == "The review contains a banned word: hack");
+        Assert.NotNull(refused);
+        Object.Destroy(refused.gameObject);
+        write.InputFieldContent.text = string.Empty;
         EventSystem.Type(write.InputFieldContent.gameObject, "Strong hero");
         Assert.True(EventSystem.Click(write.ConfirmButton.gameObject));
         for (int i = 0; i < 500 && write != null; i++) Frames(1);
@@ -53,8 +59,6 @@ public class HeroTests
         MonoBehaviourSingleton<PanelLayerManager>.Instance.ShowPanel(MyEnum.PanelType.CombinationSystem);
         EngineLoop.Step();
         var panel = MonoBehaviourSingleton<CombinationSystemPanel>.Instance;
-        panel.OnClickTab("Piece"); // the tab list's changed function
-        EngineLoop.Step();
         var items = panel.GetComponentsInChildren<CombinationSystemItem>().Where(i => i.CombinationSystemTableInfo.Count > 0).ToList();
         Assert.Equal(new[] { "Comb1", "Comb2" }, items.Select(i => i.CombinationSystemTableInfo["Index"].Value));
         Assert.True(items[0].Alarm.activeSelf);
