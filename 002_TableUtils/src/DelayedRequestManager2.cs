@@ -26,7 +26,7 @@ public class DelayedRequestManager2 : MonoBehaviourSingleton<DelayedRequestManag
             .Do(_ => { }, MonoBehaviourSingleton<HTTPNetworkManager>.Instance.ProcessRequestError);
     }
 
-    // 영웅 평가 요약(Index, PvpRating, PveRating, Rating). "/user/hero/rating/{index}" 는 내 평가 글이다.
+    // 영웅 평가 요약 (모든 유저의 평점). 내 평가는 /user/hero/rating/{영웅}
     public IObservable<JSONNode> GetHeroRatingInfo_AsObservable(string heroIndex)
     {
         return Request_AsObservable("/hero/rating/" + heroIndex, HTTPMethods.Get, null, true, false, false)

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Resources: data files under EngineLoop.ResourcesRoot become TextAssets; prefabs, which are
-// not written, are built from the script named by the path (PrefabBuilder); missing art is a blank Sprite/Texture.
+// not written, are built from the script named by the path (PrefabBuilder); missing art is a blank Sprite/Texture, and a
+// placeholder image file (.png) makes an untyped load of its path a texture.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,13 +19,13 @@ namespace UnityEngine
             if (path == null) return null;
             Type type = systemTypeInstance ?? typeof(Object);
             string leaf = Leaf(path);
-            if (type == typeof(TextAsset) || type == typeof(Object))
+            if (type == typeof(TextAsset) || (type == typeof(Object) && !path.StartsWith("Prefabs/", StringComparison.Ordinal))) // a prefab's file is not the prefab
             {
                 TextAsset ta = LoadText(path);
                 if (ta != null || type == typeof(TextAsset)) return ta;
             }
             if (type == typeof(Sprite)) return Cached("s:" + path, () => Sprite.Blank(leaf));
-            if (type == typeof(Texture2D) || type == typeof(Texture)) return Cached("t:" + path, () => new Texture2D(2, 2) { name = leaf });
+            if (type == typeof(Texture2D) || type == typeof(Texture) || (type == typeof(Object) && FindFile(path + ".png") != null)) return Cached("t:" + path, () => new Texture2D(2, 2) { name = leaf });
             if (type == typeof(Material)) return Cached("m:" + path, () => new Material((Shader)null) { name = leaf });
             if (type == typeof(Font)) return Cached("f:" + path, () => new Font(leaf));
             if (type == typeof(GameObject) || type == typeof(Object)) return PrefabBuilder.Get(path);
@@ -77,14 +78,33 @@ namespace UnityEngine
         }
         static TextAsset LoadText(string path)
         {
-            string root = EngineLoop.ResourcesRoot;
-            if (root == null) return null;
             foreach (string ext in s_Extensions)
             {
-                string f = Path.Combine(root, path + ext);
-                if (File.Exists(f)) return (TextAsset)Cached("a:" + path, () => new TextAsset(File.ReadAllBytes(f), Leaf(path)));
+                string f = FindFile(path + ext);
+                if (f != null) return (TextAsset)Cached("a:" + path, () => new TextAsset(File.ReadAllBytes(f), Leaf(path)));
             }
             return null;
+        }
+
+        // The file at a path under the Resources folder, its case ignored as Unity's Resources does.
+        internal static string FindFile(string path)
+        {
+            string dir = EngineLoop.ResourcesRoot;
+            if (dir == null) return null;
+            string[] parts = path.Split('/');
+            for (int i = 0; i < parts.Length; i++)
+            {
+                string exact = Path.Combine(dir, parts[i]);
+                bool last = i == parts.Length - 1;
+                if (last ? File.Exists(exact) : Directory.Exists(exact)) { dir = exact; continue; }
+                if (!Directory.Exists(dir)) return null;
+                string found = null;
+                foreach (string e in last ? Directory.GetFiles(dir) : Directory.GetDirectories(dir))
+                    if (string.Equals(Path.GetFileName(e), parts[i], StringComparison.OrdinalIgnoreCase)) { found = e; break; }
+                if (found == null) return null;
+                dir = found;
+            }
+            return dir;
         }
         internal static void Clear() { s_Cache.Clear(); }
     }

@@ -54,9 +54,17 @@ public class EpisodeSkirmishQuestTests
         Assert.Equal("12/10", status.CanReceiveText.text);
         Assert.True(status.ReceiveRewardsButton.gameObject.activeSelf);
 
-        status.OnClickReceiveRewards();
+        Click(status.ReceiveRewardsButton);   // wired in the prefab to OnClickReceiveRewards
         StepUntil(() => EpisodeManager.GetEpisodeData("Episode1", "Normal")["UsedEpisodePoint"].AsInt == 10);
         Assert.Contains(Object.FindObjectsOfType<CommonRewardSimplePopup>(), p => p.gameObject.activeInHierarchy);
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
+
+        // the next reward is not yet reached: its gauge's frame shows, the status stays, the list opens
+        Assert.True(status.gameObject.activeInHierarchy && status.CannotReceiveStatus.gameObject.activeInHierarchy);
+        Assert.Equal("12/20", status.CannotReceiveText.text);
+        Click(status.DisplayRewardsButton);
+        var list = Object.FindObjectsOfType<EpisodeRewardsListPopup>().Single(p => p.gameObject.activeInHierarchy);
+        Assert.Equal(new[] { "20", "10" }, list.Content.GetComponentsInChildren<CampaignRewardsListItem>().Select(i => i.RequirePointText.text));
         MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
         MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel();
     }
@@ -64,9 +72,14 @@ public class EpisodeSkirmishQuestTests
     [Fact]
     public void ChallengeQuestChapterListsTheQuestsAndReceivesAReward()
     {
-        // The pack item's button opens the chapter popup with the pack and its current chapter.
-        var window = MonoBehaviourSingleton<DialogManager>.Instance.CreatePopup("ChallengeQuestChapterPopup", "{ChallengeQuestPackChapterTitle}", new object[] { "Pack1", 1 });
+        // The panel shows the pack with its chapter rewards (each icon with its "Completed" mark); the pack's button opens the chapter.
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.ShowPanel(MyEnum.PanelType.ChallengeQuest);
         EngineLoop.Step();
+        var pack = MonoBehaviourSingleton<ChallengeQuestPanel>.Instance.GetComponentsInChildren<ChallengeQuestPackItem>().Single();
+        Assert.Equal("0/2", pack.SequenceProgressText.text);
+        Assert.False(pack.RewardContainer.GetChild(0).Find("Completed").gameObject.activeSelf);
+        Click(pack.Button);
+        var window = MonoBehaviourSingleton<DialogManager>.Instance.GetPopupWindow("ChallengeQuestChapterPopup");
         var quests = window.GetComponentsInChildren<ChallengeQuestItem>().Where(i => i.gameObject.activeInHierarchy).ToList();
         Assert.Equal(2, quests.Count);
         Assert.True(quests[0].ReceiveRewardButton.gameObject.activeSelf);   // CQ1 is done, not yet rewarded
@@ -76,6 +89,7 @@ public class EpisodeSkirmishQuestTests
         StepUntil(() => Account.ChallengeQuestDatas.GetQuestData("CQ1").IsRewarded);
         Assert.Contains(Object.FindObjectsOfType<CommonRewardSimplePopup>(), p => p.gameObject.activeInHierarchy);
         MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel();
     }
 
     [Fact]
@@ -83,38 +97,58 @@ public class EpisodeSkirmishQuestTests
     {
         // The skirmish panel as the lobby scene holds it, under the panel layer.
         var go = Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/Panel/SkirmishPanel"), MonoBehaviourSingleton<PanelLayerManager>.Instance.transform);
-        EngineLoop.Step();
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.ShowScenePanel(go);   // the panel loads the skirmish once the panel layer shows it
         var panel = go.GetComponent<SkirmishPanel>();
+        StepUntil(() => panel.AddCountButton.gameObject.activeSelf && panel.OpponentInfo_[0].gameObject.activeSelf);   // all five tries are used
+        Assert.Contains("120", panel.MyRankText.text);
         Assert.Equal(0, Account.SkirmishInfo.Value["DailyResetCount"].AsInt);
+        Assert.Equal(5, panel.DefenceHeroIcon.Length);
+        Assert.Equal(2, panel.DefenceHeroIcon.Count(i => i.gameObject.activeSelf));
 
-        panel.OnClickAddCount();   // the add-count button
+        // an opponent's attack button with no try left offers to add tries; the history button lists the battles
+        Click(panel.OpponentInfo_[0].transform.Find("AttackButton").GetComponent<UnityEngine.UI.ExtendButton>());
+        Assert.Contains(Object.FindObjectsOfType<MessageWindow>(), m => m.gameObject.activeInHierarchy);
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
+        Click(go.transform.Find("HistoryButton").GetComponent<UnityEngine.UI.ExtendButton>());
+        Assert.Equal("Rogue", Object.FindObjectsOfType<SkirmishHistoryListPopup>().Single().GetComponentInChildren<SkirmishHistoryListItem>().Nickname.text);
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
+        Click(panel.RankInfo.ShowRaningButton);   // the ranking's first tab requests the ranks
+        var ranking = Object.FindObjectsOfType<SkirmishRankingListPopup>().Single();
+        StepUntil(() => ranking.RankingList.ItemCount == 3);
+        Assert.Equal("Sage", ranking.RankingList.GetComponentInChildren<SkirmishRankingListItem>().NameText.text);
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
+
+        Click(panel.AddCountButton);
         EngineLoop.Step();
         var confirm = Object.FindObjectsOfType<CostConfirmPopup>().Single(p => p.gameObject.activeInHierarchy);
         Assert.Equal("50", confirm.ConfirmCostButtonAttacher.Get<CostButton>().CostText.text);
         Click(confirm.ConfirmCostButtonAttacher.Get<CostButton>());
         StepUntil(() => Account.SkirmishInfo.Value["DailyResetCount"].AsInt == 1);
         Assert.Equal(0, Account.SkirmishInfo.Value["DailyTryCount"].AsInt);
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideTopOrAllSpecificPanels(go);
         Object.Destroy(go);
         EngineLoop.Step();
     }
 
     [Fact]
-    public void TheSkirmishPanelShownByThePanelLayerLoadsTheSkirmish()
+    public void SkirmishWeeklyRankingRewardsListTheFixedRanksThenTheTopPercents()
     {
         var go = Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/Panel/SkirmishPanel"), MonoBehaviourSingleton<PanelLayerManager>.Instance.transform);
-        MonoBehaviourSingleton<PanelLayerManager>.Instance.ShowScenePanel(go);
-        var panel = go.GetComponent<SkirmishPanel>();
-        StepUntil(() => panel.MyRankPanel.activeSelf);
-        Assert.Contains("120", panel.MyRankText.text);
-        Assert.Contains("95", panel.MyRecordRank.text);
-        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel();
+        EngineLoop.Step();
+        Click(go.GetComponent<SkirmishPanel>().RankInfo.ShowWeeklyRankingRewardButton);
+        var popup = MonoBehaviourSingleton<DialogManager>.Instance.GetPopupWindow("RankingRewardListPopup").GetComponentInChildren<RankingRewardListPopup>();
+        var items = popup.Content.GetComponentsInChildren<RankingRewardListItem>();
+        Assert.Equal(new[] { "300", "200", "100", "50", "10000" }, items.Select(item => item.RT_RewardPanel.GetComponentInChildren<PropertyIcon>().Count.text).ToArray());
+        Assert.EndsWith("1", items[0].RankText.text);
         Object.Destroy(go);
+        MonoBehaviourSingleton<DialogManager>.Instance.DestroyAllPopupWindow();
         EngineLoop.Step();
     }
 
     [Fact]
     public void Newbie2QuestPanelReceivesAllRewards()
     {
+        Account.SetString("Newbie2QuestState", "Ready");   // as on a device that never started it
         MonoBehaviourSingleton<PanelLayerManager>.Instance.ShowPanel(MyEnum.PanelType.Newbie2Quest);
         EngineLoop.Step();
         var panel = MonoBehaviourSingleton<Newbie2QuestPanel>.Instance;
@@ -123,6 +157,14 @@ public class EpisodeSkirmishQuestTests
 
         Click(panel.AllRewardButton);
         StepUntil(() => Account.QuestInfo.Value["Newbie2"].Childs.First(q => q["Index"].Value == "N2Q1")["Rewarded"].AsBool);
+        Click(panel.StartPanelContainer.StartButton);
+        Assert.False(panel.StartPanelContainer.Container.activeSelf);
+        int messages = Object.FindObjectsOfType<MessageWindow>().Length;
+        Click(panel.TabList.GetTabButton(1).Button);   // day 2 is not open yet: its tab is locked
+        Assert.True(((TabButtonNewbieQuest)panel.TabList.GetTabButton(1)).LockContainer.activeSelf);
+        Assert.Equal(messages + 1, Object.FindObjectsOfType<MessageWindow>().Length);
+        Assert.Equal(new[] { "Quest 2", "Quest 1" }, panel.Newbie2QuestInfoButtonContainer.GetComponentsInChildren<QuestInfoButton>().Select(b => b.NameText.text));
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel();
         MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel();
     }
 

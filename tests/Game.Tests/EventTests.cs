@@ -25,6 +25,8 @@ public class EventTests
         var account = MonoBehaviourSingleton<MyAccountInfo>.Instance;
         var panel = Open<MissionEventPanel>();
         var sub = panel.GetComponentInChildren<MissionEventType008_Panel>();
+        Assert.Equal(1, sub.GetComponent<CanvasGroup>().alpha);   // the first tab with a reward to receive is shown
+        Assert.Equal("{MissionEvent_Mission8_WinCount}", sub.ProgressCustomText.name);
         var items = sub.RewardContainer.GetComponentsInChildren<MissionEventType008_RewardItem>();
         Assert.Equal(new[] { "Win 5 battles", "Win 10 battles" }, items.Select(i => i.Desc.text));
         Assert.True(items[0].ReceiveRewardButton.interactable);
@@ -42,7 +44,10 @@ public class EventTests
     {
         var account = MonoBehaviourSingleton<MyAccountInfo>.Instance;
         var panel = Open<JobEventPanel>();
-        var world = panel.GetComponentInChildren<WorldJobEventSubPanelBase>();
+        var world = panel.GetComponentInChildren<WorldJobEventSubPanel>();
+        Assert.IsType<TabButtonAlarm>(panel.VerticalTabList.GetSelectedTabButton());
+        Assert.Equal("te4", panel.VerticalTabList.GetSelectedTabButtonEventValue());   // the job event, whose reward waits
+        Assert.Equal(3, world.GetComponentsInChildren<WorldJobRankRewardItem>().Length);
         Assert.Equal("Rebuild", world.WorldJobEventName.text);
         Assert.Contains(world.GetComponentsInChildren<WorldJobListItem>(), i => i.Name.text == "World Job 1" && i.Count.text == "2/10");
         var job = panel.GetComponentsInChildren<JobListItem>().First(i => i.Name.text == "Hunt 3 wolves");
@@ -56,14 +61,36 @@ public class EventTests
     }
 
     [Fact]
-    public void TimeRewardPanelReceivesTheCurrentReward()
+    public void MissionEventTabsShowTheSevenDaysAndTheBattleflagEvents()
     {
-        var account = MonoBehaviourSingleton<MyAccountInfo>.Instance;
-        var panel = Open<TimeRewardPanel>();
+        var panel = Open<MissionEventPanel>();
+        var tabs = panel.VerticalTabList;
+        Assert.True(EventSystem.Click(tabs.GetTabButton(tabs.GetIndexByEventValue("te5")).gameObject));
+        var days = panel.GetComponentInChildren<MissionEventType007_Panel>();
+        Assert.Equal(1, days.GetComponent<CanvasGroup>().alpha);
+        Assert.Equal(new[] { "Win 3 battles", "Log in" }, days.CustomLayoutManager_.ItemContainer.GetComponentsInChildren<MissionEventType007_RewardItem>().Select(i => i.Desc.text));
+        Assert.True(EventSystem.Click(days.TabList_.GetTabButton(1).gameObject));   // day 2
+        Assert.Equal(new[] { "Summon a hero" }, days.CustomLayoutManager_.ItemContainer.GetComponentsInChildren<MissionEventType007_RewardItem>().Select(i => i.Desc.text));
+
+        var flags = panel.GetComponentInChildren<MissionEventBattleflagPanel>();
+        Assert.Equal(new[] { "4/6", "1/2" }, flags.ItemContainer.Select(c => c.GetComponentInChildren<MissionEventBattleflagItem>().Count.text));
+        Assert.Equal("1/4", flags.MissionEventBattleflagProgressItem_.ProgressText.text);   // one flag raised of four
+        Object.Destroy(panel.gameObject);
+        EngineLoop.Step();
+    }
+
+    [Fact]
+    public void TimeRewardNoticeOpensTheAccountPopupsTimeRewardTabThatReceivesTheCurrentReward()
+    {
         var notice = Open<TimeRewardNotice>();
-        Assert.True(notice.NoticeButtonContainer.gameObject.activeSelf);
+        Assert.True(EventSystem.Click(notice.NoticeButtonContainer.gameObject));
+        EngineLoop.Step();
+        var popup = MonoBehaviourSingleton<DialogManager>.Instance.GetPopupWindow("AccountPopup").GetComponentInChildren<AccountPopup>();
+        Assert.Equal((int)MyEnum.AccountPopupTabType.TimeReward, popup.TabList.SelectedButtonIndex);
+        var panel = popup.TimeRewardPanel;
+        Assert.True(panel.gameObject.activeInHierarchy);
         var current = panel.CurrentTimeReward.Get<TimeRewardListItem>();
-        Assert.StartsWith("Time Reward Title", current.NameText.text);
+        Assert.StartsWith("Reward at ", current.NameText.text);
         Assert.Equal("1000", current.RewardPrefabAttacher.Get<PropertyIcon>().Count.text);
         Assert.True(current.RewardButton.gameObject.activeSelf);
 
@@ -73,7 +100,7 @@ public class EventTests
         notice.UpdateUI();
         Assert.False(notice.NoticeButtonContainer.gameObject.activeSelf);
         Object.Destroy(notice.gameObject);
-        Object.Destroy(panel.gameObject);
+        MonoBehaviourSingleton<DialogManager>.Instance.Destroy("AccountPopup");
         EngineLoop.Step();
     }
 

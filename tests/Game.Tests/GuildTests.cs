@@ -40,6 +40,22 @@ public class GuildTests
     }
 
     [Fact]
+    public void TheGuildRankingShowsItsWeeklyRewardsAndHowGuildPointsAreEarned()
+    {
+        var ranking = MonoBehaviourSingleton<DialogManager>.Instance.CreatePopup("GuildRankingPopup", "{GuildRanking}").GetComponentInChildren<GuildRankingPopup>();
+        EngineLoop.Step();
+        Assert.True(EventSystem.Click(ranking.ShowRankingRewardListPopupButton.gameObject));
+        Assert.True(EventSystem.Click(ranking.ShowWayToGetGuildPointPopup.gameObject));
+        EngineLoop.Step();
+        var rewards = MonoBehaviourSingleton<DialogManager>.Instance.GetPopupWindow("RankingRewardListPopup").GetComponentInChildren<RankingRewardListPopup>();
+        Assert.Equal(5, rewards.Content.GetComponentsInChildren<RankingRewardListItem>().Length);   // ranks 1 to 3, top 10% and 50%
+        var ways = MonoBehaviourSingleton<DialogManager>.Instance.GetPopupWindow("WayToGetGuildPointPopup").GetComponentInChildren<WayToGetGuildPointPopup>();
+        Assert.Equal(3, ways.Content.childCount);
+        MonoBehaviourSingleton<DialogManager>.Instance.DestroyAllPopupWindow();
+        EngineLoop.Step();
+    }
+
+    [Fact]
     public void TheGuildNameChangeRenamesTheGuild()
     {
         var account = MonoBehaviourSingleton<MyAccountInfo>.Instance;
@@ -165,5 +181,45 @@ public class GuildTests
         Assert.True(viceMaster.IsRoleAuthorityMoreThan(MyEnum.GuildMemberRoleType.ViceMaster));
         Assert.False(viceMaster.IsRoleAuthorityMoreThan(MyEnum.GuildMemberRoleType.Master));
         Assert.False(guild.GetGuildMemberInfo("Mage").IsRoleAuthorityMoreThan(MyEnum.GuildMemberRoleType.ViceMaster));
+    }
+
+    [Fact]
+    public void GuildWarAutoSelectFillsTheTeamSlotsAndSavesTheTeams()
+    {
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.ShowPanel(MyEnum.PanelType.GuildWarGameReady);
+        EngineLoop.Step();
+        var panel = MonoBehaviourSingleton<GuildWarGameReadyPanel>.Instance;
+        Assert.True(panel.SelectedHeroList.CanAdd(29));   // ten teams of three slots, each under its team's SlotContainer
+        Assert.False(panel.SelectedHeroList.CanAdd(30));
+
+        Assert.True(EventSystem.Click(panel.AutoSelectHeroButton.gameObject));
+        StepUntil(() => panel.SelectedHeroList.SelectedHeroCount.Value == 4);   // one hero of each kind: four of the six
+        var teams = panel.SelectedHeroList.GetTeams();
+        Assert.Equal(3, teams[0]["Heroes"].Count);
+        Assert.Equal(1, teams[1]["Heroes"].Count);
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel();
+    }
+
+    [Fact]
+    public void GuildRankingTabsListThisAndLastWeeksRanks()
+    {
+        var popup = Popup<GuildRankingPopup>("GuildRankingPopup");
+        StepUntil(() => popup.ThisWeekRankingTileList.ItemCount == 3);
+        Assert.True(popup.ThisWeekRankingContainer.activeInHierarchy);
+        Assert.True(EventSystem.Click(popup.TabList.GetTabButton(1).Button.gameObject));
+        StepUntil(() => popup.MyLastWeekGuildRankingListItem.gameObject.activeSelf);
+        Assert.False(popup.ThisWeekRankingContainer.activeInHierarchy);
+        Assert.Equal("2300", popup.MyLastWeekGuildRankingListItem.PointText.text);   // our guild's row of last week
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
+
+        // the mark select lists the marks of the picked tab, and confirms the selected one
+        JSONNode chosen = null;
+        var marks = Popup<GuildMarkIconSelectPopup>("GuildMarkIconSelectPopup", (Action<JSONNode>)(mark => chosen = mark));
+        Assert.True(EventSystem.Click(marks.TabList.GetTabButton(1).Button.gameObject));
+        Assert.Equal(2, marks.GuildMarkIconTileList.ItemCount);
+        Assert.True(EventSystem.Click(marks.GuildMarkIconTileList.GetComponentInChildren<GuildMarkIconListItem>().Button.gameObject));
+        Assert.True(EventSystem.Click(marks.ConfirmButton.gameObject));
+        Assert.Equal("Mark4", chosen["Index"].Value);
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
     }
 }

@@ -36,7 +36,7 @@ public class SummonShopTests
     {
         GameSession.Await(Network.GetSummonTemple_AsObservable());
         var panel = ScenePanel<SummonTemplePanel>();
-        Assert.Equal(new[] { "SummonTemple_Tab_Hero", "SummonTemple_Tab_Equipment" }, panel.TabList._tabButtonList.Select(t => t.Text.text));
+        Assert.Equal(new[] { "Heroes", "Equipment" }, panel.TabList._tabButtonList.Select(t => t.Text.text));
         Assert.IsType<TabButtonSummonTemple>(panel.TabList.GetTabButton(0));
         Assert.Equal("12", panel.SummonTempleMileageReward_.MileageText.text);
         var single = panel.SummonButtonGroupTileList.GetComponentInChildren<SummonButton>();
@@ -47,11 +47,21 @@ public class SummonShopTests
         Assert.Equal(13, Account.SummonTemple.Value["Mileage"].AsInt);
         Assert.Equal("13", panel.SummonTempleMileageReward_.MileageText.text);
 
+        // the temple's help
+        Click(panel.SummonButtonGroupTileList.GetComponentInChildren<HelpPopupTrigger>());
+        EngineLoop.Step();
+        Assert.Equal("Hero summon", Open<HelpPopup>().HelpTitleText.text);
+
         // the time events of the temple and the heroes of the next summon event
         var notice = ScenePanel<SummonTempleEventNotice>();
         Assert.Contains(notice.Container.GetComponentsInChildren<CustomText>(), t => t.text == "{SummonTempleTimeEventName_SummonTempleMileageMultiply}");
         var next = Popup<NextSummonTempleHeroPopup>("NextSummonTempleHeroPopup", "SummonEvent1");
         Assert.Equal(new[] { "Arthur", "Lena" }, next.GetComponentsInChildren<SummonHeroItem>().Select(i => i.HeroName.text));
+
+        // the Equipment tab reaches the panel's OnClickTab: it lists the equipment summons for gold
+        Click(panel.TabList.GetTabButton(1).Button);
+        Assert.Equal("10,000", panel.SummonButtonGroupTileList.GetComponentInChildren<SummonButton>().CostButton.CostText.text);
+        Click(panel.TabList.GetTabButton(0).Button);
     }
 
     [Fact]
@@ -76,10 +86,17 @@ public class SummonShopTests
 
         var monthly = Popup<MonthlyShopPopup>("MonthlyShopPopup");
         Assert.Equal(new[] { "Monthly Gems", "Monthly Stamina", "Monthly Gold" }, monthly.PackageContainer.Select(p => p.PackageName.text));
+        Assert.False(monthly.PackageContainer[0].ReserveContainer.ReserveButton.gameObject.activeInHierarchy);   // nothing bought: no reserve
         Click(monthly.PackageContainer[0].BuyButton);
         StepUntil(() => Account.MonthlyShopInfo.Value["PackagePurchases"].Count > 0);
         StepUntil(() => monthly.PackageContainer[0].ReceiveRewardButton.gameObject.activeSelf);
         Assert.False(monthly.PackageContainer[0].BuyButton.gameObject.activeSelf);
+        // once a package is bought it can be reserved; once reserved, the other packages' reserve hides
+        Assert.True(monthly.PackageContainer[0].ReserveContainer.ReserveButton.gameObject.activeInHierarchy);
+        Click(monthly.PackageContainer[0].ReserveContainer.ReserveButton);
+        StepUntil(() => monthly.PackageContainer[0].ReserveContainer.ReservedTitle.activeInHierarchy);
+        Assert.False(monthly.PackageContainer[0].ReserveContainer.ReserveButton.gameObject.activeInHierarchy);
+        Assert.False(monthly.PackageContainer[1].ReserveContainer.ReserveButton.gameObject.activeInHierarchy);
 
         // a cost or a ticket: the cost button runs the purchase it was given
         bool paid = false;
@@ -163,6 +180,25 @@ public class SummonShopTests
         item.Init("CashEvent1");
         Assert.Equal("0/2", item.Count.text);
         Assert.True(item.Completed.activeSelf);
+    }
+
+    [Fact]
+    public void TheEventShopBuysAProductOnceItsBuyIsConfirmed()
+    {
+        GameSession.Await(Network.GetEventShop_AsObservable("Event1"));
+        var shop = ScenePanel<EventShopPanel>();
+        shop.Init("Event1", Account.GetTimeEventsBy(MyEnum.TimeEventWhat.EventShop, true)[0]);
+        EngineLoop.Step();
+        Click(shop.NormalShopListCustomLayoutManager.GetComponentsInChildren<EventShopListItem>()[1].BuyButton);
+        EngineLoop.Step();
+        var confirm = Open<BuyShopProductConfirmPopup>();
+        Assert.Equal("20", confirm.ConfirmButton.CostText.text);
+        Assert.Equal("1000", confirm.ProductIcon.Count.text);
+        Click(confirm.ConfirmButton);
+        StepUntil(() => Account.AllEventShopPurchases.Value["Event1"]["EventProduct2"]["TotalPurchaseCount"].AsInt == 2);
+        Assert.Equal("(1/3)", shop.NormalShopListCustomLayoutManager.GetComponentsInChildren<EventShopListItem>()[1].PurchaseLimitText.text);
+        MonoBehaviourSingleton<DialogManager>.Instance.DestroyAllPopupWindow();
+        EngineLoop.Step();
     }
 
     [Fact]

@@ -2,7 +2,7 @@ namespace MyEnum
 {
     public enum FriendModeType
     {
-        RandomArena,
         Arena,
+        RandomArena,
     }
 }
