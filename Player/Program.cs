@@ -156,8 +156,8 @@ public class Player
             {
                 char c = command[i];
                 if (c == '"' && (i == 0 || command[i - 1] != '\\')) quoted = !quoted;
-                else if (!quoted && (c == '{' || c == '[')) depth++;
-                else if (!quoted && (c == '}' || c == ']')) depth--;
+                else if (!quoted && (c == '{' || c == '[' || c == '(')) depth++;
+                else if (!quoted && (c == '}' || c == ']' || c == ')')) depth--;
                 else if (c == ' ' && !quoted && depth <= 0) break;
             }
             words.Add(command.Substring(start, i - start));
@@ -168,7 +168,8 @@ public class Player
     static string Unquote(string word) { return word.Length > 1 && word[0] == '"' && word[word.Length - 1] == '"' ? word.Substring(1, word.Length - 2) : word; }
 
     // A typed word as the value a screen reads: a number, true/false, JSON, a game enum's Type.Member, a quoted phrase,
-    // null, or @ID (@ID,@ID...) the account's record(s) with that id.
+    // null, @ID (@ID,@ID...) the account's record(s) with that id, (WORDS...) a list of values, a game struct's name its
+    // empty value, Type{JSON} a game object made from that JSON.
     static object Value(string word)
     {
         int number;
@@ -176,6 +177,11 @@ public class Player
         if (word == "null") return null;
         if (word.StartsWith("\"")) return Unquote(word);
         if (word.StartsWith("{") || word.StartsWith("[")) return SimpleJSON.JSON.Parse(word);
+        if (word.StartsWith("(") && word.EndsWith(")")) return Words(word.Substring(1, word.Length - 2)).Select(Value).ToArray();
+        int brace = word.IndexOf('{');
+        var made = Game.GetTypes().FirstOrDefault(t => !t.IsEnum && t.Name == (brace > 0 ? word.Substring(0, brace) : word));
+        if (made != null && brace > 0) return Activator.CreateInstance(made, SimpleJSON.JSON.Parse(word.Substring(brace)));
+        if (made != null && made.IsValueType) return Activator.CreateInstance(made);
         if (word.StartsWith("@"))
         {
             var records = word.Split(',').Select(id => Record(id.TrimStart('@'))).ToList();
@@ -267,7 +273,7 @@ public class Player
     }
     static IEnumerable<Transform> Tree(Transform t)
     {
-        if (!t.gameObject.activeInHierarchy) yield break;
+        if (!Shown(t)) yield break;
         yield return t;
         foreach (Transform child in t)
             foreach (var x in Tree(child)) yield return x;
@@ -307,7 +313,7 @@ public class Player
 
     void Print(Transform t, int depth)
     {
-        if (!t.gameObject.activeInHierarchy) return;
+        if (!Shown(t)) return;
         var parts = new List<string>();
         var text = Seen<Text>(t);
         if (text != null && !string.IsNullOrEmpty(text.text)) parts.Add("\"" + text.text + "\"");
@@ -318,6 +324,9 @@ public class Player
         if (depth == 0 || parts.Count > 0) Out.WriteLine(new string(' ', depth * 2) + t.name + (parts.Count > 0 ? ": " + string.Join(", ", parts) : ""));
         foreach (Transform child in t) Print(child, depth + 1);
     }
+
+    // An object on screen: active, and not scaled away (as a list hides the rows it does not use).
+    static bool Shown(Transform t) { return t.gameObject.activeInHierarchy && t.localScale != Vector3.zero; }
 
     // What an object holds, without building on a blank object what it lacks (as GetComponent does).
     static T Seen<T>(Transform t) where T : Component { return t.GetComponents<T>().FirstOrDefault(); }
