@@ -53,7 +53,9 @@ namespace UnityEngine.UI
             return ParamRegex.Replace(translated, match =>
             {
                 int index = int.Parse(match.Groups[1].Value);
-                return index < args.Length ? Convert.ToString(args[index]) : match.Value;
+                if (index >= args.Length)
+                    return match.Value;
+                return args[index] is string ? translateText((string)args[index]) : Convert.ToString(args[index]);   // a {Key} handed in is translated too
             });
         }
 
