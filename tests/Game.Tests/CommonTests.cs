@@ -203,16 +203,16 @@ public class CommonTests
     [Fact]
     public void TheWorldMapsSpecialQuestButtonShowsTheQuestInProgressAndItsReward()
     {
-        var info = Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/Panel/SpecialQuestInfoInWorldMap"),
-            MonoBehaviourSingleton<PanelLayerManager>.Instance.transform).GetComponent<SpecialQuestInfoInWorldMap>();
-        EngineLoop.Step();
+        var worldMap = MonoBehaviourSingleton<WorldMapPanel>.Instance;   // the scene's world map, in focus, shows the special quest in progress
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.ShowScenePanel(worldMap.gameObject);
+        var info = worldMap.SpecialQuestInfoInWorldMap_;
         Assert.True(EventSystem.Click(info.ShowSpecialQuestPopupButton.gameObject));
         EngineLoop.Step();
         var popup = Dialogs.GetPopupWindow("SpecialQuestPopup").GetComponentInChildren<SpecialQuestPopup>();
         Assert.Equal("Clear 5 campaign stages", popup.QuestName.text);   // 1_1 was rewarded: 1_2 is in progress
         Assert.Equal("2/3", popup.ProgressText.text);
         Assert.Equal("1000", popup.RewardIcon.Count.text);
-        Object.Destroy(info.gameObject);
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideTopOrAllSpecificPanels(worldMap.gameObject);
         Dialogs.DestroyAllPopupWindow();
         EngineLoop.Step();
     }

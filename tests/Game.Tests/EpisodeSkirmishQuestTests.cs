@@ -133,7 +133,7 @@ public class EpisodeSkirmishQuestTests
     [Fact]
     public void SkirmishWeeklyRankingRewardsListTheFixedRanksThenTheTopPercents()
     {
-        var go = Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/Panel/SkirmishPanel"), MonoBehaviourSingleton<PanelLayerManager>.Instance.transform);
+        var go = MonoBehaviourSingleton<SkirmishPanel>.Instance.gameObject;   // the panel the scene holds (a late answer may have placed it already)
         EngineLoop.Step();
         Click(go.GetComponent<SkirmishPanel>().RankInfo.ShowWeeklyRankingRewardButton);
         var popup = MonoBehaviourSingleton<DialogManager>.Instance.GetPopupWindow("RankingRewardListPopup").GetComponentInChildren<RankingRewardListPopup>();
