@@ -238,6 +238,7 @@ public class Player
         }
         var panel = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/Panel/" + name), ((Component)Singleton("PanelLayerManager")).transform);
         panel.name = name;
+        Call(Singleton("PanelLayerManager"), "ShowScenePanel", panel, null, new object[0]);
         EngineLoop.Step();
         foreach (var script in panel.GetComponents<MonoBehaviour>())
         {
