@@ -18,6 +18,11 @@ public static class DynamicItemName
             name = Util.FormatTranslationString("EquipmentName_" + index);
             rarity = TableUtils.Tables.EquipmentInfo.Get(index)["Rarity"].Value;
         }
+        else if (!string.IsNullOrEmpty(index) && JSONManager.GetSJObject(type + "Info", true)[index].ContainsKey("Name"))
+        {
+            // 룬/조각/상자 등은 그 종류의 표(RuneInfo...)에 있는 이름
+            name = Util.FormatTranslationString(JSONManager.GetSJObject(type + "Info", true)[index]["Name"].Value);
+        }
         else
         {
             JSONNode jProperty = JSONManager.GetSJObject("PropertyInfo", true)[type];

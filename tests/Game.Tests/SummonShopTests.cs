@@ -54,7 +54,7 @@ public class SummonShopTests
 
         // the time events of the temple and the heroes of the next summon event
         var notice = ScenePanel<SummonTempleEventNotice>();
-        Assert.Contains(notice.Container.GetComponentsInChildren<CustomText>(), t => t.text == "{SummonTempleTimeEventName_SummonTempleMileageMultiply}");
+        Assert.Contains(notice.Container.GetComponentsInChildren<CustomText>(), t => t.text == "Mileage Bonus");
         var next = Popup<NextSummonTempleHeroPopup>("NextSummonTempleHeroPopup", "SummonEvent1");
         Assert.Equal(new[] { "Arthur", "Lena" }, next.GetComponentsInChildren<SummonHeroItem>().Select(i => i.HeroName.text));
 
