@@ -365,8 +365,7 @@ public static class Util
             case NoticeConditionType.RegisterStoveMember:
                 return MyAuthInfo.AccountType == AccountType.StoveGuest;
             case NoticeConditionType.UserLevelRewardReady:
-                return TableUtils.Tables.UserLevelShopPackageInfo.GetTable().Childs.Any(package =>
-                    package["UserLevel"].AsInt <= account.Level.Value && !account.UserLevelShopInfo.Value.ContainsKey(package["Index"].Value));
+                return account.UsedLevel.Value < account.Level.Value;   // levels reached whose rewards are not received yet
         }
         return false;
     }

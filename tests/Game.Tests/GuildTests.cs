@@ -83,6 +83,8 @@ public class GuildTests
         var manager = GuildWarManager.Instance;
         var lifecycle = new JSONClass();
         lifecycle["Times"] = JSON.Parse("[{\"PrepareStartTime\":\"Sun 00:00\",\"MatchStartTime\":\"Sat 20:00\",\"FirstHalfStartTime\":\"Sat 21:00\",\"BreakStartTime\":\"Sat 22:00\",\"SecondHalfStartTime\":\"Sat 22:30\",\"RewardStartTime\":\"Sat 23:00\",\"EndTime\":\"Sat 23:59\"}]");
+        var joined = manager.GuildWarId;
+        manager.GuildWarId = string.Empty;   // a guild in no guild war
         try
         {
             foreach (var state in new[] { MyEnum.GuildWarStateType.Break, MyEnum.GuildWarStateType.FirstHalf, MyEnum.GuildWarStateType.Prepare })
@@ -107,6 +109,7 @@ public class GuildTests
         {
             lifecycle["State"] = "Prepare";
             manager.SetGuildWarLifecycleData(lifecycle);
+            manager.GuildWarId = joined;
             UnityEngine.Object.Destroy(map.gameObject);
             EngineLoop.Step();
         }
