@@ -225,30 +225,43 @@ public class Player
         return value is IConvertible && !type.IsInstanceOfType(value) ? Convert.ChangeType(value, type) : value;
     }
 
-    // A panel of PanelType through PanelLayerManager; any other panel as the title scene holds it, under the panel layer,
-    // its public Init handed the words as the missing opener would.
+    // A panel of PanelType through PanelLayerManager (the words as its ApplyData's); any other panel as the title scene
+    // holds it, under the panel layer. A panel that takes no ApplyData has its public Init handed the words, as the
+    // missing opener would.
     void ShowPanel(string name, List<string> words)
     {
         var panelType = Game.GetType("MyEnum+PanelType") ?? Game.GetType("MyEnum.PanelType");
+        var layer = Singleton("PanelLayerManager");
         object type;
+        GameObject panel;
         if (Enum.TryParse(panelType, name, out type) && Enum.IsDefined(panelType, type))
         {
-            Call(Singleton("PanelLayerManager"), "ShowPanel", type, null, words.Select(Value).ToArray());
-            return;
+            panel = null;
+            Call(layer, "ShowPanel", type, null, words.Select(Value).ToArray());
+            panel = (GameObject)Call(layer, "GetCurrentPanel");
+            if (words.Count == 0 || panel.GetComponents<MonoBehaviour>().Any(m => EngineLoopMethod(m, "ApplyData"))) return;
         }
-        var panel = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/Panel/" + name), ((Component)Singleton("PanelLayerManager")).transform);
-        panel.name = name;
-        Call(Singleton("PanelLayerManager"), "ShowScenePanel", panel, null, new object[0]);
+        else
+        {
+            panel = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/Panel/" + name), ((Component)layer).transform);
+            panel.name = name;
+            Call(layer, "ShowScenePanel", panel, null, new object[0]);
+        }
         EngineLoop.Step();
         foreach (var script in panel.GetComponents<MonoBehaviour>())
         {
-            var init = script.GetType().GetMethods().FirstOrDefault(m => m.Name == "Init" && m.GetParameters().Count(p => !p.IsOptional) <= words.Count && m.GetParameters().Length >= words.Count);
+            var init = script.GetType().GetMethods().FirstOrDefault(m => m.Name == "Init" && m.GetParameters().Count(p => !p.IsOptional && !IsParams(p)) <= words.Count
+                && (m.GetParameters().Length >= words.Count || m.GetParameters().Any(IsParams)));
             if (init == null) continue;
             var ps = init.GetParameters();
-            init.Invoke(script, ps.Select((p, i) => i < words.Count ? Value(words[i], p.ParameterType) : p.DefaultValue).ToArray());
+            init.Invoke(script, ps.Select((p, i) => IsParams(p) ? words.Skip(i).Select(Value).ToArray()
+                : i < words.Count ? Value(words[i], p.ParameterType) : p.DefaultValue).ToArray());
             return;
         }
     }
+
+    static bool IsParams(ParameterInfo p) { return p.IsDefined(typeof(ParamArrayAttribute), false); }
+    static bool EngineLoopMethod(MonoBehaviour m, string name) { return m.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null; }
 
     // Presses the n-th open button (or toggle) of that name; else the immediate-mode GUI button of that label.
     void Click(string name, int n)
