@@ -106,7 +106,7 @@ public class BattleRaidTests
         EngineLoop.Step();
         var bar = MonoBehaviourSingleton<Battle_Panel_Play>.Instance.GetComponentInChildren<BossUIBar>();
         var boss = battle.GetFieldHeroById("b1");
-        Assert.Equal("{HeroName_Hero002}", bar._name.text);
+        Assert.Equal("Lena", bar._name.text);   // the bar's name is a CustomText (prefab file): the key is translated
         Assert.Same(boss, bar.Hero);
 
         EngineLoop.Advance(1f);
