@@ -116,7 +116,22 @@ public class BattleSceneManager : MonoBehaviourSingleton<BattleSceneManager>
         }
 
         if (CompleteSetStage_Handler != null) CompleteSetStage_Handler(stageData);
+        ShowGodHeroes();
         if (UIShow_Handler != null) UIShow_Handler(true);
+    }
+
+    // 신(RoleType God) 영웅은 영웅 바 대신 그 편(왼쪽이 A 팀)의 GodHeroes 에 보인다. GodHeroes 가 스테이지를 세우며 모두 감춘 다음에 보인다
+    void ShowGodHeroes()
+    {
+        foreach (GodHeroes godHeroes in MonoBehaviourSingleton<Battle_Panel_Play>.Instance.GetComponentsInChildren<GodHeroes>(true))
+        {
+            List<Hero> gods = _fieldHeroes.Values.Where(hero => hero.IsGod && hero.CurrentPos.StartsWith(godHeroes._isLeftSide ? "A" : "B")).ToList();
+            for (int i = 0; i < gods.Count && i < godHeroes._godHeroes.Length; ++i)
+            {
+                godHeroes._godHeroes[i].gameObject.SetActive(true);
+                godHeroes._godHeroes[i].Init(gods[i]);
+            }
+        }
     }
 
     // 마지막 명령: 승패를 알리고 모드의 결과(보상)를 받아 결과 화면에 보인다. 결과는 로비의 모드 화면들이 읽도록 남긴다

@@ -157,6 +157,7 @@ public class BattleRaidTests
 
         EngineLoop.Advance(3.2f);
         Assert.Equal(new[] { "IamStove", "Lancer" }, play.GetComponentsInChildren<GodHeroes>().Select(g => g.Nickname.text).ToArray());
+        Assert.Equal(new[] { "Aurora Lv.10" }, play.GetComponentsInChildren<GodHero>().Select(g => g.UiBar._nameText.text));   // my side's god, not on the heroes' bars
         Assert.Equal("600/1500", bar("Arthur Lv.28")._hpText.text);
         Assert.Single(bar("Kai Lv.30").GetComponentInParent<HeroUIBar>()._buffList.GetComponentsInChildren<BattleSkillIcon>());
 
