@@ -17,6 +17,7 @@ public class EquipmentInventoryTests
     // Steps frames until the condition holds (real time passes only for HTTP answers).
     static AllEquipmentListPanel OpenEquipmentList()
     {
+        Account.SetInt("option_AllEquipmentFilterTabList", 0);   // the saved filter: all
         var panel = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/Panel/AllEquipmentListPanel"),
             MonoBehaviourSingleton<PanelLayerManager>.Instance.transform).GetComponent<AllEquipmentListPanel>();
         EngineLoop.Step();
