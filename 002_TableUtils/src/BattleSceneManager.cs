@@ -72,6 +72,7 @@ public class BattleSceneManager : MonoBehaviourSingleton<BattleSceneManager>
         _jStages = data["Stages"];
         _wave = 0;
         _bReplay = bReplay;
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();   // 씬이 바뀌면 로비의 팝업들은 닫힌다
         MonoBehaviourSingleton<PanelLayerManager>.Instance.ShowPanel(MyEnum.PanelType.BattlePlay);
         StartCoroutine(Play(data["MicroCmds"]));
     }

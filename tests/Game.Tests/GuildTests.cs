@@ -151,6 +151,47 @@ public class GuildTests
         Assert.False(manager.GuildWarDataInitialized);
     }
 
+    // An attack on the other guild's spot: the spot's defender, my attack team, the battle, and its result on the map.
+    [Fact]
+    public void AGuildWarAttackIsPlayedToItsBattleResult()
+    {
+        var manager = GuildWarManager.Instance;
+        GameSession.Await(MonoBehaviourSingleton<HTTPNetworkManager>.Instance.Login_AsObservable());   // the account's guild, in its guild war's first half
+        StepUntil(() => manager.GuildWarDataInitialized);
+        Assert.Equal(MyEnum.GuildWarStateType.FirstHalf, manager.GuildWarState.Value.GuildWarStateType);
+        Assert.True(session.Player.Run("panel GuildWarMapPanel"));
+        var map = UnityEngine.Object.FindObjectsOfType<GuildWarMapPanel>().Single();
+        try
+        {
+            var spot = map.GuildWarSpotsContainer.transform.Find("3").GetComponent<GuildWarSpot>();
+            Assert.True(EventSystem.Click(spot.Button.gameObject));
+            var info = MonoBehaviourSingleton<GuildWarSpotInfoPanel>.Instance;
+            Assert.Equal("Rook", info.GetComponentInChildren<GuildWarSpotTeamListItem>().NicknameText.text);
+            Assert.True(EventSystem.Click(info.AttackButton.gameObject));
+            EngineLoop.Step();
+            var select = UnityEngine.Object.FindObjectsOfType<GuildWarAttackSelectTeamPopup>().Single();
+            Assert.True(EventSystem.Click(select.GuildWarAttackStartButton.gameObject));   // no team picked: refused
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<MessageWindow>(), m => m.gameObject.activeInHierarchy);
+            Assert.True(EventSystem.Click(select.AttackTeamTileList.GetItem<GuildWarAttackTeamListItem>(0, false).Button.gameObject));
+            Assert.True(EventSystem.Click(select.GuildWarAttackStartButton.gameObject));
+
+            StepUntil(() => Battle_Panel_Result.IsCreated() && Battle_Panel_Result.Instance.isActiveAndEnabled);
+            Assert.True(select == null);   // the lobby's popups close as the battle opens
+            Assert.True(EventSystem.Click(Battle_Panel_Result.Instance._exitButton.gameObject));
+            GuildWarBattleResultPopup result = null;
+            StepUntil(() => (result = UnityEngine.Object.FindObjectsOfType<GuildWarBattleResultPopup>().FirstOrDefault()) != null);
+            Assert.Equal("We took Rook's neutral spot.", result.DescText.text);
+            Assert.Equal(new[] { "50", "65" }, new[] { result.OldAttackContributePointText.text, result.CurrentAttackContributePointText.text });   // with my defence points
+        }
+        finally
+        {
+            MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
+            MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel();
+            UnityEngine.Object.Destroy(map.gameObject);
+            EngineLoop.Step();
+        }
+    }
+
     [Fact]
     public void TheGuildWarStatesAreComputedOnTheServerClock()
     {
