@@ -130,6 +130,36 @@ public class EpisodeSkirmishQuestTests
         EngineLoop.Step();
     }
 
+    // Tries bought, an opponent attacked: the battle's win shows the ranks gained when the skirmish screen is back.
+    [Fact]
+    public void ASkirmishWinShowsTheRanksGained()
+    {
+        var go = Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/Panel/SkirmishPanel"), MonoBehaviourSingleton<PanelLayerManager>.Instance.transform);
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.ShowScenePanel(go);
+        var panel = go.GetComponent<SkirmishPanel>();
+        StepUntil(() => panel.AddCountButton.gameObject.activeSelf && panel.OpponentInfo_[0].gameObject.activeSelf);
+        Click(panel.AddCountButton);
+        Click(Object.FindObjectsOfType<CostConfirmPopup>().Single(p => p.gameObject.activeInHierarchy).ConfirmCostButtonAttacher.Get<CostButton>());
+        StepUntil(() => Account.SkirmishInfo.Value["DailyResetCount"].AsInt == 1);
+        // at once, on the reset's answer (the document's /skirmish answer that follows has all tries used again)
+        Assert.True(EventSystem.Click(panel.OpponentInfo_[0].transform.Find("AttackButton").gameObject));
+        var ready = MonoBehaviourSingleton<GameReadyPanel>.Instance;
+        Assert.Equal(MyEnum.GAME_MODE.Skirmish, ready.GameMode);
+        EngineLoop.Step();
+        Click(ready.GetComponentsInChildren<GameReadyHeroIcon>().First().Button);
+        Click(ready.GameStartButton_);
+        StepUntil(() => Battle_Panel_Result.IsCreated() && Battle_Panel_Result.Instance.isActiveAndEnabled);
+        Click(Battle_Panel_Result.Instance._exitButton);
+        var win = Object.FindObjectsOfType<SkirmishWinPopup>().Single(p => p.gameObject.activeInHierarchy);
+        Assert.Equal("Rank 110", win.CurrentRank.text);
+        Assert.Equal("10", win.Change.text);
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel();
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideTopOrAllSpecificPanels(go);
+        Object.Destroy(go);
+        EngineLoop.Step();
+    }
+
     [Fact]
     public void SkirmishWeeklyRankingRewardsListTheFixedRanksThenTheTopPercents()
     {
