@@ -36,7 +36,10 @@ public class DynamicItem : MonoBehaviourSingleton<DynamicItem>
         // the product's own icon (its image) that a PropertyIcon holds
         GameObject icon = new GameObject(productType + "Icon");
         icon.transform.SetParent(container.transform, false);
-        icon.AddComponent<Image>().sprite = Resources.Load<Sprite>("Textures/Property/" + productType + "_" + productIndex);
+        string imageName = string.IsNullOrEmpty(productIndex) && TableUtils.Tables.PropertyInfo.Containskey(productType)
+            ? TableUtils.Tables.PropertyInfo.Get(productType)["ImageName"].Value   // a currency: its property's image
+            : productType + "_" + productIndex;
+        icon.AddComponent<Image>().sprite = Resources.Load<Sprite>("Textures/Property/" + imageName);
         return icon;
     }
 
