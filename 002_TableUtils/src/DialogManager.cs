@@ -37,7 +37,6 @@ public class DialogManager : MonoBehaviourSingleton<DialogManager>
     {
         MessageWindow messageWindow = Instantiate(Resources.Load<GameObject>(UIPrefabPath + "MessageWindow"), transform).GetComponent<MessageWindow>();
         messageWindow.Init(title, message, type, onConfirmCB, onCancelCB);
-        MonoBehaviourSingleton<PanelLayerManager>.Instance.AddPopupWindow(messageWindow.gameObject);
         return messageWindow;
     }
 

@@ -4,6 +4,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 // 화면 위쪽의 공통 뒤로 가기 버튼: 맨 위 패널(팝업)을 닫는다. 월드맵에서는 더 돌아갈 곳이 없다.
+// 씬의 이 오브젝트가 버튼 자체다.
+[RequireComponent(typeof(ExtendButton))]
 public class GlobalBackwardButton : MonoBehaviourSingleton<GlobalBackwardButton>
 {
     public ExtendButton Button;
@@ -14,6 +16,7 @@ public class GlobalBackwardButton : MonoBehaviourSingleton<GlobalBackwardButton>
     protected override void Awake()
     {
         base.Awake();
+        Button = GetComponent<ExtendButton>();
         Button.OnClickAsObservable()
             .TakeUntilDestroy(this)
             .Subscribe(_ =>

@@ -26,6 +26,12 @@ public class MessageWindow : MonoBehaviour
         CancelButton.OnClickAsObservable().TakeUntilDestroy(this).Subscribe(_ => Close(_onCancel));
     }
 
+    // 메시지는 뜨는 프레임(Start)에 패널 레이어에 오른다: 메시지를 띄운 쪽이 이어서 HideCurrentPanel 로 닫는 것은 그 아래 패널이다.
+    private void Start()
+    {
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.AddPopupWindow(gameObject);
+    }
+
     public void Init(string title, string message, TYPE type, Action onConfirm, Action onCancel)
     {
         _onConfirm = onConfirm;

@@ -186,18 +186,40 @@ public class GuildTests
     [Fact]
     public void GuildWarAutoSelectFillsTheTeamSlotsAndSavesTheTeams()
     {
-        MonoBehaviourSingleton<PanelLayerManager>.Instance.ShowPanel(MyEnum.PanelType.GuildWarGameReady);
-        EngineLoop.Step();
-        var panel = MonoBehaviourSingleton<GuildWarGameReadyPanel>.Instance;
-        Assert.True(panel.SelectedHeroList.CanAdd(29));   // ten teams of three slots, each under its team's SlotContainer
-        Assert.False(panel.SelectedHeroList.CanAdd(30));
+        var manager = GuildWarManager.Instance;
+        var state = manager.GuildWarState.Value;
+        manager.GuildWarState.Value = manager.GetGuildWarStateBy(MyEnum.GuildWarStateType.Prepare);   // teams are saved while the war prepares
+        try
+        {
+            MonoBehaviourSingleton<PanelLayerManager>.Instance.ShowPanel(MyEnum.PanelType.GuildWarGameReady);
+            EngineLoop.Step();
+            var panel = MonoBehaviourSingleton<GuildWarGameReadyPanel>.Instance;
+            Assert.True(panel.SelectedHeroList.CanAdd(29));   // ten teams of three slots, each under its team's SlotContainer
+            Assert.False(panel.SelectedHeroList.CanAdd(30));
 
-        Assert.True(EventSystem.Click(panel.AutoSelectHeroButton.gameObject));
-        StepUntil(() => panel.SelectedHeroList.SelectedHeroCount.Value == 4);   // one hero of each kind: four of the six
-        var teams = panel.SelectedHeroList.GetTeams();
-        Assert.Equal(3, teams[0]["Heroes"].Count);
-        Assert.Equal(1, teams[1]["Heroes"].Count);
-        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel();
+            Assert.True(EventSystem.Click(panel.AutoSelectHeroButton.gameObject));
+            StepUntil(() => panel.SelectedHeroList.SelectedHeroCount.Value == 4);   // one hero of each kind: four of the six
+            var teams = panel.SelectedHeroList.GetTeams();
+            Assert.Equal(3, teams[0]["Heroes"].Count);
+            Assert.Equal(1, teams[1]["Heroes"].Count);
+
+            Assert.True(EventSystem.Click(panel.SaveTeamButton.gameObject));
+            EngineLoop.Step();
+            var emptySlots = UnityEngine.Object.FindObjectsOfType<MessageWindow>().Last();   // 4 of 30 slots: save anyway?
+            Assert.True(EventSystem.Click(emptySlots.ConfirmButton.gameObject));
+            StepUntil(() => !panel.gameObject.activeSelf);   // saved: the panel closes under the message
+            EngineLoop.Step();
+            var saved = UnityEngine.Object.FindObjectsOfType<MessageWindow>().Last();
+            Assert.Equal("The team is saved.", saved.MessageText.text);
+            Assert.Same(saved.gameObject, MonoBehaviourSingleton<PanelLayerManager>.Instance.GetCurrentPanel());
+            Assert.True(EventSystem.Click(saved.ConfirmButton.gameObject));
+        }
+        finally
+        {
+            manager.GuildWarState.Value = state;
+            if (MonoBehaviourSingleton<GuildWarGameReadyPanel>.Instance.gameObject.activeSelf)
+                MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel();
+        }
     }
 
     [Fact]
