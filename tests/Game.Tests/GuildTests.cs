@@ -81,6 +81,8 @@ public class GuildTests
         Assert.True(session.Player.Run("panel GuildWarMapPanel"));
         var map = UnityEngine.Object.FindObjectsOfType<GuildWarMapPanel>().Single();
         var manager = GuildWarManager.Instance;
+        var warId = manager.GuildWarId;
+        manager.GuildWarId = string.Empty;   // the guild in no guild war
         var lifecycle = new JSONClass();
         lifecycle["Times"] = JSON.Parse("[{\"PrepareStartTime\":\"Sun 00:00\",\"MatchStartTime\":\"Sat 20:00\",\"FirstHalfStartTime\":\"Sat 21:00\",\"BreakStartTime\":\"Sat 22:00\",\"SecondHalfStartTime\":\"Sat 22:30\",\"RewardStartTime\":\"Sat 23:00\",\"EndTime\":\"Sat 23:59\"}]");
         try
@@ -107,6 +109,7 @@ public class GuildTests
         {
             lifecycle["State"] = "Prepare";
             manager.SetGuildWarLifecycleData(lifecycle);
+            manager.GuildWarId = warId;
             UnityEngine.Object.Destroy(map.gameObject);
             EngineLoop.Step();
         }
