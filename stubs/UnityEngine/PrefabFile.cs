@@ -4,7 +4,7 @@
 // ("" the root, "A/B" the child B of A; a segment that names no child but a field of the object's scripts follows
 // that field, as to a prefab asset it holds, and into an array's element by its index or a [Serializable] group's
 // field, as "Packages/0/BuyButton"; an object not there is made blank). Each object's entry holds
-// "name", "active", "parent" (a path to move it under) and, by type name, a component (added when missing) with the
+// "name", "active", "parent" (a path to move it under), "sibling" (its index among its parent's children) and, by type name, a component (added when missing) with the
 // values of its fields or properties. A value is a number, string or bool; "@path" an object of the prefab (or the
 // component of the field's type on it); an array (a number: its length, new elements built as the builder builds
 // them); an object of field values (a [Serializable] group, or the component a field holds), whose "$type" builds
@@ -49,6 +49,7 @@ namespace UnityEngine
                         go.transform.m_Parent = to;
                         to.m_Children.Add(go.transform);
                         break;
+                    case "sibling": go.transform.SetSiblingIndex((int)kv.Value); break;
                     default:
                         Type type = PrefabBuilder.FindScript(kv.Key);
                         if (type == null) { Debug.LogError("prefab file: no component type " + kv.Key); break; }

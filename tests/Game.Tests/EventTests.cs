@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 using static GameSession;
 
@@ -47,6 +48,9 @@ public class EventTests
         var world = panel.GetComponentInChildren<WorldJobEventSubPanel>();
         Assert.IsType<TabButtonAlarm>(panel.VerticalTabList.GetSelectedTabButton());
         Assert.Equal("te4", panel.VerticalTabList.GetSelectedTabButtonEventValue());   // the job event, whose reward waits
+        var tab = panel.VerticalTabList.GetSelectedTabButton();
+        Assert.Equal("jobevent1", tab.transform.Find("Image").GetComponent<Image>().sprite.name);   // its icon in its own image, not in the alarm's
+        Assert.Null(tab.RedAlarmImage.sprite);
         Assert.Equal(3, world.GetComponentsInChildren<WorldJobRankRewardItem>().Length);
         Assert.Equal("Rebuild", world.WorldJobEventName.text);
         Assert.Contains(world.GetComponentsInChildren<WorldJobListItem>(), i => i.Name.text == "World Job 1" && i.Count.text == "2/10");
