@@ -523,6 +523,8 @@ public partial class MyAccountInfo
             GuildWarManager.Instance.SetGuildWarLifecycleData(jGuildData["GuildWarLifecycle"]);
         if (jGuildData.ContainsKey("GuildWarApplication"))
             GuildWarManager.Instance.SetGuildWarApplicationData(jGuildData["GuildWarApplication"], true);
+        if (jGuildData.ContainsKey("GuildWarResult"))
+            GuildWarManager.Instance.SetGuildWarResultData(jGuildData["GuildWarResult"]);
         // 길드전에 들어가 있으면 그 길드전의 정보를 받는다
         if (!string.IsNullOrEmpty(GuildWarManager.Instance.GuildWarId) && !GuildWarManager.Instance.GuildWarDataInitialized)
             MonoBehaviourSingleton<HTTPNetworkManager>.Instance.GetGuildWar_AsObservable().Subscribe();

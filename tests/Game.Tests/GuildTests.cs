@@ -24,9 +24,9 @@ public class GuildTests
         var popup = window.GetComponentInChildren<GuildWarApplicationPopup>();
         var items = popup.GetComponentsInChildren<GuildWarApplicationListItem>();
         Assert.Equal(new[] { "IamStove", "Lancer", "Mage" }, items.Select(item => item.NicknameText.text).ToArray());
-        Assert.False(popup.ApplyButton.interactable);
-
-        items[0].CheckToggle.isOn = true;
+        Assert.True(items[0].CheckToggle.isOn && items[1].CheckToggle.isOn);   // the last guild war's members, chosen again
+        items[1].CheckToggle.isOn = false;
+        Assert.False(popup.ApplyButton.interactable);   // fewer than the guild war's minimum
         items[1].CheckToggle.isOn = true;
         Assert.Contains("2", popup.SelectedGuildMemberCountText.text);
         Assert.True(EventSystem.Click(popup.ApplyButton.gameObject));
