@@ -151,6 +151,98 @@ public class GuildTests
         Assert.False(manager.GuildWarDataInitialized);
     }
 
+    // The map in the guild war's first half, with the war's data from the server stand-in.
+    GuildWarMapPanel OpenGuildWarMap()
+    {
+        GameSession.Await(MonoBehaviourSingleton<HTTPNetworkManager>.Instance.GetGuild_AsObservable());   // the guild, in gw1's first half
+        StepUntil(() => GuildWarManager.Instance.GuildWarDataInitialized && GuildWarManager.Instance.SpotDatas.Count == 3);
+        Assert.True(session.Player.Run("panel GuildWarMapPanel"));
+        return UnityEngine.Object.FindObjectsOfType<GuildWarMapPanel>().Single();
+    }
+
+    [Fact]
+    public void AGuildWarSpotShowsItsDefenceTeamsAndLeadsToTheAttackTeamSelect()
+    {
+        var map = OpenGuildWarMap();
+        try
+        {
+            Assert.True(EventSystem.Click(map.GuildWarSpotsContainer.transform.Find("3").GetComponent<GuildWarSpot>().Button.gameObject));   // the enemy's tower
+            EngineLoop.Step();
+            var spot = MonoBehaviourSingleton<GuildWarSpotInfoPanel>.Instance;
+            var rows = spot.GetComponentsInChildren<GuildWarSpotTeamListItem>();
+            Assert.Equal(new[] { "Rook", "Rook" }, rows.Select(r => r.NicknameText.text));
+            Assert.Equal(new[] { "600", "540" }, rows[0].CombatPowerTexts.Take(2).Select(t => t.text));
+            Assert.True(rows[0].Selected);
+            Assert.Equal("Lancer", rows[1].BattleInfoNicknameText.text);   // already under attack
+            Assert.True(spot.AttackButton.interactable);
+
+            Assert.True(EventSystem.Click(spot.AttackButton.gameObject));
+            EngineLoop.Step();
+            var select = UnityEngine.Object.FindObjectsOfType<GuildWarAttackSelectTeamPopup>().Single();
+            var scroll = select.GodTileList.GetItem<GuildWarSpellScrollListItem>(0, false);
+            Assert.Equal("Fire Scroll", scroll.Name.text);
+            Assert.Equal("2", scroll.Count.text);
+            var team = select.AttackTeamTileList.GetItem<GuildWarAttackTeamListItem>(0, false);
+            Assert.Equal(new[] { "827", "669", "638" }, team.CombatPowerTexts.Select(t => t.text));
+            Assert.True(EventSystem.Click(select.GuildWarAttackStartButton.gameObject));   // no team chosen yet
+            EngineLoop.Step();
+            Assert.Equal("Select an attack team.", UnityEngine.Object.FindObjectsOfType<MessageWindow>().Last().MessageText.text);
+        }
+        finally
+        {
+            MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
+            MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel();
+            UnityEngine.Object.Destroy(map.gameObject);
+            EngineLoop.Step();
+        }
+    }
+
+    [Fact]
+    public void TheGuildWarHistoryListsOurAttacksAndOurDefences()
+    {
+        var map = OpenGuildWarMap();
+        try
+        {
+            Assert.True(EventSystem.Click(map.ShowGuildWarHistoryPopupButton.gameObject));
+            EngineLoop.Step();
+            var history = UnityEngine.Object.FindObjectsOfType<GuildWarHistoryPopup>().Single();
+            var attack = history.GuildWarHistoryTileList.GetItem<GuildWarHistoryListItem>(0, false);
+            Assert.Equal(1, history.GuildWarHistoryTileList.ItemCount);
+            Assert.Equal("IamStove", attack.AttackerNicknameText.text);
+            Assert.Equal("+15", attack.AttackerContributePointText.text);
+            Assert.True(attack.VictoryFlag.activeSelf);
+            Assert.True(EventSystem.Click(history.TabList.GetTabButton(1).Button.gameObject));
+            var defence = history.GuildWarHistoryTileList.GetItem<GuildWarHistoryListItem>(0, false);
+            Assert.Equal("Rook", defence.AttackerNicknameText.text);
+            Assert.Equal("+10", defence.DefenderContributePointText.text);
+            Assert.True(defence.VictoryFlag.activeSelf);   // held
+        }
+        finally
+        {
+            MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
+            UnityEngine.Object.Destroy(map.gameObject);
+            EngineLoop.Step();
+        }
+    }
+
+    [Fact]
+    public void TheLastGuildWarsResultShowsOnceAndItsContributionRewardIsReceived()
+    {
+        var account = MonoBehaviourSingleton<MyAccountInfo>.Instance;
+        account.SetString("LastCheckedGuildWarResultId", string.Empty);
+        var rewards = Popup<GuildWarRewardPopup>("GuildWarRewardPopup", (object)null);
+        var result = UnityEngine.Object.FindObjectsOfType<GuildWarResultPopup>().Single();
+        StepUntil(() => result.ResultInfo.text == "Won against Storm Riders: +30 trophies");   // once the other guild's info is in
+        Assert.Equal("gw0", account.GetString("LastCheckedGuildWarResultId"));
+        var mine = rewards.Contribute.TileList.GetItem<GuildWarContributeRewardListItem>(0, false);
+        Assert.Equal("IamStove", mine.NicknameText.text);
+        Assert.Equal("29", mine.MagicGem.Desc.text);   // 52 magic gems shared by 120 of 220 points
+
+        Assert.True(EventSystem.Click(rewards.Contribute.RewardButton.gameObject));
+        StepUntil(() => UnityEngine.Object.FindObjectsOfType<CommonRewardSimplePopup>().Any());
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
+    }
+
     [Fact]
     public void TheGuildWarStatesAreComputedOnTheServerClock()
     {
