@@ -24,9 +24,9 @@ public class GuildTests
         var popup = window.GetComponentInChildren<GuildWarApplicationPopup>();
         var items = popup.GetComponentsInChildren<GuildWarApplicationListItem>();
         Assert.Equal(new[] { "IamStove", "Lancer", "Mage" }, items.Select(item => item.NicknameText.text).ToArray());
-        Assert.False(popup.ApplyButton.interactable);
-
-        items[0].CheckToggle.isOn = true;
+        Assert.True(items[0].CheckToggle.isOn && items[1].CheckToggle.isOn);   // the last guild war's members, chosen again
+        items[1].CheckToggle.isOn = false;
+        Assert.False(popup.ApplyButton.interactable);   // fewer than the guild war's minimum
         items[1].CheckToggle.isOn = true;
         Assert.Contains("2", popup.SelectedGuildMemberCountText.text);
         Assert.True(EventSystem.Click(popup.ApplyButton.gameObject));
@@ -81,6 +81,8 @@ public class GuildTests
         Assert.True(session.Player.Run("panel GuildWarMapPanel"));
         var map = UnityEngine.Object.FindObjectsOfType<GuildWarMapPanel>().Single();
         var manager = GuildWarManager.Instance;
+        var warId = manager.GuildWarId;
+        manager.GuildWarId = string.Empty;   // the guild in no guild war
         var lifecycle = new JSONClass();
         lifecycle["Times"] = JSON.Parse("[{\"PrepareStartTime\":\"Sun 00:00\",\"MatchStartTime\":\"Sat 20:00\",\"FirstHalfStartTime\":\"Sat 21:00\",\"BreakStartTime\":\"Sat 22:00\",\"SecondHalfStartTime\":\"Sat 22:30\",\"RewardStartTime\":\"Sat 23:00\",\"EndTime\":\"Sat 23:59\"}]");
         try
@@ -107,6 +109,7 @@ public class GuildTests
         {
             lifecycle["State"] = "Prepare";
             manager.SetGuildWarLifecycleData(lifecycle);
+            manager.GuildWarId = warId;
             UnityEngine.Object.Destroy(map.gameObject);
             EngineLoop.Step();
         }
@@ -148,6 +151,109 @@ public class GuildTests
         Assert.False(manager.GuildWarDataInitialized);
     }
 
+    // The map in the guild war's first half, with the war's data from the server stand-in.
+    GuildWarMapPanel OpenGuildWarMap()
+    {
+        GameSession.Await(MonoBehaviourSingleton<HTTPNetworkManager>.Instance.GetGuild_AsObservable());   // the guild, in gw1's first half
+        StepUntil(() => GuildWarManager.Instance.GuildWarDataInitialized && GuildWarManager.Instance.SpotDatas.Count == 3);
+        Assert.True(session.Player.Run("panel GuildWarMapPanel"));
+        return UnityEngine.Object.FindObjectsOfType<GuildWarMapPanel>().Single();
+    }
+
+    // An attack on the other guild's spot: the spot's defenders, my attack team, the battle, and its result on the map.
+    [Fact]
+    public void AGuildWarAttackIsPlayedToItsBattleResult()
+    {
+        var map = OpenGuildWarMap();
+        Assert.Equal(MyEnum.GuildWarStateType.FirstHalf, GuildWarManager.Instance.GuildWarState.Value.GuildWarStateType);
+        try
+        {
+            Assert.True(EventSystem.Click(map.GuildWarSpotsContainer.transform.Find("3").GetComponent<GuildWarSpot>().Button.gameObject));   // the enemy's tower
+            EngineLoop.Step();
+            var spot = MonoBehaviourSingleton<GuildWarSpotInfoPanel>.Instance;
+            var rows = spot.GetComponentsInChildren<GuildWarSpotTeamListItem>();
+            Assert.Equal(new[] { "Rook", "Rook" }, rows.Select(r => r.NicknameText.text));
+            Assert.Equal(new[] { "600", "540" }, rows[0].CombatPowerTexts.Take(2).Select(t => t.text));
+            Assert.True(rows[0].Selected);
+            Assert.Equal("Lancer", rows[1].BattleInfoNicknameText.text);   // already under attack
+
+            Assert.True(EventSystem.Click(spot.AttackButton.gameObject));
+            EngineLoop.Step();
+            var select = UnityEngine.Object.FindObjectsOfType<GuildWarAttackSelectTeamPopup>().Single();
+            var scroll = select.GodTileList.GetItem<GuildWarSpellScrollListItem>(0, false);
+            Assert.Equal("Fire Scroll", scroll.Name.text);
+            Assert.Equal("2", scroll.Count.text);
+            var team = select.AttackTeamTileList.GetItem<GuildWarAttackTeamListItem>(0, false);
+            Assert.Equal(new[] { "827", "669", "638" }, team.CombatPowerTexts.Select(t => t.text));
+            Assert.True(EventSystem.Click(select.GuildWarAttackStartButton.gameObject));   // no team chosen yet: refused
+            EngineLoop.Step();
+            Assert.Equal("Select an attack team.", UnityEngine.Object.FindObjectsOfType<MessageWindow>().Last().MessageText.text);
+            Assert.True(EventSystem.Click(team.Button.gameObject));
+            Assert.True(EventSystem.Click(select.GuildWarAttackStartButton.gameObject));
+
+            StepUntil(() => Battle_Panel_Result.IsCreated() && Battle_Panel_Result.Instance.isActiveAndEnabled);
+            Assert.True(select == null);   // the lobby's popups close as the battle opens
+            Assert.True(EventSystem.Click(Battle_Panel_Result.Instance._exitButton.gameObject));
+            GuildWarBattleResultPopup result = null;
+            StepUntil(() => (result = UnityEngine.Object.FindObjectsOfType<GuildWarBattleResultPopup>().FirstOrDefault()) != null);
+            Assert.Equal("We took Rook's neutral spot.", result.DescText.text);
+            Assert.Equal(new[] { "50", "65" }, new[] { result.OldAttackContributePointText.text, result.CurrentAttackContributePointText.text });   // with my defence points
+        }
+        finally
+        {
+            MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
+            MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel();
+            UnityEngine.Object.Destroy(map.gameObject);
+            EngineLoop.Step();
+        }
+    }
+
+    [Fact]
+    public void TheGuildWarHistoryListsOurAttacksAndOurDefences()
+    {
+        var map = OpenGuildWarMap();
+        try
+        {
+            Assert.True(EventSystem.Click(map.ShowGuildWarHistoryPopupButton.gameObject));
+            EngineLoop.Step();
+            var history = UnityEngine.Object.FindObjectsOfType<GuildWarHistoryPopup>().Single();
+            var attack = history.GuildWarHistoryTileList.GetItem<GuildWarHistoryListItem>(0, false);
+            Assert.Equal(1, history.GuildWarHistoryTileList.ItemCount);
+            Assert.Equal("IamStove", attack.AttackerNicknameText.text);
+            Assert.Equal("+15", attack.AttackerContributePointText.text);
+            Assert.True(attack.VictoryFlag.activeSelf);
+            Assert.True(EventSystem.Click(history.TabList.GetTabButton(1).Button.gameObject));
+            var defence = history.GuildWarHistoryTileList.GetItem<GuildWarHistoryListItem>(0, false);
+            Assert.Equal("Rook", defence.AttackerNicknameText.text);
+            Assert.Equal("+10", defence.DefenderContributePointText.text);
+            Assert.True(defence.VictoryFlag.activeSelf);   // held
+        }
+        finally
+        {
+            MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
+            UnityEngine.Object.Destroy(map.gameObject);
+            EngineLoop.Step();
+        }
+    }
+
+    [Fact]
+    public void TheLastGuildWarsResultShowsOnceAndItsContributionRewardIsReceived()
+    {
+        var account = MonoBehaviourSingleton<MyAccountInfo>.Instance;
+        account.SetString("LastCheckedGuildWarResultId", string.Empty);
+        var rewards = Popup<GuildWarRewardPopup>("GuildWarRewardPopup", (object)null);
+        var result = UnityEngine.Object.FindObjectsOfType<GuildWarResultPopup>().Single();
+        StepUntil(() => result.ResultInfo.text == "Won against Storm Riders: +30 trophies");   // once the other guild's info is in
+        Assert.Equal("gw0", account.GetString("LastCheckedGuildWarResultId"));
+        var mine = rewards.Contribute.TileList.GetItem<GuildWarContributeRewardListItem>(0, false);
+        Assert.Equal("IamStove", mine.NicknameText.text);
+        Assert.Equal("29", mine.MagicGem.Desc.text);   // 52 magic gems shared by 120 of 220 points
+
+        Assert.True(EventSystem.Click(rewards.Contribute.RewardButton.gameObject));
+        StepUntil(() => UnityEngine.Object.FindObjectsOfType<CommonRewardSimplePopup>().Any());
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
+    }
+
     [Fact]
     public void TheGuildWarStatesAreComputedOnTheServerClock()
     {
@@ -186,18 +292,40 @@ public class GuildTests
     [Fact]
     public void GuildWarAutoSelectFillsTheTeamSlotsAndSavesTheTeams()
     {
-        MonoBehaviourSingleton<PanelLayerManager>.Instance.ShowPanel(MyEnum.PanelType.GuildWarGameReady);
-        EngineLoop.Step();
-        var panel = MonoBehaviourSingleton<GuildWarGameReadyPanel>.Instance;
-        Assert.True(panel.SelectedHeroList.CanAdd(29));   // ten teams of three slots, each under its team's SlotContainer
-        Assert.False(panel.SelectedHeroList.CanAdd(30));
+        var manager = GuildWarManager.Instance;
+        var state = manager.GuildWarState.Value;
+        manager.GuildWarState.Value = manager.GetGuildWarStateBy(MyEnum.GuildWarStateType.Prepare);   // teams are saved while the war prepares
+        try
+        {
+            MonoBehaviourSingleton<PanelLayerManager>.Instance.ShowPanel(MyEnum.PanelType.GuildWarGameReady);
+            EngineLoop.Step();
+            var panel = MonoBehaviourSingleton<GuildWarGameReadyPanel>.Instance;
+            Assert.True(panel.SelectedHeroList.CanAdd(29));   // ten teams of three slots, each under its team's SlotContainer
+            Assert.False(panel.SelectedHeroList.CanAdd(30));
 
-        Assert.True(EventSystem.Click(panel.AutoSelectHeroButton.gameObject));
-        StepUntil(() => panel.SelectedHeroList.SelectedHeroCount.Value == 4);   // one hero of each kind: four of the six
-        var teams = panel.SelectedHeroList.GetTeams();
-        Assert.Equal(3, teams[0]["Heroes"].Count);
-        Assert.Equal(1, teams[1]["Heroes"].Count);
-        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel();
+            Assert.True(EventSystem.Click(panel.AutoSelectHeroButton.gameObject));
+            StepUntil(() => panel.SelectedHeroList.SelectedHeroCount.Value == 4);   // one hero of each kind: four of the six
+            var teams = panel.SelectedHeroList.GetTeams();
+            Assert.Equal(3, teams[0]["Heroes"].Count);
+            Assert.Equal(1, teams[1]["Heroes"].Count);
+
+            Assert.True(EventSystem.Click(panel.SaveTeamButton.gameObject));
+            EngineLoop.Step();
+            var emptySlots = UnityEngine.Object.FindObjectsOfType<MessageWindow>().Last();   // 4 of 30 slots: save anyway?
+            Assert.True(EventSystem.Click(emptySlots.ConfirmButton.gameObject));
+            StepUntil(() => !panel.gameObject.activeSelf);   // saved: the panel closes under the message
+            EngineLoop.Step();
+            var saved = UnityEngine.Object.FindObjectsOfType<MessageWindow>().Last();
+            Assert.Equal("The team is saved.", saved.MessageText.text);
+            Assert.Same(saved.gameObject, MonoBehaviourSingleton<PanelLayerManager>.Instance.GetCurrentPanel());
+            Assert.True(EventSystem.Click(saved.ConfirmButton.gameObject));
+        }
+        finally
+        {
+            manager.GuildWarState.Value = state;
+            if (MonoBehaviourSingleton<GuildWarGameReadyPanel>.Instance.gameObject.activeSelf)
+                MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel();
+        }
     }
 
     [Fact]
