@@ -10,8 +10,10 @@ public static class DynamicItemName
         string rarity = string.Empty;
         if (type == "Hero")
         {
-            name = Util.FormatTranslationString("HeroName_" + index);
-            rarity = TableUtils.Tables.HeroInfo.Get(index)["Rarity"].Value;
+            // 보상의 영웅은 진화 정보(HeroEvolveInfo)의 Index 로도 온다 (Hero001_3)
+            string heroIndex = TableUtils.Tables.HeroEvolveInfo.Containskey(index) ? TableUtils.Tables.HeroEvolveInfo.Get(index)["HeroIndex"].Value : index;
+            name = Util.FormatTranslationString("HeroName_" + heroIndex);
+            rarity = TableUtils.Tables.HeroInfo.Get(heroIndex)["Rarity"].Value;
         }
         else if (type == "Equipment")
         {
