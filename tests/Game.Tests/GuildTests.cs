@@ -138,6 +138,8 @@ public class GuildTests
             EngineLoop.Step();
             var rows = UnityEngine.Object.FindObjectsOfType<GuildWarCurrentStateListItem>().Where(i => i.gameObject.activeInHierarchy).ToList();
             Assert.Equal(new[] { "160", "150" }, rows.Select(r => r.ContributePointText.text));   // IamStove (me) first, then Lancer
+            StepUntil(() => rows.All(r => r.MasterIconAttacher.Get<MasterIcon>().LevelText.text != ""));
+            Assert.Equal(new[] { "Lv.32", "Lv.28" }, rows.Select(r => r.MasterIconAttacher.Get<MasterIcon>().LevelText.text));   // each member's own detail
         }
         finally
         {
