@@ -47,7 +47,6 @@ public class EventShopPanel : MonoBehaviourSingleton<EventShopPanel>
 		_eventShopIndex = eventShopIndex;
 		_timeEventState = timeEventState;
 
-		MonoBehaviourSingleton<MyAccountInfo>.Instance.GetAllEventShop(null);
 		UpdateUI();
 		Observable.Interval(TimeSpan.FromSeconds(1))
 			.StartWith(-1)

@@ -165,6 +165,7 @@ public partial class HTTPNetworkManager
             .Do(data =>
             {
                 MonoBehaviourSingleton<MyAccountInfo>.Instance.SetMyAccount(data);
+                MonoBehaviourSingleton<MyAccountInfo>.Instance.GetAllEventShop(null);   // the lobby's event shops, once the account's time events are known
                 StopAllCoroutines();
                 StartCoroutine(LongIntervalCoroutine());
             }, ProcessRequestError);

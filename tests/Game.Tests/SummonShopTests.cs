@@ -161,8 +161,9 @@ public class SummonShopTests
     [Fact]
     public void PurchaseLimitsMarkSoldOutProductsAndFinishedPackageEvents()
     {
+        GameSession.Await(Network.GetEventShop_AsObservable("Event1"));   // as the login fetches the event shops
         var shop = ScenePanel<EventShopPanel>();
-        shop.Init("Event1", Account.GetTimeEventsBy(MyEnum.TimeEventWhat.EventShop, true)[0]);   // fetches the event shops
+        shop.Init("Event1", Account.GetTimeEventsBy(MyEnum.TimeEventWhat.EventShop, true)[0]);
         EventShopListItem[] products = null;
         StepUntil(() => (products = shop.NormalShopListCustomLayoutManager.GetComponentsInChildren<EventShopListItem>())[0].PurchaseLimitText.text == "(0/3)");
         Assert.Equal(new[] { "(0/3)", "(2/3)" }, products.Select(p => p.PurchaseLimitText.text));
