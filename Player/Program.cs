@@ -19,6 +19,7 @@ using UnityEngine.UI;
 public class Player
 {
     static readonly Assembly Game = typeof(StoveDummy).Assembly;
+    static readonly ILookup<string, Type> GameTypes = Game.GetTypes().ToLookup(t => t.Name);   // the game's types by their short name
     public readonly TextWriter Out;
     Process server;
 
@@ -117,7 +118,7 @@ public class Player
                 case "popup":
                     if (Call(Singleton("DialogManager"), "CreatePopup", arg, "{" + arg + "}", PopupData(rest)) == null) return true;
                     break;
-                case "panel": ShowPanel(arg, words.Skip(2).ToList()); break;
+                case "panel": ShowPanel(arg, rest); break;
                 case "back": Call(Singleton("PanelLayerManager"), "HideCurrentPanel", true); break;
                 case "click": Click(arg, rest.Count > 0 ? int.Parse(rest[0]) : 1); break;
                 case "toggle": var toggle = Find<Toggle>(arg); toggle.isOn = !toggle.isOn; break;
@@ -179,7 +180,7 @@ public class Player
         if (word.StartsWith("{") || word.StartsWith("[")) return SimpleJSON.JSON.Parse(word);
         if (word.StartsWith("(") && word.EndsWith(")")) return Words(word.Substring(1, word.Length - 2)).Select(Value).ToArray();
         int brace = word.IndexOf('{');
-        var made = Game.GetTypes().FirstOrDefault(t => !t.IsEnum && t.Name == (brace > 0 ? word.Substring(0, brace) : word));
+        var made = GameTypes[brace > 0 ? word.Substring(0, brace) : word].FirstOrDefault(t => !t.IsEnum);
         if (made != null && brace > 0) return Activator.CreateInstance(made, SimpleJSON.JSON.Parse(word.Substring(brace)));
         if (made != null && made.IsValueType) return Activator.CreateInstance(made);
         if (word.StartsWith("@"))
@@ -195,7 +196,7 @@ public class Player
         int dot = word.LastIndexOf('.');
         if (dot > 0)
         {
-            var type = Game.GetTypes().FirstOrDefault(t => t.IsEnum && t.Name == word.Substring(0, dot) && Enum.IsDefined(t, word.Substring(dot + 1)));
+            var type = GameTypes[word.Substring(0, dot)].FirstOrDefault(t => t.IsEnum && Enum.IsDefined(t, word.Substring(dot + 1)));
             if (type != null) return Enum.Parse(type, word.Substring(dot + 1));
         }
         return word;
@@ -236,10 +237,9 @@ public class Player
         GameObject panel;
         if (Enum.TryParse(panelType, name, out type) && Enum.IsDefined(panelType, type))
         {
-            panel = null;
             Call(layer, "ShowPanel", type, null, words.Select(Value).ToArray());
             panel = (GameObject)Call(layer, "GetCurrentPanel");
-            if (words.Count == 0 || panel.GetComponents<MonoBehaviour>().Any(m => EngineLoopMethod(m, "ApplyData"))) return;
+            if (words.Count == 0 || panel.GetComponents<MonoBehaviour>().Any(m => HasMethod(m, "ApplyData"))) return;
         }
         else
         {
@@ -261,13 +261,12 @@ public class Player
     }
 
     static bool IsParams(ParameterInfo p) { return p.IsDefined(typeof(ParamArrayAttribute), false); }
-    static bool EngineLoopMethod(MonoBehaviour m, string name) { return m.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null; }
+    static bool HasMethod(MonoBehaviour m, string name) { return m.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null; }
 
     // Presses the n-th open button (or toggle) of that name; else the immediate-mode GUI button of that label.
     void Click(string name, int n)
     {
-        var target = Open().Where(t => t.name == name && Seen<Selectable>(t) != null).Skip(n - 1).FirstOrDefault()
-            ?? UnityEngine.Object.FindObjectsOfType<Selectable>().Where(c => c.gameObject.activeInHierarchy && c.name == name).Select(c => c.transform).Skip(n - 1).FirstOrDefault();
+        var target = Named<Selectable>(name, n);
         if (target != null)
         {
             Out.WriteLine(EventSystem.Click(target.gameObject) ? "clicked " + name : name + " did not react");
@@ -355,10 +354,16 @@ public class Player
 
     T Find<T>(string name) where T : Component
     {
-        var found = Open().Where(t => t.name == name).Select(t => Seen<T>(t)).FirstOrDefault(c => c != null)
-            ?? UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy && c.name == name);
+        var found = Named<T>(name, 1);
         if (found == null) throw new ArgumentException("no open " + typeof(T).Name + " named " + name);
         return found;
+    }
+
+    // The n-th open T of that name in the order Show prints; else the n-th of any active object outside the screens.
+    T Named<T>(string name, int n) where T : Component
+    {
+        return Open().Where(t => t.name == name).Select(t => Seen<T>(t)).Where(c => c != null).Skip(n - 1).FirstOrDefault()
+            ?? UnityEngine.Object.FindObjectsOfType<T>().Where(c => c.gameObject.activeInHierarchy && c.name == name).Skip(n - 1).FirstOrDefault();
     }
 
     // The game's singletons start themselves on first use; a class not in the build yet answers null.

@@ -43,12 +43,7 @@ namespace UnityEngine
                 {
                     case "name": go.m_Name = (string)kv.Value; break;
                     case "active": go.m_ActiveSelf = (bool)kv.Value; break;
-                    case "parent":
-                        Transform to = Resolve(root, (string)kv.Value, true).transform;
-                        go.transform.m_Parent?.m_Children.Remove(go.transform);
-                        go.transform.m_Parent = to;
-                        to.m_Children.Add(go.transform);
-                        break;
+                    case "parent": go.transform.SetParent(Resolve(root, (string)kv.Value, true).transform, false); break;
                     case "sibling": go.transform.SetSiblingIndex((int)kv.Value); break;
                     default:
                         Type type = PrefabBuilder.FindScript(kv.Key);
