@@ -9,6 +9,9 @@
 // An answer may name the request's fields, filled from the request's JSON body: a string
 // "{{EquipmentId}}" becomes the body's EquipmentId value (a number stays a number), so that the
 // answer is about the item the client asked about. A field the body lacks stays as written.
+// Where the client may ask about several records, an answer holds one for each under the key
+// "?Field": { "?EquipmentId": { "e4": {...}, "e6": {...}, "*": {...} } } answers the part named
+// by the body's EquipmentId ("*" when none is named).
 // A route the document does not hold answers 404 with an error body.
 using System;
 using System.IO;
@@ -40,6 +43,22 @@ public static class GameServer
         }
         var own = node as JsonObject;
         return own != null && own.ContainsKey("=") ? own["="] : node;
+    }
+
+    // Each object {"?Field": {...}} of the answer becomes its part named by the body's Field.
+    static JsonNode Pick(JsonNode node, JsonObject fields)
+    {
+        var obj = node as JsonObject;
+        if (obj != null && obj.Count == 1)
+            foreach (var pair in obj)
+                if (pair.Key.StartsWith("?"))
+                {
+                    var field = fields != null ? fields[pair.Key.Substring(1)] : null;
+                    var choices = pair.Value as JsonObject;
+                    string name = field != null ? field.ToString() : "*";
+                    return Pick(choices.ContainsKey(name) ? choices[name] : choices["*"], fields);
+                }
+        return node;
     }
 
     // Each string "{{Field}}" of the answer becomes the request body's value of Field.
@@ -79,8 +98,9 @@ public static class GameServer
     static void Answer(JsonNode document, HttpListenerContext context)
     {
         var request = context.Request;
-        var answer = Find(document, request.HttpMethod, request.Url.AbsolutePath);
-        string body = answer != null ? Fill(answer.ToJsonString(), Fields(request))
+        var fields = Fields(request);
+        var answer = Pick(Find(document, request.HttpMethod, request.Url.AbsolutePath), fields);
+        string body = answer != null ? Fill(answer.ToJsonString(), fields)
             : "{\"ErrorCode\":\"NotFound\",\"Message\":\"no route " + request.Url.AbsolutePath + "\"}";
         Console.WriteLine(request.HttpMethod + " " + request.Url.AbsolutePath + " -> " + (answer != null ? 200 : 404));
         context.Response.StatusCode = answer != null ? 200 : 404;
