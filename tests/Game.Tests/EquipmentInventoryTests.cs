@@ -204,7 +204,7 @@ public class EquipmentInventoryTests
 
         // an owned piece's icon shows its tooltip when pressed
         var piece = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/PieceIcon"), sell.transform).GetComponent<PieceIcon>();
-        piece.Init(Account.InventoryPieces.Value.Keys.First());
+        piece.Init(Account.InventoryPieces.Value.Childs.First()["Index"].Value);
         piece.EnableClickTooltip = true;
         EngineLoop.Step();
         Assert.True(EventSystem.Click(piece.Button.gameObject));

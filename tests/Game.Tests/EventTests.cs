@@ -65,6 +65,31 @@ public class EventTests
     }
 
     [Fact]
+    public void WorldJobRowsShowTheirRewardsAndABonusIsReceivedAtItsCount()
+    {
+        var account = MonoBehaviourSingleton<MyAccountInfo>.Instance;
+        var saved = account.WorldJobEventDatas.Value["WorldJobEvent1"];
+        var panel = Open<JobEventPanel>();
+        try
+        {
+            var rows = panel.GetComponentsInChildren<WorldJobListItem>();
+            var below = rows.First(i => i.Name.text == "World Job 1");   // 2 of its bonus count 5
+            var at = rows.First(i => i.Name.text == "World Job 2");   // 5 of 5
+            Assert.Equal(new[] { "100", "30", "20" }, new[] { below.RewardWhenSucceededIcons[0], below.RewardWhenFailedIcons[0], below.BonusRewardContainer.RewardIcons[0] }.Select(i => i.Count.text));
+            Assert.False(below.BonusRewardContainer.ReceiveRewardButton.interactable);
+            Assert.True(EventSystem.Click(at.BonusRewardContainer.ReceiveRewardButton.gameObject));
+            StepUntil(() => at.BonusRewardContainer.Completed.activeSelf);
+            Assert.Equal(170, account.EventToken.Value);
+        }
+        finally
+        {
+            account.SetMyAccountWithKey("WorldJobEvents", new SimpleJSON.JSONArray { saved });
+            Object.Destroy(panel.gameObject);
+            EngineLoop.Step();
+        }
+    }
+
+    [Fact]
     public void MissionEventTabsShowTheSevenDaysAndTheBattleflagEvents()
     {
         var panel = Open<MissionEventPanel>();

@@ -72,6 +72,67 @@ public class HeroTests
     }
 
     [Fact]
+    public void CombiningPiecesSendsThePiecesIdAndShowsTheHeroMade()
+    {
+        string log = string.Empty;
+        Application.LogCallback listen = (message, stack, type) => log += "\n" + type + " " + message;
+        Application.logMessageReceived += listen;
+        try
+        {
+            MonoBehaviourSingleton<PanelLayerManager>.Instance.ShowPanel(MyEnum.PanelType.CombinationSystem);
+            EngineLoop.Step();
+            var panel = MonoBehaviourSingleton<CombinationSystemPanel>.Instance;
+            Assert.True(EventSystem.Click(panel.GetComponentsInChildren<CombinationSystemItem>().First(i => i.CombinationSystemTableInfo["Index"].Value == "Comb1").gameObject));
+            Assert.True(EventSystem.Click(panel.SelectItemButton.gameObject));
+            EngineLoop.Step();
+            Assert.True(EventSystem.Click(Object.FindObjectOfType<CombinationSystemMaterialPanel>().CostButton_.gameObject));
+            EngineLoop.Step();
+            Assert.True(EventSystem.Click(Object.FindObjectOfType<PropertyIconConfirmPopup>().CostButton_.gameObject));
+            GameSession.StepUntil(() => Account.GetHeroData("h6") != null);
+            EngineLoop.Step();
+            Assert.Contains("\"Materials\":[{\"Type\":\"Piece\",\"Id\":\"pc1\",\"Count\":10}]", log);
+            Assert.DoesNotContain("\nException ", log);
+            var result = Object.FindObjectsOfType<CommonRewardSimplePopup>().Last();
+            Assert.Equal("x1", result.GetComponentInChildren<CommonRewardSimple>().Count.text);
+        }
+        finally
+        {
+            Application.logMessageReceived -= listen;
+            Account.CombinationUsagesByCombinationSystemIndex.Remove("Comb1");
+            Account.ApplyChangedData(JSON.Parse("{\"Products\":[{\"Type\":\"Piece\",\"Id\":\"pc1\",\"Index\":\"Hero001\",\"Count\":12}],\"DeletedHeroIds\":[\"h6\"]}"), MyEnum.TapjoyWhence.NoTrack);
+            MonoBehaviourSingleton<DialogManager>.Instance.DestroyAllPopupWindow();
+            MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel();
+        }
+    }
+
+    [Fact]
+    public void BatchExtractionShowsTheExtractionRewardsAndTheHeroLeaves()
+    {
+        var popup = GameSession.Popup<HeroBatchExtractPopup>("HeroBatchExtractPopup");
+        foreach (var toggle in popup.GetComponentsInChildren<UnityEngine.UI.Toggle>())
+            toggle.isOn = new[] { "Common", "Attacker", "5" }.Contains(toggle.name);
+        Assert.Equal("Total 1", popup.DescText.text);   // h2
+        int shown = Object.FindObjectsOfType<CommonRewardSimplePopup>().Length;
+        try
+        {
+            Assert.True(EventSystem.Click(popup.ExtractBatchHeroButton.gameObject));
+            EngineLoop.Step();
+            Assert.True(EventSystem.Click(Object.FindObjectsOfType<MessageWindow>().Last().ConfirmButton.gameObject));   // a grade 5 hero asks first
+            GameSession.StepUntil(() => Object.FindObjectsOfType<CommonRewardSimplePopup>().Length > shown);
+            Assert.Null(Account.GetHeroData("h2"));
+            var result = Object.FindObjectsOfType<CommonRewardSimplePopup>().Last();
+            Assert.Equal(new[] { "x3,000", "x2" }, result.GetComponentsInChildren<CommonRewardSimple>().Select(r => r.Count.text));
+        }
+        finally
+        {
+            var login = GameSession.Await(MonoBehaviourSingleton<HTTPNetworkManager>.Instance.Request("/user/login", BestHTTP.HTTPMethods.Post));
+            Account.SetMyAccountWithKey("Heroes", new JSONArray { login["Heroes"].Childs.First(h => h["Id"].Value == "h2") }, false, true);
+            MonoBehaviourSingleton<DialogManager>.Instance.DestroyAllPopupWindow();
+            EngineLoop.Step();
+        }
+    }
+
+    [Fact]
     public void MasterInfoShowsAFriendAndRemovesIt()
     {
         GameSession.Await(MonoBehaviourSingleton<MyFriendsInfo>.Instance.Friend_AsObservable());

@@ -203,6 +203,34 @@ public class SummonShopTests
     }
 
     [Fact]
+    public void TheEventShopAndTheMileageBonusShowTheirTimeLeft()
+    {
+        var shop = ScenePanel<EventShopPanel>();
+        shop.Init("Event1", Account.GetTimeEventsBy(MyEnum.TimeEventWhat.EventShop, true)[0]);
+        Assert.True(shop.LeftTimeText.gameObject.activeSelf);
+        Assert.Matches(@"^\d+d \d\d:\d\d:\d\d$", shop.LeftTimeText.text);
+
+        var temple = ScenePanel<SummonTemplePanel>();
+        Assert.True(temple.SummonTempleMileageMultiplyLeftTimeContainer.activeInHierarchy);
+        Assert.Matches(@"^\d+d ", temple.SummonTempleMileageMultiplyLeftTimeText.text);
+    }
+
+    [Fact]
+    public void ASelectBoxParcelIsTakenAsTheChosenReward()
+    {
+        JSONNode taken = null;
+        var popup = Popup<SelectBoxPopup>("SelectBoxPopup", MyEnum.SelectBoxPopupType.Income, "p1", "SelectBox1", (Action<JSONNode>)(data => taken = data));
+        Click(popup.Container.GetComponentsInChildren<PropertyIconAndName>().First(i => i.GetPropertyIcon()._productIndex == "Rune2"));
+        Click(popup.SelectItemButton);
+        EngineLoop.Step();
+        Click(Open<PropertyIconConfirmPopup>().CostButton_);
+        StepUntil(() => taken != null);
+        Assert.Equal("Rune2", taken["Rewards"][0]["Index"].Value);
+        MonoBehaviourSingleton<DialogManager>.Instance.DestroyAllPopupWindow();
+        EngineLoop.Step();
+    }
+
+    [Fact]
     public void AFreeSummonWaitsForItsCoolTime()
     {
         var temple = TableUtils.Tables.SummonTempleInfo.Get("SingleHeroTemple_MagicGem");
