@@ -1,4 +1,5 @@
 using System.Linq;
+using SimpleJSON;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -18,6 +19,26 @@ public class EpisodeSkirmishQuestTests
     {
         Assert.True(EventSystem.Click(button.gameObject));
         EngineLoop.Step();
+    }
+
+    // Episode1 Normal's 12 points with none used, as the login answer holds (a test before may have received its reward).
+    static void EpisodePointsAsAtLogin()
+    {
+        EpisodeManager.UpdateEpisodes(JSON.Parse("[{\"Index\":\"Episode1\",\"Difficulty\":\"Normal\",\"Step\":3,\"EpisodePoint\":12,\"UsedEpisodePoint\":0}]").AsArray);
+    }
+
+    static EpisodeListItem ListedEpisode(string name)
+    {
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.ShowPanel(MyEnum.PanelType.EpisodeSelect);
+        EngineLoop.Step();
+        return Object.FindObjectsOfType<EpisodeListItem>().Single(i => i.gameObject.activeInHierarchy && i.EpisodeNameText.text == name);
+    }
+
+    static T Shown<T>() where T : Component
+    {
+        T shown = null;
+        StepUntil(() => (shown = Object.FindObjectsOfType<T>().FirstOrDefault(p => p.gameObject.activeInHierarchy)) != null);
+        return shown;
     }
 
     [Fact]
@@ -44,6 +65,7 @@ public class EpisodeSkirmishQuestTests
     [Fact]
     public void EpisodePanelShowsThePointsAndReceivesTheReward()
     {
+        EpisodePointsAsAtLogin();
         MonoBehaviourSingleton<PanelLayerManager>.Instance.ShowPanel(MyEnum.PanelType.EpisodeSelect);
         EngineLoop.Step();
         var first = Object.FindObjectsOfType<EpisodeListItem>().Single(i => i.gameObject.activeInHierarchy && i.EpisodeNameText.text == "The Lost Forest");
@@ -66,6 +88,64 @@ public class EpisodeSkirmishQuestTests
         var list = Object.FindObjectsOfType<EpisodeRewardsListPopup>().Single(p => p.gameObject.activeInHierarchy);
         Assert.Equal(new[] { "20", "10" }, list.Content.GetComponentsInChildren<CampaignRewardsListItem>().Select(i => i.RequirePointText.text));
         MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel();
+    }
+
+    // The list's own point status (its prefab loaded by the item's attacher): received from the list, then the rewards listed.
+    [Fact]
+    public void EpisodeListShowsThePointsAndReceivesTheReward()
+    {
+        EpisodePointsAsAtLogin();
+        var status = ListedEpisode("The Lost Forest").EpisodeRewardsStatusAttacher.Get<EpisodeRewardsStatus>();
+        Assert.Equal("12/10", status.CanReceiveText.text);
+        Click(status.ReceiveRewardsButton);
+        StepUntil(() => status.CannotReceiveText.text == "12/20");
+        Assert.True(status.CannotReceiveStatus.gameObject.activeInHierarchy);
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
+        Click(status.DisplayRewardsButton);
+        Assert.Equal("20", Shown<EpisodeRewardsListPopup>().Content.GetComponentInChildren<CampaignRewardsListItem>().RequirePointText.text);
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel();
+    }
+
+    // Clear tickets from the background play start: the completion shows the count cleared and the experience gained.
+    [Fact]
+    public void ClearTicketsShowTheCountClearedAndTheExperienceGained()
+    {
+        var popup = Popup<BackgroundPlayStartPopup>("BackgroundPlayStartPopup", MyEnum.GAME_MODE.Campaign, "Pve1", "Stage 1-2", JSON.Parse("{\"Difficulty\":\"Normal\",\"Act\":1,\"Step\":2}"), JSON.Parse("[{\"Id\":\"h5\",\"Position\":1}]").AsArray, default(LoadScene.LastSceneData));
+        Click(popup.ClearTicketButton);
+        var complete = Shown<BackgroundPlayCompletePopup>();
+        Assert.Equal("Cleared 5 times with clear tickets", complete.PlayCountAndTime.text);
+        Assert.Equal("+3.75%", complete.ExpText.text);
+        MonoBehaviourSingleton<DialogManager>.Instance.DestroyAllPopupWindow();
+        EngineLoop.Step();
+    }
+
+    // Started from the continuous popup's background play tab, stopped on the episode panel: the completion, then the rewards.
+    [Fact]
+    public void StoppingAnEpisodesBackgroundPlayShowsTheCompletionThenTheRewards()
+    {
+        Click(ListedEpisode("The Lost Forest").UnlockOrEnterCostButtonAttacher.Get<CostButton>());
+        var game = JSON.Parse("{\"Index\":\"Episode1\",\"Difficulty\":\"Normal\",\"Step\":1}");
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.ShowPanel(MyEnum.PanelType.GameReady);
+        MonoBehaviourSingleton<GameReadyPanel>.Instance.Init(MyEnum.GAME_MODE.Episode, default(LoadScene.LastSceneData), game);
+        var popup = Popup<ContinuousBackgroundPopup>("ContinuousBackgroundPopup", new object[] { null, false }, new object[] { MyEnum.GAME_MODE.Episode, "Pve1", "Stage 1", game, JSON.Parse("[{\"Id\":\"h5\",\"Position\":1}]").AsArray, default(LoadScene.LastSceneData) });
+        Assert.False(popup.BackgroundPlayStartPanel_.gameObject.activeSelf);   // one tab's panel at a time
+        Click(popup.TabList_.GetTabButton(1).Button);
+        Assert.False(popup.ContinuousGameConditionPanel_.gameObject.activeSelf);
+        Click(popup.BackgroundPlayStartPanel_.StartButton);
+        var state = MonoBehaviourSingleton<EpisodePanel>.Instance.BackgroundPlayStatePanelAttacher;
+        StepUntil(() => state.gameObject.activeInHierarchy);
+
+        Click(state.Get<BackgroundPlayStatePanel>().StopButton);
+        Click(Object.FindObjectsOfType<MessageWindow>().Last().ConfirmButton);
+        var complete = Shown<BackgroundPlayCompletePopup>();
+        Assert.Equal("Played 3 times in 3m 0s", complete.PlayCountAndTime.text);
+        Assert.Equal("+5.00%", complete.ExpText.text);
+        Assert.False(state.gameObject.activeInHierarchy);   // the play has ended
+        Click(complete.ShowRewardButton);
+        Assert.Equal("160", Shown<BackgroundPlayRewardPopup>().ExpText.text);
+        MonoBehaviourSingleton<DialogManager>.Instance.DestroyAllPopupWindow();
         MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel();
     }
 
