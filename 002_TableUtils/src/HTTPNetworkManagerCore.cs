@@ -301,7 +301,8 @@ public partial class HTTPNetworkManager
 
     public IObservable<JSONNode> Campaign_BackgroundPlayComplete_AsObservable(MyEnum.CampaignDifficulty difficulty, string gameTitle, JSONNode heroes, float secondPerPlay)
     {
-        return Post("/campaign/background-play/complete", Params("Difficulty", difficulty.ToString(), "Heroes", heroes));
+        return Request("/campaign/background-play/complete", HTTPMethods.Post, Params("Difficulty", difficulty.ToString(), "Heroes", heroes), applyChangedData: false)
+            .Do(data => CreateBackgroundPlayCompletePopup(gameTitle, data, heroes, secondPerPlay, string.Empty, string.Empty, MyEnum.GAME_MODE.Campaign), ProcessRequestError);
     }
 
     public IObservable<JSONNode> Episode_BackgroundPlayStart_AsObservable(string episodeIndex, string difficulty, int step, JSONArray heroes, int playCount)
@@ -311,7 +312,19 @@ public partial class HTTPNetworkManager
 
     public IObservable<JSONNode> Episode_BackgroundPlayComplete_AsObservable(string gameTitle, JSONNode heroes, float secondPerPlay, string episodeIndex, string difficulty)
     {
-        return Post("/episode/background-play/complete", Params("Index", episodeIndex, "Difficulty", difficulty, "Heroes", heroes));
+        return Request("/episode/background-play/complete", HTTPMethods.Post, Params("Index", episodeIndex, "Difficulty", difficulty, "Heroes", heroes), applyChangedData: false)
+            .Do(data => CreateBackgroundPlayCompletePopup(gameTitle, data, heroes, secondPerPlay, episodeIndex, difficulty, MyEnum.GAME_MODE.Episode), ProcessRequestError);
+    }
+
+    // 방치 플레이 완료 결과 팝업, 닫으면 보상 팝업 (BackgroundPlayStartPopup 의 소탕권 완료와 같다).
+    // 변경 데이터는 팝업을 띄운 뒤에 적용한다: 끝난 방치 플레이가 상태 패널을 닫으면 그 패널의 구독도 끝나기 때문.
+    private static void CreateBackgroundPlayCompletePopup(string gameTitle, JSONNode data, JSONNode heroes, float secondPerPlay, string episodeIndex, string difficulty, MyEnum.GAME_MODE gameMode)
+    {
+        PopupWindow.PopupCreateData createData = new PopupWindow.PopupCreateData(MyEnum.POPUPWINDOW_CLOSETYPE.CLOSE_BUTTON);
+        createData._onCloseCallback = () => { MonoBehaviourSingleton<DialogManager>.Instance.CreatePopup("BackgroundPlayRewardPopup", string.Empty, new object[] { data }); };
+        MonoBehaviourSingleton<DialogManager>.Instance.CreatePopup("BackgroundPlayCompletePopup", Util.FormatTranslationString("BackgroundPlayCompletePopup_Title", gameTitle), new object[] { data, false, heroes, (int)secondPerPlay, false, episodeIndex, difficulty, gameMode }, createData);
+        if (data.ContainsKey("ChangedData"))
+            MonoBehaviourSingleton<MyAccountInfo>.Instance.ApplyChangedData(data["ChangedData"], MyEnum.TapjoyWhence.NoTrack);
     }
 
     public IObservable<JSONNode> ClearCampaign_AsObservable(string difficulty, int act, int step, JSONArray heroes, JSONNode ticketId, int playCount)
