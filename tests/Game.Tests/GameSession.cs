@@ -14,6 +14,8 @@ public class GameSession : IDisposable
 
     public GameSession()
     {
+        // Saved settings of its own, as on a new device: none left by Player runs.
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
         EngineLoop.Reset();
         Player = new Player(Output);
         Started = Player.Start();
