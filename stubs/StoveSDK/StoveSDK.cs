@@ -1,5 +1,6 @@
 // Stand-in for the Stove SDK (the sign-in platform's Unity plug-in): only the members the game calls.
-// Its native calls are answered by the game's own StoveDummy, as the SDK's editor build does.
+// Its native calls are answered by the game's own StoveDummy, as the SDK's editor build does; the platform's config for
+// this game (StoveConfig.json beside this file: the market items the shop tables sell) is added to the config answer.
 using System;
 using System.Collections.Generic;
 
@@ -74,7 +75,18 @@ public static class StoveNativeWrapper
             return StoveMiniJSON.Json.Serialize(new Dictionary<string, object> {
                 { "return_code", (int)StoveSDK.StoveResultCode.ERROR_PURCHASE_NOT_PAID }, { "return_message", "Not paid" },
                 { "api_id", (int)api }, { "request_id", requestId } });
-        return Dummy()(api, param ?? "{}", requestId);
+        string answer = Dummy()(api, param ?? "{}", requestId);
+        if (api != StoveSDK.StoveAPI.CONFIGINFO) return answer;
+        var result = (Dictionary<string, object>)StoveMiniJSON.Json.Deserialize(answer);
+        foreach (var entry in Config()) result[entry.Key] = entry.Value;
+        return StoveMiniJSON.Json.Serialize(result);
+    }
+
+    // The platform's config for this game, as the Stove console holds it.
+    static Dictionary<string, object> Config()
+    {
+        using (var reader = new System.IO.StreamReader(typeof(StoveNativeWrapper).Assembly.GetManifestResourceStream("StoveConfig.json")))
+            return (Dictionary<string, object>)StoveMiniJSON.Json.Deserialize(reader.ReadToEnd());
     }
 
     public static readonly List<string> sentActions = new List<string>();

@@ -128,7 +128,7 @@ public class SummonShopTests
         var iap = MonoBehaviourSingleton<MyIAPManager>.Instance;
         GameSession.Await(MonoBehaviourSingleton<StoveHandler>.Instance.Login_AsObservable());   // the sign-in starts the store
         EngineLoop.Step();
-        Assert.Equal("(G)", StoveHandler.GetMarketItemCostString("starter_pack"));
+        Assert.Equal("$0.01(G)", StoveHandler.GetMarketItemCostString("starter_pack"));
 
         string log = string.Empty;
         Application.LogCallback listen = (message, stack, type) => log += message + "\n";

@@ -1,6 +1,6 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing): a store that answers UNPAID. Initialize reports the configured
-// products (no store metadata); InitiatePurchase is declined (PaymentDeclined). Only a test's own call to
-// UnityPurchasing.TestApprovePurchase hands a paid purchase to the listener.
+// products, each with the metadata Unity's editor store (FakeStore) gives it ("$0.01", USD); InitiatePurchase is
+// declined (PaymentDeclined). Only a test's own call to UnityPurchasing.TestApprovePurchase hands a paid purchase to the listener.
 using System;
 using System.Collections.Generic;
 
@@ -96,6 +96,14 @@ namespace UnityEngine.Purchasing
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             List<Product> products = builder.m_Products.ConvertAll(d => new Product(d));
+            foreach (Product p in products)
+            {
+                p.metadata.localizedPriceString = "$0.01";
+                p.metadata.localizedTitle = "Fake title for " + p.definition.id;
+                p.metadata.localizedDescription = "Fake description";
+                p.metadata.isoCurrencyCode = "USD";
+                p.metadata.localizedPrice = 0.01m;
+            }
             Store store = new Store(listener, new ProductCollection(products));
             s_Store = store;
             EngineLoop.Post(() =>
