@@ -11,7 +11,8 @@ using static GameSession;
 [Collection("game")]
 public class BattleRaidTests
 {
-    public BattleRaidTests(GameSession session) { }
+    readonly GameSession session;
+    public BattleRaidTests(GameSession session) { this.session = session; }
 
     // Steps frames until the screen shows what a request answered (real time passes for the HTTP answer).
     [Fact]
@@ -93,6 +94,28 @@ public class BattleRaidTests
         StepUntil(() => ready.gameObject.activeInHierarchy && ready.PartyMembersText.text == "Lancer\nIamStove");
         Assert.True(RaidManager.Instance.AmIInRaidParty());
         Assert.False(RaidManager.Instance.AmIRaidPartyHost());
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel();
+        RaidManager.Instance.ClearRaidPartyData();
+    }
+
+    // Joining Lancer's public raid from the chat: the ready screen lists my heroes, and a pick marks the hero with my number.
+    [Fact]
+    public void TheRaidReadyScreenMarksAPickedHeroWithMyPartyNumber()
+    {
+        session.Player.Run("popup ChatClickPopup \"Lancer\" true");
+        session.Player.Run("click RaidJoinButton");
+        Assert.True(EventSystem.Click(UnityEngine.Object.FindObjectsOfType<MessageWindow>().Single(m => m.MessageText.text == "Join Lancer's raid?").ConfirmButton.gameObject));
+        StepUntil(() => RaidManager.Instance.AmIInRaidParty());
+        var icons = MonoBehaviourSingleton<RaidGameReadyPanel>.Instance.HeroListContainer.GetComponentsInChildren<RaidGameReadyHeroIcon>();
+        Assert.Equal(MyAccountInfo.Instance.GetAllHeroDataByUnitType(MyEnum.UnitType.Hero).Count(), icons.Length);
+
+        Assert.True(EventSystem.Click(icons[0].Button.gameObject));
+        Assert.Equal(MyEnum.RaidGameReadyHeroIconStateType.Selected, icons[0].RaidGameReadyHeroIconStateType);
+        Assert.True(icons[0].HeroIcon.Selected);
+        Assert.Equal("P2", icons[0].PlayerNumberText.text);   // Lancer hosts: I am the second
+        Assert.Equal(ConstVar.RAID_PLAYER_COLORS[1], icons[0].PlayerNumberText.color);
+        Assert.True(EventSystem.Click(icons[0].Button.gameObject));
+        Assert.Equal(string.Empty, icons[0].PlayerNumberText.text);
         MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel();
         RaidManager.Instance.ClearRaidPartyData();
     }
