@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Linq.Expressions;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -170,8 +171,9 @@ public class Player
 
     // A typed word as the value a screen reads: a number, true/false, JSON, a game enum's Type.Member, a quoted phrase,
     // null, @ID (@ID,@ID...) the account's record(s) with that id, (WORDS...) a list of values, a game struct's name its
-    // empty value, Type{JSON} a game object made from that JSON.
-    static object Value(string word)
+    // empty value, Type{JSON} a game object made from that JSON, List<T>(WORDS...) a list of that type, Action or
+    // Action<T...> a callback that prints what it is handed.
+    object Value(string word)
     {
         int number;
         bool flag;
@@ -179,6 +181,14 @@ public class Player
         if (word.StartsWith("\"")) return Unquote(word);
         if (word.StartsWith("{") || word.StartsWith("[")) return SimpleJSON.JSON.Parse(word);
         if (word.StartsWith("(") && word.EndsWith(")")) return Words(word.Substring(1, word.Length - 2)).Select(Value).ToArray();
+        if (word == "Action" || word.StartsWith("Action<")) return Callback(TypeNamed(word));
+        int paren = word.IndexOf('(');
+        if (word.StartsWith("List<") && paren > 0 && word.EndsWith(")"))
+        {
+            var list = (System.Collections.IList)Activator.CreateInstance(TypeNamed(word.Substring(0, paren)));
+            foreach (var item in Words(word.Substring(paren + 1, word.Length - paren - 2))) list.Add(Value(item, list.GetType().GetGenericArguments()[0]));
+            return list;
+        }
         int brace = word.IndexOf('{');
         var made = GameTypes[brace > 0 ? word.Substring(0, brace) : word].FirstOrDefault(t => !t.IsEnum);
         if (made != null && brace > 0) return Activator.CreateInstance(made, SimpleJSON.JSON.Parse(word.Substring(brace)));
@@ -215,8 +225,45 @@ public class Player
         throw new ArgumentException("the account holds no record " + id);
     }
 
+    // A type by its C# name (Action<JSONNode>, List<string>): a built-in one, System's (Action, List), SimpleJSON's or the game's.
+    static Type TypeNamed(string name)
+    {
+        int open = name.IndexOf('<');
+        var arguments = new List<Type>();
+        for (int i = open + 1, depth = 0, start = i; open > 0 && i < name.Length; i++)
+        {
+            if (name[i] == '<') depth++;
+            else if (name[i] == '>' && depth > 0) depth--;
+            else if (name[i] == ',' && depth == 0 || name[i] == '>') { arguments.Add(TypeNamed(name.Substring(start, i - start).Trim())); start = i + 1; }
+        }
+        string outer = open > 0 ? name.Substring(0, open) + "`" + arguments.Count : name;
+        Type type;
+        if (!BuiltInTypes.TryGetValue(outer, out type))
+            type = Type.GetType("System." + outer) ?? Type.GetType("System.Collections.Generic." + outer) ?? typeof(SimpleJSON.JSONNode).Assembly.GetType("SimpleJSON." + outer)
+                ?? Game.GetType(outer) ?? GameTypes[outer].FirstOrDefault();
+        if (type == null) throw new ArgumentException("no type " + name);
+        return arguments.Count > 0 ? type.MakeGenericType(arguments.ToArray()) : type;
+    }
+    static readonly Dictionary<string, Type> BuiltInTypes = new Dictionary<string, Type> { { "string", typeof(string) }, { "int", typeof(int) }, { "bool", typeof(bool) } };
+
+    // A callback of that delegate type that prints what it is handed.
+    Delegate Callback(Type type)
+    {
+        var parameters = type.GetMethod("Invoke").GetParameters().Select(p => Expression.Parameter(p.ParameterType)).ToArray();
+        Action<object[]> print = values => Out.WriteLine("handed: " + string.Join(", ", values.Select(Described)));
+        var handed = Expression.NewArrayInit(typeof(object), parameters.Select(p => Expression.Convert(p, typeof(object))));
+        return Expression.Lambda(type, Expression.Invoke(Expression.Constant(print), handed), parameters).Compile();
+    }
+    static string Described(object value)
+    {
+        if (value == null) return "null";
+        if (value is System.Collections.IEnumerable && !(value is string) && !(value is SimpleJSON.JSONNode))
+            return "(" + string.Join(" ", ((System.Collections.IEnumerable)value).Cast<object>().Select(Described)) + ")";
+        return value.ToString();
+    }
+
     // A word as a method's parameter of that type.
-    static object Value(string word, Type type)
+    object Value(string word, Type type)
     {
         if (type == typeof(string)) return Unquote(word);
         if (type.IsEnum) return Enum.Parse(type, word.Substring(word.LastIndexOf('.') + 1));
@@ -345,7 +392,7 @@ public class Player
     static T Seen<T>(Transform t) where T : Component { return t.GetComponents<T>().FirstOrDefault(); }
 
     // A popup's data: the typed words as the values it reads, the rest of its slots empty.
-    static object[] PopupData(List<string> words)
+    object[] PopupData(List<string> words)
     {
         var data = new object[Math.Max(8, words.Count)];
         words.Select(Value).ToArray().CopyTo(data, 0);

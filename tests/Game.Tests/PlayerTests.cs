@@ -1,4 +1,5 @@
 using System.Linq;
+using UnityEngine.EventSystems;
 using Xunit;
 
 [Collection("game")]
@@ -26,5 +27,49 @@ public class PlayerTests
         session.Player.Run("key Escape");
         Assert.True(popup == null);
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<ChatClickPopup>());
+    }
+
+    // What the commands printed from here on.
+    string Printed(int from) { return session.Output.ToString().Substring(from); }
+
+    // The callback word is the popup's Action<JSONNode>: confirming a chosen mark hands it the mark; none chosen, nothing.
+    [Fact]
+    public void TheGuildMarkSelectHandsTheChosenMarkToTheCallbackWord()
+    {
+        int from = session.Output.ToString().Length;
+        session.Player.Run("popup GuildMarkIconSelectPopup Action<JSONNode>");
+        var popup = UnityEngine.Object.FindObjectsOfType<GuildMarkIconSelectPopup>().Single();
+        Assert.True(EventSystem.Click(popup.ConfirmButton.gameObject));
+        Assert.DoesNotContain("handed:", Printed(from));
+        Assert.True(EventSystem.Click(popup.GuildMarkIconTileList.GetComponentsInChildren<GuildMarkIconListItem>()[1].Button.gameObject));
+        Assert.True(EventSystem.Click(popup.ConfirmButton.gameObject));
+        Assert.Contains("handed: {\"Index\":\"Mark2\",\"Type\":\"Basic\"", Printed(from));
+    }
+
+    // A select box's take hands the server's answer (the picked rune) to the callback word.
+    [Fact]
+    public void ASelectBoxTakeHandsItsAnswerToTheCallbackWord()
+    {
+        int from = session.Output.ToString().Length;
+        session.Player.Run("popup SelectBoxPopup SelectBoxPopupType.Income \"p1\" \"SelectBox1\" Action<JSONNode>");
+        var popup = UnityEngine.Object.FindObjectsOfType<SelectBoxPopup>().Single();
+        Assert.True(EventSystem.Click(popup.Container.GetComponentsInChildren<PropertyIconAndName>()[1].gameObject));
+        Assert.True(EventSystem.Click(popup.SelectItemButton.gameObject));
+        UnityEngine.EngineLoop.Step();
+        Assert.True(EventSystem.Click(UnityEngine.Object.FindObjectsOfType<PropertyIconConfirmPopup>().Single().CostButton_.gameObject));
+        GameSession.StepUntil(() => Printed(from).Contains("handed:"));
+        Assert.Contains("handed: {\"Rewards\":[{\"Type\":\"Rune\",\"Index\":\"Rune1\",\"Count\":1}]}", Printed(from));
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
+    }
+
+    // A list of strings word: the magic tower floor's detail shows one icon per enemy hero index.
+    [Fact]
+    public void TheMagicTowerDetailShowsTheFloorsEnemyHeroesFromAListWord()
+    {
+        session.Player.Run("popup MagicTowerDetailInfoPopup {\"EnemyEvolveGrade\":4,\"EnemyHeroLevel\":40} \"God001\" List<string>(\"Hero003\" \"Hero004\")");
+        var popup = UnityEngine.Object.FindObjectsOfType<MagicTowerDetailInfoPopup>().Single();
+        Assert.Equal(new[] { "Lv.40", "Lv.40" }, popup.HeroIconContainer.GetComponentsInChildren<HeroIcon>().Select(icon => icon.Level.text));
+        Assert.Equal("Aurora", popup.MagicEffectTitle.text);
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
     }
 }
