@@ -218,6 +218,44 @@ public class CommonTests
     }
 
     [Fact]
+    public void TheRankingsFriendsTabsListEachFriendWithTheirRank()
+    {
+        Await(MonoBehaviourSingleton<MyFriendsInfo>.Instance.Friend_AsObservable());
+        var skirmish = Popup<SkirmishRankingListPopup>("SkirmishRankingListPopup");
+        StepUntil(() => skirmish.RankingList.ItemCount == 3);   // the top ranks first
+        Assert.True(EventSystem.Click(skirmish.TabList.GetTabButton(1).Button.gameObject));
+        StepUntil(() => skirmish.RankingList.ItemCount == 2);   // /friend/info/Lancer and /Mage/arenafootage
+        Assert.Equal(new[] { "Lancer Rank 52", "Mage Rank 210" }, skirmish.GetComponentsInChildren<SkirmishRankingListItem>()
+            .Take(2).Select(i => i.NameText.text + " " + i.RankText.text).OrderBy(t => t));
+        var tower = Popup<MagicTowerRankingListPopup>("MagicTowerRankingListPopup");
+        StepUntil(() => tower.MagicTowerRankingList.ItemCount == 2);
+        Assert.True(EventSystem.Click(tower.TabList.GetTabButton(1).Button.gameObject));
+        StepUntil(() => tower.MagicTowerRankingList.ItemCount == 2);   // ordered by rank
+        Assert.Equal(new[] { "Lancer", "Mage" }, tower.GetComponentsInChildren<MagicTowerRankingListItem>().Take(2).Select(i => i.NameText.text));
+        Assert.True(MonoBehaviourSingleton<MyFriendsInfo>.Instance.IsMyFriend("Mage"));
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
+    }
+
+    [Fact]
+    public void MasterInfoFriendRequestsAnswerTheListsAfterTheChange()
+    {
+        var friends = MonoBehaviourSingleton<MyFriendsInfo>.Instance;
+        Await(friends.Friend_AsObservable());
+        System.Action<ExtendButton, System.Func<bool>> press = (button, after) => { StepUntil(() => button.gameObject.activeSelf); Assert.True(EventSystem.Click(button.gameObject)); StepUntil(after); };
+        var rogue = Popup<MasterInfoPopup>("MasterInfoPopup", "Rogue");
+        press(rogue.CancelRequestFriend, () => rogue.RequestFriend.gameObject.activeSelf);   // /friend/request/cancel
+        press(rogue.RequestFriend, () => rogue.CancelRequestFriend.gameObject.activeSelf);
+        var bard = Popup<MasterInfoPopup>("MasterInfoPopup", "Bard");
+        press(bard.AcceptFriend, () => bard.RemoveFriend.gameObject.activeSelf);
+        Assert.True(friends.IsMyFriend("Lancer") && !friends.IsInAcceptableFriends("Bard"));
+        Await(friends.Friend_AsObservable());
+        bard = Popup<MasterInfoPopup>("MasterInfoPopup", "Bard");
+        press(bard.RejectFriend, () => !bard.AcceptFriend.gameObject.activeSelf && bard.RequestFriend.gameObject.activeSelf);
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
+        Await(friends.Friend_AsObservable());
+    }
+
+    [Fact]
     public void AdsAnswerNoFill()
     {
         var ad = new DraraVo.Interstitial.Interstitial("spot");
