@@ -256,6 +256,45 @@ public class CommonTests
     }
 
     [Fact]
+    public void UnlockingTheNextTeamSkillOpensIt()
+    {
+        var account = MonoBehaviourSingleton<MyAccountInfo>.Instance;
+        var panel = Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/Panel/AccountTeamSkill")).GetComponent<AccountTeamSkill>();
+        EngineLoop.Step();
+        var healingLight = panel.GetComponentsInChildren<TeamSkillIcon>().Last();   // Team4 opens at level 40: level 32 buys it
+        Assert.True(healingLight.LockObject.activeSelf);
+        Assert.True(EventSystem.Click(panel.UnlockTeamSkillCostButton.gameObject));
+        EngineLoop.Step();
+        Assert.True(EventSystem.Click(Dialogs.GetPopupWindow("CostConfirmPopup").GetComponentInChildren<CostButton>().gameObject));
+        StepUntil(() => !panel.UnlockTeamSkillCostButton.gameObject.activeSelf);
+        Assert.False(healingLight.LockObject.activeSelf);
+        Assert.Equal(4, account.UnlockedTeamSkillSequence.Value);
+        account.UnlockedTeamSkillSequence.Value = 2;
+        Object.Destroy(panel.gameObject);
+        EngineLoop.Step();
+    }
+
+    [Fact]
+    public void RaidInvitesFromChatSayWhyTheyCannotBeSent()
+    {
+        var raid = RaidManager.Instance;
+        raid.RaidPartyData.Value = (JSONClass)JSON.Parse("{\"Members\":[{\"Nickname\":\"Lancer\",\"HostNickname\":\"Lancer\"},{\"Nickname\":\"IamStove\",\"HostNickname\":\"Lancer\"}]}");
+        System.Func<string> invite = () =>
+        {
+            Assert.True(EventSystem.Click(Popup<ChatClickPopup>("ChatClickPopup", "Mage", false).RaidInviteButton.gameObject));
+            return Object.FindObjectsOfType<MessageWindow>().Last().MessageText.text;
+        };
+        Assert.Equal("Only the raid party's host can invite.", invite());
+        raid.RaidPartyData.Value = (JSONClass)JSON.Parse("{\"Members\":[{\"Nickname\":\"IamStove\",\"HostNickname\":\"IamStove\"}]}");
+        raid.AddRaidPartyInvite(MyEnum.RaidPartyInviteType.Request, "Mage");
+        Assert.Equal("You already invited Mage 0 minutes ago.", invite());
+        raid.ClearRaidPartyInvite();
+        raid.ClearRaidPartyData();
+        Dialogs.DestroyAllPopupWindow();
+        EngineLoop.Step();
+    }
+
+    [Fact]
     public void AdsAnswerNoFill()
     {
         var ad = new DraraVo.Interstitial.Interstitial("spot");

@@ -66,10 +66,10 @@ public class GuildTests
         Assert.Equal("Dawn Knights", popup.GuildNameText.text);
         Assert.False(cost.interactable);
 
-        Assert.True(EventSystem.Type(popup.NewGuildNameInputField.gameObject, "Silver Lions"));
+        Assert.True(EventSystem.Type(popup.NewGuildNameInputField.gameObject, "Iron Lions"));
         Assert.True(cost.interactable);
         Assert.True(EventSystem.Click(cost.gameObject));
-        StepUntil(() => account.GuildInfo.Value.GuildName == "Silver Lions");
+        StepUntil(() => account.GuildInfo.Value.GuildName == "Iron Lions");   // the name typed
         EngineLoop.Step();
         Assert.True(window == null);
         account.GuildInfo.Value.GuildName = "Dawn Knights";
