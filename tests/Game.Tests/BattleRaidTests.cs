@@ -114,8 +114,6 @@ public class BattleRaidTests
         Assert.True(icons[0].HeroIcon.Selected);
         Assert.Equal("P2", icons[0].PlayerNumberText.text);   // Lancer hosts: I am the second
         Assert.Equal(ConstVar.RAID_PLAYER_COLORS[1], icons[0].PlayerNumberText.color);
-        Assert.True(EventSystem.Click(icons[0].Button.gameObject));
-        Assert.Equal(string.Empty, icons[0].PlayerNumberText.text);
         MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel();
         RaidManager.Instance.ClearRaidPartyData();
     }

@@ -1,5 +1,5 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing): a store that answers UNPAID. Initialize reports the configured
-// products, each with the metadata Unity's editor store (FakeStore) gives it ("$0.01", USD); InitiatePurchase is
+// products, each at one test price ("$0.01", USD: this store sells nothing); InitiatePurchase is
 // declined (PaymentDeclined). Only a test's own call to UnityPurchasing.TestApprovePurchase hands a paid purchase to the listener.
 using System;
 using System.Collections.Generic;
@@ -99,8 +99,6 @@ namespace UnityEngine.Purchasing
             foreach (Product p in products)
             {
                 p.metadata.localizedPriceString = "$0.01";
-                p.metadata.localizedTitle = "Fake title for " + p.definition.id;
-                p.metadata.localizedDescription = "Fake description";
                 p.metadata.isoCurrencyCode = "USD";
                 p.metadata.localizedPrice = 0.01m;
             }
