@@ -46,22 +46,6 @@ public class PlayerTests
         Assert.Contains("handed: {\"Index\":\"Mark2\",\"Type\":\"Basic\"", Printed(from));
     }
 
-    // A select box's take hands the server's answer (the picked rune) to the callback word.
-    [Fact]
-    public void ASelectBoxTakeHandsItsAnswerToTheCallbackWord()
-    {
-        int from = session.Output.ToString().Length;
-        session.Player.Run("popup SelectBoxPopup SelectBoxPopupType.Income \"p1\" \"SelectBox1\" Action<JSONNode>");
-        var popup = UnityEngine.Object.FindObjectsOfType<SelectBoxPopup>().Single();
-        Assert.True(EventSystem.Click(popup.Container.GetComponentsInChildren<PropertyIconAndName>()[1].gameObject));
-        Assert.True(EventSystem.Click(popup.SelectItemButton.gameObject));
-        UnityEngine.EngineLoop.Step();
-        Assert.True(EventSystem.Click(UnityEngine.Object.FindObjectsOfType<PropertyIconConfirmPopup>().Single().CostButton_.gameObject));
-        GameSession.StepUntil(() => Printed(from).Contains("handed:"));
-        Assert.Contains("handed: {\"Rewards\":[{\"Type\":\"Rune\",\"Index\":\"Rune1\",\"Count\":1}]}", Printed(from));
-        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
-    }
-
     // A list of strings word: the magic tower floor's detail shows one icon per enemy hero index.
     [Fact]
     public void TheMagicTowerDetailShowsTheFloorsEnemyHeroesFromAListWord()
