@@ -11,10 +11,13 @@
 // answer is about the item the client asked about. A field the body lacks stays as written.
 // Where the client may ask about several records, an answer holds one for each under the key
 // "?Field": { "?EquipmentId": { "e4": {...}, "e6": {...}, "*": {...} } } answers the part named
-// by the body's EquipmentId ("*" when none is named).
+// by the body's EquipmentId ("*" when none is named). Such an object may stand anywhere in the
+// answer; where the body's Field is a list (EquipmentIds), it becomes the list of the parts named
+// by the list's items, one for each record asked.
 // A route the document does not hold answers 404 with an error body.
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 using System.Text.Json.Nodes;
@@ -45,20 +48,37 @@ public static class GameServer
         return own != null && own.ContainsKey("=") ? own["="] : node;
     }
 
-    // Each object {"?Field": {...}} of the answer becomes its part named by the body's Field.
+    // Each object {"?Field": {...}} in the answer becomes its part named by the body's Field, or
+    // the list of the parts named by the items of a list Field.
     static JsonNode Pick(JsonNode node, JsonObject fields)
     {
         var obj = node as JsonObject;
-        if (obj != null && obj.Count == 1)
+        var list = node as JsonArray;
+        if (obj != null && obj.Count == 1 && obj.First().Key.StartsWith("?"))
+        {
+            var field = fields != null ? fields[obj.First().Key.Substring(1)] : null;
+            var choices = obj.First().Value as JsonObject;
+            var items = field as JsonArray;
+            if (items != null)
+                return new JsonArray(items.Select(item => Pick(Choose(choices, item), fields)).ToArray());
+            return Pick(Choose(choices, field), fields);
+        }
+        if (obj != null)
+        {
+            var picked = new JsonObject();
             foreach (var pair in obj)
-                if (pair.Key.StartsWith("?"))
-                {
-                    var field = fields != null ? fields[pair.Key.Substring(1)] : null;
-                    var choices = pair.Value as JsonObject;
-                    string name = field != null ? field.ToString() : "*";
-                    return Pick(choices.ContainsKey(name) ? choices[name] : choices["*"], fields);
-                }
-        return node;
+                picked[pair.Key] = Pick(pair.Value, fields);
+            return picked;
+        }
+        if (list != null)
+            return new JsonArray(list.Select(item => Pick(item, fields)).ToArray());
+        return node != null ? node.DeepClone() : null;
+    }
+
+    static JsonNode Choose(JsonObject choices, JsonNode field)
+    {
+        string name = field != null ? field.ToString() : "*";
+        return choices.ContainsKey(name) ? choices[name] : choices["*"];
     }
 
     // Each string "{{Field}}" of the answer becomes the request body's value of Field.
