@@ -29,7 +29,6 @@ public class DialogManager : MonoBehaviourSingleton<DialogManager>
             popup.SetActive(true);
         }
 
-        MonoBehaviourSingleton<PanelLayerManager>.Instance.AddPopupWindow(popupWindow.gameObject);
         return popupWindow;
     }
 

@@ -222,7 +222,7 @@ public partial class MyAccountInfo
             case "DeletedHeroIds": foreach (JSONNode id in value.Childs) _heroDatas.Remove(id.Value); HeroDataChanged.SetValueAndForceNotify(true); break;
             case "Equipments": // 장비는 로컬 테이블 값(EquipmentStatInfo)을 붙여 둔다
                 foreach (JSONNode equipment in value.Childs) equipment["EquipmentStatInfo"] = TableUtils.Tables.EquipmentStatInfo.GetByEquipmentIndex(equipment["Index"].Value);
-                SetDictionary(Equipments, value, "Id", bChanged); break;
+                SetEquipments(value, bChanged); break;
             case "DeletedEquipmentIds": foreach (JSONNode id in value.Childs) Equipments.Value.Remove(id.Value); Equipments.SetValueAndForceNotify(Equipments.Value); break;
             case "HeroCollections": SetDictionary(HeroCollectionDictionary, value, "EvolveIndex", bChanged); UpdateAlarmOnList_FromHeroCollection(); UpdateHaveOwnedMaxLevelHeroList_FromHeroCollection(); break;
             case "HeroCollectionSets": SetDictionary(HeroCollectionSetDictionary, value, "GroupIndex", bChanged); RefreshAllHeroCollectionSetStatus(); break;
@@ -368,6 +368,23 @@ public partial class MyAccountInfo
     public List<HeroData> GetAllHeroDataByUnitType(MyEnum.UnitType unitType)
     {
         return _heroDatas.Values.Where(heroData => heroData.GetCsvValue("UnitType").Value == unitType.ToString() || (unitType == MyEnum.UnitType.Hero && heroData.GetCsvValue("UnitType").Value == "")).ToList();
+    }
+
+    // 바뀐 장비는 화면들이 들고 있는 그 장비 노드에 덮어쓴다 (새 노드로 바꾸지 않는다)
+    private void SetEquipments(JSONNode value, bool bChanged)
+    {
+        if (!bChanged)
+            Equipments.Value.Clear();
+        foreach (JSONNode equipment in value.Childs)
+        {
+            JSONNode jEquipment;
+            if (Equipments.Value.TryGetValue(equipment["Id"].Value, out jEquipment))
+                foreach (string key in equipment.Keys)
+                    jEquipment[key] = equipment[key];
+            else
+                Equipments.Value[equipment["Id"].Value] = equipment;
+        }
+        Equipments.SetValueAndForceNotify(Equipments.Value);
     }
 
     public JSONNode GetEquipment(string equipmentId)

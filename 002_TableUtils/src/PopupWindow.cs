@@ -50,6 +50,13 @@ public class PopupWindow : MonoBehaviour
         });
     }
 
+    // the window joins the panel layer on its first frame: an opener that hides the windows under it right after opening it
+    // (EquipmentTransformConfirmPopup) hides those, not this one
+    private void Start()
+    {
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.AddPopupWindow(gameObject);
+    }
+
     public void Init(string title, PopupCreateData createData)
     {
         _createData = createData ?? new PopupCreateData(MyEnum.POPUPWINDOW_CLOSETYPE.CLOSE_BUTTON);

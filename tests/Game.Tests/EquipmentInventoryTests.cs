@@ -17,7 +17,8 @@ public class EquipmentInventoryTests
     // Steps frames until the condition holds (real time passes only for HTTP answers).
     static AllEquipmentListPanel OpenEquipmentList()
     {
-        Account.SetInt("option_AllEquipmentFilterTabList", 0);   // the saved filter: all
+        Account.SetInt("option_AllEquipmentFilterTabList", 0);   // the saved filter: all, highest level first
+        Account.SetBool("option_AllEquipmentListSortUpDownToggleButton", false);
         var panel = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/Panel/AllEquipmentListPanel"),
             MonoBehaviourSingleton<PanelLayerManager>.Instance.transform).GetComponent<AllEquipmentListPanel>();
         EngineLoop.Step();
@@ -28,16 +29,24 @@ public class EquipmentInventoryTests
         Enumerable.Range(0, panel.EquipmentListDisplayedLayout.ItemCount)
             .Select(i => panel.EquipmentListDisplayedLayout.GetUsingItemByIndex<AllEquipmentListItem>(i).GetEquipmentId()).ToArray();
 
+    static GameObject IconButton(AllEquipmentListPanel panel, string id) => panel.EquipmentListDisplayedLayout
+        .GetUsingItemByIndex<AllEquipmentListItem>(Array.IndexOf(ListedIds(panel), id)).EquipmentIconAttacher.Get<EquipmentIcon>().Button.gameObject;
+
+    static T Window<T>(string name) where T : Component
+    {
+        var window = MonoBehaviourSingleton<DialogManager>.Instance.GetPopupWindow(name);
+        return window != null ? window.GetComponentInChildren<T>() : null;
+    }
+
     [Fact]
-    public void EquipmentIsReinforcedTranscendedAndTransformed()
+    public void EquipmentIsReinforcedAndTranscended()
     {
         // the list's item opens the equipment's info, whose reinforce button leads to its instant reinforce
         var list = OpenEquipmentList();
-        var item = list.EquipmentListDisplayedLayout.GetUsingItemByIndex<AllEquipmentListItem>(Array.IndexOf(ListedIds(list), "e6"));
-        Assert.True(EventSystem.Click(item.EquipmentIconAttacher.Get<EquipmentIcon>().Button.gameObject));
+        Assert.True(EventSystem.Click(IconButton(list, "e4")));
         EngineLoop.Step();
         var info = MonoBehaviourSingleton<DialogManager>.Instance.GetPopupWindow("EquipmentInfoPopup").GetComponentInChildren<EquipmentInfoPopup>();
-        Assert.Equal("Lv.11", info.LevelText.text);
+        Assert.Equal("Lv.9", info.LevelText.text);
         Assert.Equal(2, info.SealSlotContainer.childCount);
         Assert.True(EventSystem.Click(info.ReinforceButton.gameObject));
         EngineLoop.Step();
@@ -45,27 +54,67 @@ public class EquipmentInventoryTests
         Assert.True(EventSystem.Click(reinforce.InstantReinforceButton.gameObject));
         EngineLoop.Step();
         var confirm = MonoBehaviourSingleton<DialogManager>.Instance.GetPopupWindow("EquipmentInstantReinforceConfirmPopup").GetComponentInChildren<EquipmentInstantReinforceConfirmPopup>();
-        Assert.Equal("Lv.12", confirm.LevelText_After.text);
+        Assert.Equal("Lv.10", confirm.LevelText_After.text);
         Assert.True(EventSystem.Click(confirm.CostButtonAttacher.Get<CostButton>().gameObject));
-        StepUntil(() => Account.Equipments.Value["e6"]["Level"].AsInt == 12);
+        StepUntil(() => Account.Equipments.Value["e4"]["Level"].AsInt == 10);
         Assert.NotNull(MonoBehaviourSingleton<DialogManager>.Instance.GetPopupWindow("EquipmentInstantReinforceResultPopup"));
-        Assert.Equal("Lv.12", info.LevelText.text);
+        Assert.Equal("Lv.10", info.LevelText.text);
+        Assert.Equal("Dragon Sword", info.EquipmentSubPanel.NameText.text);   // the answer is e4's own record
         UnityEngine.Object.Destroy(list.gameObject);
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
 
-        // transcend e4 (Mythic) with the unequipped e8 of the same kind
-        var transcend = Popup<EquipmentTranscendencePopup>("EquipmentTranscendencePopup", Account.Equipments.Value["e4"]);
+        // transcend e8 (Mythic Dragon Sword Lv.1) with an unequipped Dragon Sword
+        var transcend = Popup<EquipmentTranscendencePopup>("EquipmentTranscendencePopup", Account.Equipments.Value["e8"]);
         Assert.False(transcend.TranscendenceButton.interactable);
         var victim = transcend.VictimEquipmentIconListDisplayedLayout.GetUsingItemByIndex<EquipmentIconListItem>(0);
-        Assert.Equal("e8", victim.jEquipment["Id"].Value);
+        string victimId = victim.jEquipment["Id"].Value;
         Assert.True(EventSystem.Click(victim.EquipmentIconAttacher.Get<EquipmentIcon>().Button.gameObject));
         Assert.True(EventSystem.Click(transcend.TranscendenceButton.gameObject));
-        StepUntil(() => !Account.Equipments.Value.ContainsKey("e8"));
-        Assert.Equal(1, Account.Equipments.Value["e4"]["TranscendenceGrade"].AsInt);
+        StepUntil(() => !Account.Equipments.Value.ContainsKey(victimId));
+        Assert.Equal("Lv.1/15", transcend.EquipmentLevelText.text);   // the popup's own record has the new grade
+        Assert.Equal("Transcendence 1/3", transcend.EquipmentTranscendenceText.text);
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
+    }
 
-        // transform e5 into another piece of its set
-        var transform = Popup<EquipmentTransformConfirmPopup>("EquipmentTransformConfirmPopup", Account.Equipments.Value["e5"], "Eq001");
+    [Fact]
+    public void TransformEndsOnItsRewardAndThenShowsTheNewEquipment()
+    {
+        // e5 (Dragon Armor) from its info, through the transform popup and its confirm, into a Dragon Sword
+        var info = Popup<EquipmentInfoPopup>("EquipmentInfoPopup", null, Account.Equipments.Value["e5"]);
+        Assert.True(EventSystem.Click(info.TransformButton.gameObject));
+        EngineLoop.Step();
+        var transform = Window<EquipmentTransformPopup>("EquipmentTransformPopup");
+        Assert.True(EventSystem.Click(transform.CanBeResultEquipmentIconAttachers[0].GetComponentInChildren<EquipmentIcon>().Button.gameObject));
         Assert.True(EventSystem.Click(transform.CostButtonAttacher.Get<CostButton>().gameObject));
+        EngineLoop.Step();
+        Assert.True(EventSystem.Click(Window<EquipmentTransformConfirmPopup>("EquipmentTransformConfirmPopup").CostButtonAttacher.Get<CostButton>().gameObject));
         StepUntil(() => Account.Equipments.Value["e5"]["Index"].Value == "Eq001");
+        EngineLoop.Step();
+        Assert.Equal("CommonRewardSimplePopup", MonoBehaviourSingleton<PanelLayerManager>.Instance.GetCurrentPanel().name);
+        Assert.All(new[] { "EquipmentTransformConfirmPopup", "EquipmentTransformPopup", "EquipmentInfoPopup" },
+            name => Assert.Null(MonoBehaviourSingleton<DialogManager>.Instance.GetPopupWindow(name)));
+        Assert.True(EventSystem.Click(MonoBehaviourSingleton<DialogManager>.Instance.GetPopupWindow("CommonRewardSimplePopup").CloseButton.gameObject));
+        EngineLoop.Step();
+        Assert.Equal("Dragon Sword", Window<EquipmentInfoPopup>("EquipmentInfoPopup").EquipmentSubPanel.NameText.text);
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
+    }
+
+    [Fact]
+    public void ManageModeSellsTheSelectedEquipmentForTheirGold()
+    {
+        var panel = OpenEquipmentList();
+        Assert.True(EventSystem.Click(panel.ManageModeButton.gameObject));
+        Assert.True(EventSystem.Click(IconButton(panel, "e2")));   // Iron Ring, 200 gold
+        Assert.True(EventSystem.Click(IconButton(panel, "e3")));   // Wood Sword, 100 gold
+        Assert.True(EventSystem.Click(panel.UIForManageMode_.SellButton.gameObject));
+        EngineLoop.Step();
+        Assert.True(EventSystem.Click(Window<CostConfirmPopup>("CostConfirmPopup").ConfirmCostButtonAttacher.Get<CostButton>().gameObject));
+        StepUntil(() => !Account.Equipments.Value.ContainsKey("e2") && !Account.Equipments.Value.ContainsKey("e3"));
+        Assert.DoesNotContain("e2", ListedIds(panel));
+        var rewards = MonoBehaviourSingleton<DialogManager>.Instance.GetPopupWindow("CommonRewardSimplePopup").GetComponentsInChildren<CommonRewardSimple>();
+        Assert.Equal(new[] { "x200", "x100" }, rewards.Select(reward => reward.Count.text));
+        UnityEngine.Object.Destroy(panel.gameObject);
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
     }
 
     [Fact]
@@ -86,8 +135,8 @@ public class EquipmentInventoryTests
         var tabs = panel.EquipmentFilterTabList.GetComponentsInChildren<TabButton>();
         Assert.True(EventSystem.Click(tabs[7].gameObject));   // Set: the Mythic pieces
         Assert.All(ListedIds(panel), id => Assert.Contains(Account.Equipments.Value[id]["Index"].Value, new[] { "Eq001", "Eq002" }));
-        Assert.True(EventSystem.Click(tabs[4].gameObject));   // Earring: slot 3
-        Assert.All(ListedIds(panel), id => Assert.Equal("Eq003", Account.Equipments.Value[id]["Index"].Value));
+        Assert.True(EventSystem.Click(tabs[1].gameObject));   // Weapon: slot 0, the swords
+        Assert.All(ListedIds(panel), id => Assert.Contains(Account.Equipments.Value[id]["Index"].Value, new[] { "Eq001", "Eq004" }));
         Assert.NotEmpty(ListedIds(panel));
         Assert.True(EventSystem.Click(tabs[0].gameObject));
         UnityEngine.Object.Destroy(panel.gameObject);
@@ -139,16 +188,19 @@ public class EquipmentInventoryTests
     [Fact]
     public void ManageSealPopupPutsASealIntoTheSelectedSlot()
     {
-        // the answer names the request's equipment and slot: the seal lands on e5, in the slot the popup shows changed
-        var popup = Popup<EquipmentManageSealPopup>("EquipmentManageSealPopup", "e5");
+        // the answer is e1's own record with the seal in the slot asked, and the seal is spent
+        var popup = Popup<EquipmentManageSealPopup>("EquipmentManageSealPopup", "e1");
         var seal = popup.TileList.GetItem<EquipmentSealListItem>(0, false);
         Assert.Equal("s1", seal.Id);
+        Assert.Equal("[+5%]", seal.Desc.text);   // Seal 1's StatValue from its table
         Assert.True(EventSystem.Click(seal.gameObject));
         EngineLoop.Step();
         Assert.True(EventSystem.Click(popup.CostButton.gameObject));
-        StepUntil(() => Account.Equipments.Value["e5"]["Seals"].Count == 1);
-        Assert.Equal("Type1", Account.Equipments.Value["e5"]["Seals"][0]["Type"].Value);
-        Assert.Equal("500%", popup.SealSlotContainer.GetComponentInChildren<EquipmentSealSlotItem_ForManageSeal>().StatValue.text);
+        StepUntil(() => Account.Equipments.Value["e1"]["Seals"].Count == 1);
+        var e1 = Account.Equipments.Value["e1"];
+        Assert.Equal(new[] { "Eq002", "6", "0", "Type1" }, new[] { e1["Index"].Value, e1["Level"].Value, e1["Seals"][0]["Slot"].Value, e1["Seals"][0]["Type"].Value });
+        Assert.False(Account.InventoryEquipmentSeals.Value.ContainsKey("s1"));
+        Assert.Equal("5%", popup.SealSlotContainer.GetComponentInChildren<EquipmentSealSlotItem_ForManageSeal>().StatValue.text);
         Assert.EndsWith("Dragon Armor", popup.EquipmentName.text);
     }
 
@@ -194,6 +246,16 @@ public class EquipmentInventoryTests
         StepUntil(() => Account.Equipments.Value.ContainsKey("e7"));
         Assert.Equal(0, Account.EquipmentSubInventory.GetDataCount(1));
         MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel(true);
+
+        // the equipment list's manage mode puts the selected e6 into storage 1
+        var list = OpenEquipmentList();
+        Assert.True(EventSystem.Click(list.ManageModeButton.gameObject));
+        Assert.True(EventSystem.Click(IconButton(list, "e6")));
+        Assert.True(EventSystem.Click(list.UIForManageMode_.SubInventoryButton.gameObject));
+        list.UIForManageMode_.SubInventoryDropDown.value = 0;
+        StepUntil(() => !Account.Equipments.Value.ContainsKey("e6"));
+        Assert.Equal("e6", Account.EquipmentSubInventory.GetDataList(1).Single()["Id"].Value);
+        UnityEngine.Object.Destroy(list.gameObject);
 
         // jungle maps: sell all of the checked difficulties and grades
         var sell = Popup<JungleMapBatchSellPopup>("JungleMapBatchSellPopup");
