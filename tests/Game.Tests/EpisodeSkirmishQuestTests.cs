@@ -66,9 +66,7 @@ public class EpisodeSkirmishQuestTests
     public void EpisodePanelShowsThePointsAndReceivesTheReward()
     {
         EpisodePointsAsAtLogin();
-        MonoBehaviourSingleton<PanelLayerManager>.Instance.ShowPanel(MyEnum.PanelType.EpisodeSelect);
-        EngineLoop.Step();
-        var first = Object.FindObjectsOfType<EpisodeListItem>().Single(i => i.gameObject.activeInHierarchy && i.EpisodeNameText.text == "The Lost Forest");
+        var first = ListedEpisode("The Lost Forest");
         Click(first.UnlockOrEnterCostButtonAttacher.Get<CostButton>());   // unlocked: enters
         var panel = MonoBehaviourSingleton<EpisodePanel>.Instance;
         Assert.Equal("The Lost Forest", panel.EpisodeNameText.text);
