@@ -18,7 +18,8 @@ public class ArtObjectList : MonoBehaviour
 
         for (int nCntGO = 0; nCntGO < _bActiveArray.Length; nCntGO++)
         {
-            _bActiveArray[nCntGO] = _leftRed.activeSelf;
+            GameObject go = nCntGO == 0 ? _leftRed : nCntGO == 1 ? _rightYellow : nCntGO == 2 ? _frontBlue : _backGreen;
+            _bActiveArray[nCntGO] = null != go && go.activeSelf;
         }
     }
 
