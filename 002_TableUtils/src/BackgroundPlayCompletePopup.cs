@@ -67,6 +67,7 @@ public class BackgroundPlayCompletePopup : PopupBase
 
 	private void Awake()
 	{
+		base.Awake();
 		PrefabContainer.SetActive(false);
 		CurrencyRewardInBattleResultPrefab.SetActive(false);
 	}
