@@ -145,8 +145,6 @@ public class BackgroundPlayStartPanel : MonoBehaviour
         StaminaPerPlayText.SetText(needStamina.ToString());
         _SecondsPerPlay = TableUtils.Tables.ReservedGameTimeInfo.GetSecondsPerPlay(partyScore, dungeonScore);
 
-        UpdateTotalTimeAndCount(_AbleMaxCount);
-
         _bEnableStart = false;
 
         if (_difficulty == MyEnum.CombatPowerCompareResult.Advantage)
@@ -192,6 +190,8 @@ public class BackgroundPlayStartPanel : MonoBehaviour
             ClearTicketButton.interactable = false;
             StartButton.interactable = false;
         }
+
+        UpdateTotalTimeAndCount(_AbleMaxCount);
 
         this.CampaignClearTicketInfo.SetActive(false);
         ClearTicketButton.SetActive(false);
