@@ -102,7 +102,7 @@ public class BattleSkillIcon : MonoBehaviour
         }
         else
         {
-            transform.localPosition = new Vector3(1.0f - ratio * _barWidth, 0.0f, 0.0f);
+            transform.localPosition = new Vector3((1.0f - ratio) * _barWidth, 0.0f, 0.0f);
         }
 
         int myIndex = transform.GetSiblingIndex();
