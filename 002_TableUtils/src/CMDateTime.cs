@@ -319,6 +319,8 @@ public class CMDateTime : System.IComparable
         var attendanceTime = GetAttendedAt();
 
         var leftDay = GetLeftDays_ToDayOfWeek_ByAttendanceDay(dayOfWeek);
+        if (leftDay < 0)
+            return GetLeftTimeString(TimeSpan.Zero, false);
 
         // 이번 주(가입일) 기준으로 > ToServerTime()로 날짜를 가져와 dayOfWeek 요일의 시간과 합치다.
         DateTime thisWeekDayOfWeekDate = attendanceTime.AddDays(leftDay).ToServerTime();
