@@ -55,6 +55,8 @@ public class CombinationSystemMaterialSelectPopup : PopupBase
 
 	private void UpdateUI()
 	{
+		List<JSONNode> selectedInfos = (_currentSelectedPropertyInfos.Count > 0 || MaterialContainer.childCount > 0) ? new List<JSONNode>(_currentSelectedPropertyInfos) : _materialInfo.SelectedPropertyInfos;
+		_currentSelectedPropertyInfos.Clear();
 		MaterialContainer.DestroyAllChildren();
 		switch ((MyEnum.CombinationSystemMaterialType)Enum.Parse(typeof(MyEnum.CombinationSystemMaterialType), _materialInfo.PropertyForCombination["Type"].Value))
 		{
@@ -105,7 +107,7 @@ public class CombinationSystemMaterialSelectPopup : PopupBase
 					}
 				};
 				heroIcon.OverrideOnClick(act);
-				if (_materialInfo.SelectedPropertyInfos.Count((JSONNode info) => info["Id"].Value == heroIcon.HeroId) > 0)
+				if (selectedInfos.Count((JSONNode info) => info["Id"].Value == heroIcon.HeroId) > 0)
 				{
 					PrivateSelectMaterial(heroIcon.HeroId, gameObject, select: true);
 				}
@@ -162,7 +164,7 @@ public class CombinationSystemMaterialSelectPopup : PopupBase
 					}
 				};
 				equipmentIcon.OverrideOnClick(act2);
-				if (_materialInfo.SelectedPropertyInfos.Count((JSONNode info) => info["Id"].Value == equipmentId) > 0)
+				if (selectedInfos.Count((JSONNode info) => info["Id"].Value == equipmentId) > 0)
 				{
 					PrivateSelectMaterial(equipmentId, gameObject2, select: true);
 				}
