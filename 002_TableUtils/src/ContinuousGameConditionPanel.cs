@@ -112,7 +112,7 @@ public class ContinuousGameConditionPanel : MonoBehaviour
             condition.MaxPlayCount = (int)TargetPlayCountSlider.value;
             condition.MaxLevel = WhenMaxLevelToggle.isOn;
             condition.Defeat = WhenDefeatToggle.isOn;
-            condition.GetReward = WhenGetRewardToggle.isOn;
+            condition.GetReward = WhenGetRewardToggle.isOn && TargetRewardInfo.Value != null;
             condition.RewardInfo = new JSONClass();
             if (condition.GetReward == false)
             {
