@@ -282,7 +282,7 @@ public static class EpisodeManager
     public static int GetStep(string episodeIndex, MyEnum.EpisodeDifficultyType episodeDifficultyType)
     {
         JSONNode userEpisodeInfo = GetEpisodeData(episodeIndex, episodeDifficultyType);
-        int userStep = userEpisodeInfo[Consts.Param.Step].AsInt;
+        int userStep = userEpisodeInfo != null ? userEpisodeInfo[Consts.Param.Step].AsInt : 0;
         return userStep;
     }
     #endregion  // Proceeding
