@@ -59,7 +59,7 @@ public class EpisodeRewardsListPopup : PopupBase
         bool isAllPicked;
         int pickAbleRewardCount;
         JSONNode nextRewardInfo = EpisodeRewardsStatus.GetNextRewardsInfo(_episodeDifficultyIndex, currentPoint, pickPoint, out isAllPicked, out pickAbleRewardCount);
-        int nextPoint = 0;
+        int nextPoint = int.MaxValue;
         if (nextRewardInfo != null)
             nextPoint = nextRewardInfo["RequirePoint"].AsInt;
 
