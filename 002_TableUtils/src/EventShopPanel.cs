@@ -68,6 +68,7 @@ public class EventShopPanel : MonoBehaviourSingleton<EventShopPanel>
 		MonoBehaviourSingleton<ResourceManager>.Instance.LoadSprite(imagePath, EventShopImage, MyEnum.RESOURCE_GROUP.USE_INSTANT);
 
 		List<JSONNode> eventProductInfos = Tables.EventShopProductInfo.GetEventShopProductInfosBy(_eventShopIndex);
+		_disposable.Clear();
 		NormalShopListCustomLayoutManager.ReleaseAll();
 		NormalShopListGridLayoutGroup.constraintCount = Mathf.Max(3, Mathf.CeilToInt(eventProductInfos.Count / (float)2));
 		for (int i = 0; i < eventProductInfos.Count; i++)
