@@ -256,7 +256,7 @@ public class GameReadyHeroIcon : CustomLayoutItem, IDisplayedListItem
             };
 
 
-            if (MonoBehaviourSingleton<GameReadyPanel>.Instance.GameMode == GAME_MODE.Rampart && MonoBehaviourSingleton<RampartPanel>.Instance.DeadHeroes.Value.ContainsKey(HeroData.HeroId))
+            if (MonoBehaviourSingleton<GameReadyPanel>.Instance.GameMode == GAME_MODE.Rampart && MonoBehaviourSingleton<RampartPanel>.Instance != null && MonoBehaviourSingleton<RampartPanel>.Instance.DeadHeroes.Value != null && MonoBehaviourSingleton<RampartPanel>.Instance.DeadHeroes.Value.ContainsKey(HeroData.HeroId))
             {
                 SetButtonState(ButtonState.Uninteractable_Rampart_Dead);
             }
