@@ -22,6 +22,7 @@ public class GuildRankingPopup : PopupBase {
 	private const int _countPerPage = 10;
 	private int _lastRank;
 	private bool _noMoreRanks;
+	private bool _isRequestingThisWeekRanks;
 
 	public GuildRankingPopup() {
 		ClearRankData();
@@ -38,7 +39,7 @@ public class GuildRankingPopup : PopupBase {
 			.OnValueChangedAsObservable()
 			.TakeUntilDestroy(this)
 			.Subscribe(data => {
-				if (data.y < Vector2.zero.y) {
+				if (data.y < Vector2.zero.y && !_isRequestingThisWeekRanks) {
 					UpdateThisWeekRankData();
 				}
 			});
@@ -103,6 +104,8 @@ public class GuildRankingPopup : PopupBase {
 
 		var uri = string.Format("/guild/ranks/{0}/{1}", _lastRank, _countPerPage);
 
+		_isRequestingThisWeekRanks = true;
+
 		MonoBehaviourSingleton<HTTPNetworkManager>.Instance
 			.Request(uri, HTTPMethods.Get)
 			.Subscribe(data => {
@@ -112,7 +115,11 @@ public class GuildRankingPopup : PopupBase {
 
 				_lastRank = ThisWeekRankingTileList.ItemCount + 1;
 				_noMoreRanks = guilds.Count < _countPerPage;
-			}, MonoBehaviourSingleton<HTTPNetworkManager>.Instance.ProcessRequestError);
+				_isRequestingThisWeekRanks = false;
+			}, ex => {
+				_isRequestingThisWeekRanks = false;
+				MonoBehaviourSingleton<HTTPNetworkManager>.Instance.ProcessRequestError(ex);
+			});
 	}
 
 	private void UpdateRankingList(JSONArray guilds, TileList tileList) {
