@@ -58,6 +58,8 @@ public class GuildWarApplicationPopup : PopupBase
 
     private GuildMemberSortDropdownDataProvider[] _guildMemberSortDropdownDataProviders;
 
+    private bool _isAppliedMembersSelected;
+
     private void Awake()
     {
         base.Awake();
@@ -223,11 +225,13 @@ public class GuildWarApplicationPopup : PopupBase
 
             guildWarApplicationListItem.SetData(guildWarApplicationMember, guildWarPrepareStartAt, OnSelectGuildWarApplicationMember);
 
-            if (selectedGuildMemberNicknames.Contains(guildWarApplicationMember.GuildMemberInfo.Nickname) && guildWarApplicationListItem.CheckToggle.isActiveAndEnabled)
+            if (!_isAppliedMembersSelected && selectedGuildMemberNicknames.Contains(guildWarApplicationMember.GuildMemberInfo.Nickname) && guildWarApplicationListItem.CheckToggle.isActiveAndEnabled)
             {
                 guildWarApplicationListItem.CheckToggle.isOn = true;
             }
         }
+
+        _isAppliedMembersSelected = true;
 
         GuildMemberDisplayedLayout.UpdateDisplayedItems();
 
