@@ -164,7 +164,7 @@ public class GuildWarGameReadyPanel : MonoBehaviourSingleton<GuildWarGameReadyPa
 
         Observable.Interval(TimeSpan.FromSeconds(1))
             .StartWith(-1)
-            .TakeUntilDestroy(this)
+            .TakeUntilDisable(this)
             .Subscribe(_ =>
             {
                 var gwState = GuildWarManager.Instance.GuildWarState.Value;
