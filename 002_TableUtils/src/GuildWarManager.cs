@@ -253,6 +253,9 @@ public class GuildWarManager
     {
         GuildWarLifecycleData.AsObject.Clear();
         GuildWarStates.Clear();
+        _guildWarLifecycleCount = 0;
+        _guildWarTimesCount = 0;
+        _guildWarTimesOrder = 0;
 
         GuildWarState.SetValueAndForceNotify(DefaultGuildWarState);
     }
