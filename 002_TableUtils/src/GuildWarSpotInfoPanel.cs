@@ -270,7 +270,7 @@ public class GuildWarSpotInfoPanel : MonoBehaviourSingleton<GuildWarSpotInfoPane
                 {
                     GuildMarkIconAttacher.Get<GuildMarkIcon>().SetByGuildInfo(guildInfo);
                     GuildNameText.text = guildInfo.GuildName;
-                });
+                }).AddTo(_disposableForLeftTime);
         }
     }
 
