@@ -70,7 +70,7 @@ public class HeroBatchExtractPopup : PopupBase
         {
             var toggle = EvolveGradeTileList.GetItem<Toggle>(i);
             toggle.name = (maxEvolutionGrade - i).ToString();
-            toggle.isOn = bool.Parse(grades[i]);
+            toggle.isOn = i < grades.Length && bool.Parse(grades[i]);
             toggle.GetComponentInChildren<CustomText>().SetText("{NumberForEvolveGrade}", toggle.name);
         }
         EvolveGradeTileList.UpdateLayout();
