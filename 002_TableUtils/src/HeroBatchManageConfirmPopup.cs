@@ -35,8 +35,10 @@ public class HeroBatchManageConfirmPopup : PopupBase
 
     private Action _onConfirm;
 
-    private void Awake()
+    protected override void Awake()
     {
+        base.Awake();
+
         PrefabContainer.SetActive(false);
 
         ConfirmButton.OnClickAsObservable().TakeUntilDestroy(this).Subscribe(_ =>
