@@ -68,7 +68,7 @@ public class HeroIconAddOnForGuildWarGameReady : MonoBehaviour
 		InfoBySortContainer_.Speed.gameObject.SetActive(value: false);
 		InfoBySortContainer_.EvolveGrade.gameObject.SetActive(value: false);
 		InfoBySortContainer_.Level.gameObject.SetActive(value: false);
-		switch (MonoBehaviourSingleton<GameReadyPanel>.Instance.CurrentSortType.Value)
+		switch (MonoBehaviourSingleton<GuildWarGameReadyPanel>.Instance.CurrentSortType.Value)
 		{
 		case MyEnum.HEROSORT_TYPE.AttackPowerDown:
 		case MyEnum.HEROSORT_TYPE.AttackPowerUp:
