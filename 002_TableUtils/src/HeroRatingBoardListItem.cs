@@ -205,6 +205,10 @@ public class HeroRatingBoardListItem : MonoBehaviour
 				{
 					_onChangeLike(this);
 				}
+			}, err =>
+			{
+				UpdateUI();
+				MonoBehaviourSingleton<HTTPNetworkManager>.Instance.ProcessRequestError(err);
 			}).AddTo(this);
 		}
 		else
@@ -228,6 +232,10 @@ public class HeroRatingBoardListItem : MonoBehaviour
 				{
 					_onChangeLike(this);
 				}
+			}, err =>
+			{
+				UpdateUI();
+				MonoBehaviourSingleton<HTTPNetworkManager>.Instance.ProcessRequestError(err);
 			}).AddTo(this);
 		}
 
