@@ -27,6 +27,8 @@ public class IncreaseSkillScoreButton : MonoBehaviour
             }
 
             _hero = value;
+            _heroDirectionIndexToFollow = null;
+            _lookTransform = null;
 
             if (null != _hero)
             {
