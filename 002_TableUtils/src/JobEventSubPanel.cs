@@ -52,7 +52,7 @@ public class JobEventSubPanel : JobEventSubPanelBase
 
 		if (ShortCutButton != null)
 		{
-			ShortCutButton.OnClickAsObservable().TakeUntilDestroy(this).Subscribe(_ =>
+			ShortCutButton.OnClickAsObservable().TakeUntilDisable(this).Subscribe(_ =>
 			{
 				var jobEventInfo = GetJobEventInfo();
 				if (jobEventInfo == null) return;
