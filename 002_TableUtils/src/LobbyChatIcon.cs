@@ -149,6 +149,7 @@ public class LobbyChatIcon : MonoBehaviour
 		_lastAddedTime = TimeManager.GetServerNow();
 		if (gameObject.activeInHierarchy)
 		{
+			StopCoroutine("DelayedDestroy");
 			StartCoroutine("DelayedDestroy", duration);
 		}
 	}
