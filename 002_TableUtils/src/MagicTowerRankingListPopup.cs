@@ -99,12 +99,14 @@ public class MagicTowerRankingListPopup : PopupBase
 				MagicTowerRankingScrollRect.enabled = true;
 
 				MonoBehaviourSingleton<HTTPNetworkManager>.Instance.ProcessRequestError(e);
-			});
+			})
+			.AddTo(_disposable);
 	}
 
 	private void UpdateData()
 	{
 		_disposable.Clear();
+		MagicTowerRankingScrollRect.enabled = true;
 		ClearRankingList();
 
 		if (TabList.GetSelectedTabButton().EventValue == TabType_All)
@@ -152,7 +154,8 @@ public class MagicTowerRankingListPopup : PopupBase
 							ranks.Add(jMagicTowerFootageInfo);
 							UpdateRankingList(ranks.Childs.OrderBy(child => child["Rank"].AsInt).GetEnumerator());
 						}
-					});
+					})
+					.AddTo(_disposable);
 			}
 		}
 
