@@ -74,7 +74,7 @@ public class MissionEventFlameItem : MonoBehaviour
         Count.SetText($"{currentCount}/{_destCount}");
 
         ShortCutButton.SetActive(_tableInfo["QuickMenuIndex"].Count > 0 && currentCount < _destCount);
-        ReceiveRewardButton.SetActive(currentCount >= _destCount && !(currentStep == maxStep && currentCount == usedCount));
+        ReceiveRewardButton.SetActive(currentCount >= _destCount && !(currentStep == maxStep && _destCount == usedCount));
         Completed.SetActive(currentStep == maxStep && _destCount == usedCount);
 
         FlagContainer.DestroyAllChildren();
