@@ -193,6 +193,6 @@ public class MissionEventPanel : MonoBehaviourSingleton<MissionEventPanel>
                             tabButton.SetAlarm(false, false);
                         }
                     }
-                }).AddTo(this);
+                }).AddTo(_disposable);
     }
 }
