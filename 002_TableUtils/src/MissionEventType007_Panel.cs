@@ -186,7 +186,7 @@ public class MissionEventType007_Panel : MissionEventParentPanel
         else
         {
             bool isReceive = missionEventInfo["RewardedDays"].AsArray.GetAsList().Exists((info) => info.AsInt == checkDay);
-            if (isReceive == false && completeDayCount[checkDay] >= totalDayCount[checkDay])
+            if (isReceive == false && totalDayCount.ContainsKey(checkDay) && completeDayCount[checkDay] >= totalDayCount[checkDay])
             {
                 return true;
             }
