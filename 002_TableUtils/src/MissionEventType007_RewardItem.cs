@@ -48,13 +48,10 @@ public class MissionEventType007_RewardItem : CustomLayoutItem
         this._subTableInfo = subTableInfo;
 
         string index = subTableInfo["Index"].Value;
-        if (missionEventInfo.ContainsKey(index) == false)
-        {
-            return false;
-        }
+        bool hasInfo = missionEventInfo.ContainsKey(index);
 
-        int currentCount = missionEventInfo[index]["CurrentCount"].AsInt;
-        rewarded = missionEventInfo[index]["Rewarded"].AsBool;
+        int currentCount = hasInfo ? missionEventInfo[index]["CurrentCount"].AsInt : 0;
+        rewarded = hasInfo && missionEventInfo[index]["Rewarded"].AsBool;
         int destCount = subTableInfo["Count"].AsInt;
         this.Desc.SetText(subTableInfo["Description"].Value);
         this.Progress.fillAmount = (float)currentCount / (float)destCount;
