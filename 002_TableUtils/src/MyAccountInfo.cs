@@ -376,16 +376,18 @@ public partial class MyAccountInfo : MonoBehaviourSingleton<MyAccountInfo>
     public void GetAllEventShop(Action onCompleted)
     {
         List<TimeEventState> TimeEventShops = GetTimeEventsBy(MyEnum.TimeEventWhat.EventShop, true);
+        var requests = new List<IObservable<Unit>>();
         for (var i = 0; i < TimeEventShops.Count;++i)
         {
             var timeEvent = TimeEventShops[i];
             var eventShopIndex = timeEvent.TimeEventData["CustomParams"]["EventShopIndex"].Value;
-            MonoBehaviourSingleton<HTTPNetworkManager>.Instance.GetEventShop_AsObservable(eventShopIndex).Subscribe(_ =>
-            {
-                if (onCompleted != null)
-                    onCompleted();
-            });
+            requests.Add(MonoBehaviourSingleton<HTTPNetworkManager>.Instance.GetEventShop_AsObservable(eventShopIndex).AsUnitObservable());
         }
+        Observable.WhenAll(requests).Subscribe(_ =>
+        {
+            if (onCompleted != null)
+                onCompleted();
+        });
     }
 
     public int GetCampaignStartCount(string campaignName, int act)

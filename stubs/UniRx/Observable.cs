@@ -95,6 +95,8 @@ namespace UniRx
         // ---- operators ----
         public static IObservable<T> AsObservable<T>(this IObservable<T> source) { return Rx.AsObservable(source); }
 
+        public static IObservable<Unit> AsUnitObservable<T>(this IObservable<T> source) { return Rx.Select(source, _ => Unit.Default); }
+
         public static IObservable<T> Where<T>(this IObservable<T> source, Func<T, bool> predicate)
         {
             return Rx.Where(source, predicate);
