@@ -87,7 +87,7 @@ public class RaidGameReadyHeroIcon : CustomLayoutItem, IDisplayedListItem {
     }
 
     public void UpdateDisplayedItem() {
-        if (!IsDirty) return;
+        if (!IsDirty || HeroData == null) return;
         IsDirty = false;
 
         if (HeroIcon == null) {
