@@ -54,6 +54,8 @@ public class RaidGameReadyPanel : MonoBehaviourSingleton<RaidGameReadyPanel>
     // 선택한 영웅에는 파티에서의 내 번호(P1, P2...)가 표시된다.
     void OnClickHeroIcon(RaidGameReadyHeroIcon icon)
     {
+        foreach (var heroIcon in _heroIcons)
+            heroIcon.UpdateState(MyEnum.RaidGameReadyHeroIconStateType.Selectable);
         var members = RaidManager.Instance.RaidPartyData.Value["Members"].Childs.ToList();
         icon.UpdateState(MyEnum.RaidGameReadyHeroIconStateType.Selected, members.FindIndex(member => member["Nickname"].Value == MyAccountInfo.Instance.Nickname.Value));
     }
