@@ -9,7 +9,7 @@ public class RenderTextureManager : MonoBehaviourSingleton<RenderTextureManager>
     private class RenderCamera
     {
         public Camera Camera;
-        public Texture2D TargetTexture;
+        public RenderTexture TargetTexture;
     }
 
     private readonly Dictionary<string, RenderCamera> _cameras = new Dictionary<string, RenderCamera>();
@@ -28,7 +28,8 @@ public class RenderTextureManager : MonoBehaviourSingleton<RenderTextureManager>
             renderCamera = new RenderCamera();
             renderCamera.Camera = new GameObject(cameraName).AddComponent<Camera>();
             renderCamera.Camera.transform.SetParent(transform, false);
-            renderCamera.TargetTexture = new Texture2D(TextureSize, TextureSize) { name = cameraName };
+            renderCamera.TargetTexture = new RenderTexture(TextureSize, TextureSize, 24) { name = cameraName };
+            renderCamera.Camera.targetTexture = renderCamera.TargetTexture;
             _cameras.Add(cameraName, renderCamera);
         }
         renderCamera.Camera.gameObject.SetActive(true);

@@ -1,4 +1,4 @@
-// Stand-in for Unity's asset types (Sprite, Texture, Texture2D, Material, Shader, Font, TextAsset, ScriptableObject): plain data holders.
+// Stand-in for Unity's asset types (Sprite, Texture, Texture2D, RenderTexture, Material, Shader, Font, TextAsset, ScriptableObject): plain data holders.
 using System;
 using System.Text;
 
@@ -29,6 +29,11 @@ namespace UnityEngine
         public bool LoadImage(byte[] data) => data != null && data.Length > 0;
         public byte[] EncodeToPNG() => new byte[0];
         public static Texture2D whiteTexture => new Texture2D(4, 4) { name = "UnityWhite" };
+    }
+
+    public sealed class RenderTexture : Texture
+    {
+        public RenderTexture(int width, int height, int depth) { m_Width = width; m_Height = height; }
     }
 
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
