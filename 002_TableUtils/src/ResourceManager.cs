@@ -235,6 +235,10 @@ public class ResourceManager : MonoBehaviourSingleton<ResourceManager>
         {
             _toBeLoadedResource.Add(assetName, new ToBeLoadedResourceInfo(assetName, typeof(Object), resourceGroup,CompleteAction));
         }
+        else
+        {
+            _toBeLoadedResource[assetName].CompleteAction += CompleteAction;
+        }
         
         return true;
     }
@@ -350,6 +354,7 @@ public class ResourceManager : MonoBehaviourSingleton<ResourceManager>
             {
                 Developer.Warning(TFC_LOG.RESOURCE, () => "Failed to find the resource : " + assetName);
             }
+            LoadCompleted(assetName, null, fromQueue);
         }
 
         if (completeAction != null)
@@ -383,6 +388,12 @@ public class ResourceManager : MonoBehaviourSingleton<ResourceManager>
         {
             Debug.LogError("Failed to load asset bundle file 1 : " + AssetbundlePrePath + assetName + ", " + assetName);
             Debug.LogError("Failed to load asset bundle file 2 : " + Path.Combine(Application.persistentDataPath, assetName));
+            LoadCompleted(assetName, null, fromQueue);
+
+            if (completeAction != null)
+            {
+                completeAction();
+            }
             return null;
         }
 
