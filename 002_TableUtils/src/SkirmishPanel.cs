@@ -286,7 +286,7 @@ public class SkirmishPanel : MonoBehaviourSingleton<SkirmishPanel>
 			data = new JSONClass();
 		}
 
-		base.StopAllCoroutines();
+		StopCoroutine("Coroutine_UpdateWeeklyRankingResetTime");
 
 		bool active = (data.ContainsKey("LifecycleState") && data["LifecycleState"].Value == "Ready");
 		this.SkirmishWeeklyReward.Container.gameObject.SetActive(!active);
@@ -333,7 +333,7 @@ public class SkirmishPanel : MonoBehaviourSingleton<SkirmishPanel>
 			this.MyRankRateText.SetText("{HighRankingPercentile}", data["Percentile"].Value);
 			this.DailyTryRewardGauge_.UpdateUI(data);
 			this.MyRankPanel.SetActive(true);
-			StartCoroutine(Coroutine_UpdateWeeklyRankingResetTime());
+			StartCoroutine("Coroutine_UpdateWeeklyRankingResetTime");
 		}
 		else
 		{
