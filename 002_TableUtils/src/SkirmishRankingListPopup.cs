@@ -80,14 +80,20 @@ public class SkirmishRankingListPopup : PopupBase
 					}
 					RankingList.UpdateLayout();
 					RankingScrollRect.enabled = true;
-				});
+				}).AddTo(_disposables);
 	}
 	
 	private void UpdateData()
 	{
 		ClearUI();
+		RankingScrollRect.enabled = true;
 		if(TabList.GetSelectedTabButton().EventValue == TabType_All)
 		{
+			if(_disposables != null)
+			{
+				_disposables.Dispose();
+			}
+			_disposables = new CompositeDisposable();
 			LoadSkirmishRanks();
 		}
 		else
