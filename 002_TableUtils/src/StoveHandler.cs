@@ -64,6 +64,8 @@ public class StoveHandler : MonoBehaviourSingleton<StoveHandler>
                 JSONNode loginResult = Invoke(StoveAPI.LOGIN, null);
                 if (loginResult.ContainsKey("login_info"))
                     LastLoginInfo = loginResult;
+                else if (LastLoginInfo == null)
+                    throw new HTTPNetworkException("stove/" + StoveAPI.LOGIN, ((StoveResultCode)loginResult["return_code"].AsInt).ToString(), loginResult["return_message"].Value);
             }
             catch (HTTPNetworkException e)
             {
