@@ -122,7 +122,7 @@ public class SubInventory {
             int inventoryNumber = jSubInventoryData["InventoryNumber"].AsInt;
 
             if ( dicSubInventoryData.ContainsKey( inventoryNumber ) == false ) {
-                return;
+                continue;
             }
 
             string dataName = "Heroes";
