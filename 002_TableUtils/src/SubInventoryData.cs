@@ -33,7 +33,16 @@ public class SubInventoryData
 
             if (0 < count)
             {
+                int existIndex = listData.FindIndex((JSONNode j) =>
+                {
+                    return (j["Id"].Value == jNode["Id"].Value);
+                });
                 Add(jNode);
+                if (0 <= existIndex)
+                {
+                    listData[existIndex] = listData[listData.Count - 1];
+                    listData.RemoveAt(listData.Count - 1);
+                }
             }
             else
             {
