@@ -84,7 +84,7 @@ namespace TableUtils
         
         public int GetMaxChapter(string questPackIndex)
         {
-            return GetTable().Childs.Where(info => info["ChallengeQuestPackIndex"].Value == questPackIndex).Max(info => info["Chapter"].AsInt);
+            return GetTable().Childs.Where(info => info["ChallengeQuestPackIndex"].Value == questPackIndex).Select(info => info["Chapter"].AsInt).DefaultIfEmpty(0).Max();
         }
         
 
