@@ -13,7 +13,9 @@ namespace TableUtils
 
             public int GetMaxTranscendenceGrade(MyEnum.EquipmentRarityType rarity, MyEnum.EquipmentSlot equipmentSlot)
             {
-                if(Util.IsEquipmentTranscendencable(rarity, equipmentSlot) && _maxTranscendenceGrade == 0 )
+                if(!Util.IsEquipmentTranscendencable(rarity, equipmentSlot))
+                    return 0;
+                if(_maxTranscendenceGrade == 0 )
                 {
                     _maxTranscendenceGrade = GetTable().Childs.Last()["TranscendenceGrade"].AsInt;
                 }
