@@ -75,8 +75,8 @@ public class TileLayout : MonoBehaviour {
         }
 
         gameObject.GetComponent<RectTransform>().SetSize(
-            new Vector2((ItemSize.x + ItemSpace.x) * (ItemCount % Column),
-            (ItemSize.y + ItemSpace.y) * (ItemCount / Column)) + ItemSize);
+            new Vector2((ItemSize.x + ItemSpace.x) * System.Math.Min(System.Math.Max(ItemCount - 1, 0), Column - 1),
+            (ItemSize.y + ItemSpace.y) * (System.Math.Max(ItemCount - 1, 0) / Column)) + ItemSize);
 
         ResetScrollPosition();
 	}
