@@ -85,7 +85,7 @@ public class WorldJobEventSubPanel : WorldJobEventSubPanelBase
         if (ShortCutButton != null)
         {
             ShortCutButton.OnClickAsObservable()
-                .TakeUntilDestroy(this)
+                .TakeUntilDisable(this)
                 .Subscribe(_ =>
                 {
                     JSONNode jData = GetWorldJobEventInfo();
