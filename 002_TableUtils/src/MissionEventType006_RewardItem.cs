@@ -69,7 +69,7 @@ public class MissionEventType006_RewardItem : MonoBehaviour
             this.Progress.fillAmount = (float)currentCount / (float)this._destCount;
             this.Count.SetText("{0}/{1}", currentCount, this._destCount);
             this.ShortCutButton.SetActive(this._subTableInfo["QuickMenuIndex"].Count > 0 && currentCount < this._destCount);
-            this.ReceiveRewardButton.SetActive(currentCount >= this._destCount && (stepIndex != maxCount || currentCount != usedCount));
+            this.ReceiveRewardButton.SetActive(currentCount >= this._destCount && (stepIndex != maxCount || this._destCount != usedCount));
             this.Completed.SetActive(stepIndex == maxCount && this._destCount == usedCount);
 
             this.FlagContainer.DestroyAllChildren();
