@@ -114,6 +114,11 @@ public class BattleRaidTests
         Assert.True(icons[0].HeroIcon.Selected);
         Assert.Equal("P2", icons[0].PlayerNumberText.text);   // Lancer hosts: I am the second
         Assert.Equal(ConstVar.RAID_PLAYER_COLORS[1], icons[0].PlayerNumberText.color);
+
+        Assert.True(EventSystem.Click(icons[1].Button.gameObject));   // another pick frees the first
+        Assert.Equal(MyEnum.RaidGameReadyHeroIconStateType.Selectable, icons[0].RaidGameReadyHeroIconStateType);
+        Assert.Equal(string.Empty, icons[0].PlayerNumberText.text);
+        Assert.Equal("P2", icons[1].PlayerNumberText.text);
         MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel();
         RaidManager.Instance.ClearRaidPartyData();
     }
@@ -135,6 +140,26 @@ public class BattleRaidTests
         Assert.Null(bar.Hero);
         battle.ExitBattle();
         EngineLoop.Step();
+    }
+
+    // A locked time rift tab counts down to its day's reset from the attendance day; before any attendance, nothing is left.
+    [Fact]
+    public void ALockedTimeRiftTabShowsNoTimeLeftBeforeTheFirstAttendance()
+    {
+        var attendance = MyAccountInfo.Instance.AttendanceInfo;
+        var saved = attendance.Value;
+        var tab = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("TabButtonTimeRift")).GetComponent<TabButtonTimeRift>();
+        try
+        {
+            attendance.Value = new JSONClass();
+            tab.SetLock(true, DayOfWeek.Monday);
+            Assert.Contains(CMDateTime.GetLeftTimeString(TimeSpan.Zero), tab.LeftTime.text);
+        }
+        finally
+        {
+            attendance.Value = saved;
+            UnityEngine.Object.Destroy(tab.gameObject);
+        }
     }
 
     [Fact]

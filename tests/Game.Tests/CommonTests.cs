@@ -30,6 +30,13 @@ public class CommonTests
         Assert.Equal(1, icon.SimpleChatInfo.transform.childCount);
         EngineLoop.Advance(6f);
         Assert.Equal(0, icon.SimpleChatInfo.transform.childCount);
+
+        // a chat that comes while another shows keeps its own five seconds
+        MonoBehaviourSingleton<ChatManager>.Instance.OnReceiveChat(MyEnum.ChatTabType.Public, JSON.Parse("{\"ChatType\":\"Talk\",\"Nickname\":\"Ann\",\"Msg\":\"hi\"}"), true);
+        EngineLoop.Advance(3f);
+        MonoBehaviourSingleton<ChatManager>.Instance.OnReceiveChat(MyEnum.ChatTabType.Public, JSON.Parse("{\"ChatType\":\"Talk\",\"Nickname\":\"Bob\",\"Msg\":\"hello\"}"), true);
+        EngineLoop.Advance(3f);
+        Assert.Equal(1, icon.SimpleChatInfo.transform.childCount);
     }
 
     [Fact]

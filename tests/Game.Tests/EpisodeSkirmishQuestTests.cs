@@ -103,6 +103,13 @@ public class EpisodeSkirmishQuestTests
         Click(status.DisplayRewardsButton);
         Assert.Equal("20", Shown<EpisodeRewardsListPopup>().Content.GetComponentInChildren<CampaignRewardsListItem>().RequirePointText.text);
         MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
+
+        // every reward received: the list marks them all
+        EpisodeManager.UpdateEpisodes(JSON.Parse("[{\"Index\":\"Episode1\",\"Difficulty\":\"Normal\",\"Step\":3,\"EpisodePoint\":20,\"UsedEpisodePoint\":20}]").AsArray);
+        StepUntil(() => status.CannotReceiveText.text == "20/20");
+        Click(status.DisplayRewardsButton);
+        Assert.Equal(new[] { true, true }, Shown<EpisodeRewardsListPopup>().Content.GetComponentsInChildren<CampaignRewardsListItem>().Select(i => i.ReceivedMark.activeSelf));
+        MonoBehaviourSingleton<PanelLayerManager>.Instance.HideAllPopupWindows();
         MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel();
     }
 

@@ -104,6 +104,11 @@ public class EventTests
         var flags = panel.GetComponentInChildren<MissionEventBattleflagPanel>();
         Assert.Equal(new[] { "4/6", "1/2" }, flags.ItemContainer.Select(c => c.GetComponentInChildren<MissionEventBattleflagItem>().Count.text));
         Assert.Equal("1/4", flags.MissionEventBattleflagProgressItem_.ProgressText.text);   // one flag raised of four
+        // the last flag received while the wins go on: completed, nothing more to receive
+        var win = flags.ItemContainer[0].GetComponentInChildren<MissionEventBattleflagItem>();
+        win.Init(JSONManager.GetSJObject("MissionEventBattleflagInfo")["Win"], SimpleJSON.JSON.Parse("{\"WinCount\":7,\"WinUsedCount\":6}"));
+        Assert.True(win.Completed.activeSelf);
+        Assert.False(win.ReceiveRewardButton.gameObject.activeSelf);
         Object.Destroy(panel.gameObject);
         EngineLoop.Step();
     }

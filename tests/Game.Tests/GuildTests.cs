@@ -104,6 +104,7 @@ public class GuildTests
 
             manager.SetGuildWarLifecycleData(new JSONClass());
             Assert.Equal(MyEnum.GuildWarStateType.None, manager.GuildWarState.Value.GuildWarStateType);
+            Assert.Equal(MyEnum.GuildWarStateType.None, manager.GetGuildWarStateBy(MyEnum.GuildWarStateType.Prepare).GuildWarStateType);
         }
         finally
         {

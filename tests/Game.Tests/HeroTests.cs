@@ -108,7 +108,9 @@ public class HeroTests
     [Fact]
     public void BatchExtractionShowsTheExtractionRewardsAndTheHeroLeaves()
     {
+        Account.SetString("Setting_HeroBatchExtract_EvolveGradeToggles", "False`False`False`False`True");   // saved when grade 5 was the highest
         var popup = GameSession.Popup<HeroBatchExtractPopup>("HeroBatchExtractPopup");
+        Assert.Equal(6, popup.EvolveGradeTileList.ItemCount);
         foreach (var toggle in popup.GetComponentsInChildren<UnityEngine.UI.Toggle>())
             toggle.isOn = new[] { "Common", "Attacker", "5" }.Contains(toggle.name);
         Assert.Equal("Total 1", popup.DescText.text);   // h2

@@ -200,6 +200,13 @@ public class SummonShopTests
         Assert.Equal("(1/3)", shop.NormalShopListCustomLayoutManager.GetComponentsInChildren<EventShopListItem>()[1].PurchaseLimitText.text);
         MonoBehaviourSingleton<DialogManager>.Instance.DestroyAllPopupWindow();
         EngineLoop.Step();
+
+        // the list rebuilt after the purchase: one press asks once
+        Click(shop.NormalShopListCustomLayoutManager.GetComponentsInChildren<EventShopListItem>()[1].BuyButton);
+        EngineLoop.Step();
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<BuyShopProductConfirmPopup>(), p => p.gameObject.activeInHierarchy);
+        MonoBehaviourSingleton<DialogManager>.Instance.DestroyAllPopupWindow();
+        EngineLoop.Step();
     }
 
     [Fact]
