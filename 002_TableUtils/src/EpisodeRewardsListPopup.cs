@@ -56,9 +56,9 @@ public class EpisodeRewardsListPopup : PopupBase
         string pointImage = episodeDifficultyInfo["PointImage"].Value;
         string pointImagePath = ResourceManager.GetEpisodeImagePath(pointImage);
 
-        bool isAllPicked;
-        int pickAbleRewardCount;
-        JSONNode nextRewardInfo = EpisodeRewardsStatus.GetNextRewardsInfo(_episodeDifficultyIndex, currentPoint, pickPoint, out isAllPicked, out pickAbleRewardCount);
+        bool isRewardReceivable;
+        int lastReceivedRewardsPoint;
+        JSONNode nextRewardInfo = EpisodeRewardsStatus.GetNextRewardsInfo(_episodeDifficultyIndex, currentPoint, pickPoint, out isRewardReceivable, out lastReceivedRewardsPoint);
         int nextPoint = int.MaxValue;
         if (nextRewardInfo != null)
             nextPoint = nextRewardInfo["RequirePoint"].AsInt;
