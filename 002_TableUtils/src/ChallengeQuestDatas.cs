@@ -116,7 +116,7 @@ public class ChallengeQuestPackData {
     return false;
   }
 
-  public int GetLeftQuestCount() {
+  public int GetRewardedQuestCount() {
     var count = 0;
     var chapterDataList = MonoBehaviourSingleton<MyAccountInfo>.Instance.ChallengeQuestDatas.GetQuestDatas(PackIndex, CurrentChapter);
 

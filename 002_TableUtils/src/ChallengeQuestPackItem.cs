@@ -103,9 +103,9 @@ public class ChallengeQuestPackItem : TileListItemBase
         else
         {
             int SequencePerChapter = TableUtils.Tables.ChallengeQuestInfo.GetQuestList(PackIndex, CurrentChapter).Count;
-            int LeftQuestCount = PackData.GetLeftQuestCount();
-            SequenceProgress.fillAmount = (float)LeftQuestCount / (float)SequencePerChapter;
-            SequenceProgressText.SetText(string.Format("{0}/{1}", LeftQuestCount, SequencePerChapter));
+            int RewardedQuestCount = PackData.GetRewardedQuestCount();
+            SequenceProgress.fillAmount = (float)RewardedQuestCount / (float)SequencePerChapter;
+            SequenceProgressText.SetText(string.Format("{0}/{1}", RewardedQuestCount, SequencePerChapter));
             ChapterProgress.fillAmount = (float)(CurrentChapter - 1) / (float)MaxChapter;
             ChapterProgressText.SetText(string.Format("{0}/{1}", CurrentChapter - 1, MaxChapter));
         }
