@@ -25,7 +25,7 @@ public class EquipmentTransformPopup : PopupBase
 	{
 		base.Awake();
 		CostButtonAttacher.Get<CostButton>().LabelText.SetText("{EquipmentTransform}");
-		((Button)CostButtonAttacher.Get<CostButton>()).OnClickAsObservable().TakeUntilDestroy(this).Subscribe(delegate
+		CostButtonAttacher.Get<CostButton>().OnClickAsObservable().TakeUntilDestroy(this).Subscribe(delegate
 		{
 			if (_selectedResultIndex < 0)
 			{

@@ -30,7 +30,7 @@ public class FriendlyMatchPopup : PopupBase
 
 	private void Awake()
 	{
-		((Button)CancelButton).OnClickAsObservable().TakeUntilDestroy(this).Subscribe(delegate
+		CancelButton.OnClickAsObservable().TakeUntilDestroy(this).Subscribe(delegate
 		{
 			ClosePopup();
 		});
@@ -46,7 +46,7 @@ public class FriendlyMatchPopup : PopupBase
 		{
 			UpdateUI(ArenaToggle.name);
 		});
-		((Button)StartMatchButton).OnClickAsObservable().TakeUntilDestroy(this).Subscribe(delegate
+		StartMatchButton.OnClickAsObservable().TakeUntilDestroy(this).Subscribe(delegate
 		{
 			if (string.IsNullOrEmpty(NicknameInputField.text))
 			{

@@ -54,7 +54,7 @@ public class SkirmishRankingListPopup : PopupBase
 	
 	private void LoadSkirmishRanks()
 	{
-		var nextRank = (int)1;
+		var nextRank = 1;
 		var lastItem = RankingList.GetLastItem();
 		if(lastItem != null)
 		{
@@ -71,7 +71,7 @@ public class SkirmishRankingListPopup : PopupBase
 			.Take(1)
 			.Subscribe(data =>
 				{
-					var skirmishRankingData = data.AsArray as JSONArray;
+					var skirmishRankingData = data.AsArray;
 					var lastIndex = RankingList.ItemCount;
 					for(int i = 0; i < skirmishRankingData.Count; ++i)
 					{
