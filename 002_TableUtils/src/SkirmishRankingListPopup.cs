@@ -87,22 +87,17 @@ public class SkirmishRankingListPopup : PopupBase
 	{
 		ClearUI();
 		RankingScrollRect.enabled = true;
+		if(_disposables != null)
+		{
+			_disposables.Dispose();
+		}
+		_disposables = new CompositeDisposable();
 		if(TabList.GetSelectedTabButton().EventValue == TabType_All)
 		{
-			if(_disposables != null)
-			{
-				_disposables.Dispose();
-			}
-			_disposables = new CompositeDisposable();
 			LoadSkirmishRanks();
 		}
 		else
 		{
-			if(_disposables != null)
-			{
-				_disposables.Dispose();
-			}
-			_disposables = new CompositeDisposable();
 			var friendDatas = MonoBehaviourSingleton<MyFriendsInfo>.Instance.MyFriends.Value;
 			foreach(JSONNode friendData in friendDatas)
 			{
