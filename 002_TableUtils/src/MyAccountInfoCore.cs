@@ -239,7 +239,7 @@ public partial class MyAccountInfo
             case "Quests": foreach (string questType in value.Keys) SetQuestInfo((MyEnum.QuestType)Enum.Parse(typeof(MyEnum.QuestType), questType), value[questType]); break;
             case "ChallengeQuests": ChallengeQuestDatas.OnChangedList(value, !bChanged); break;
             case "ChallengeQuestPacks": ChallengeQuestDatas.OnChangedPack(value, !bChanged); break;
-            case "CampaignStepClears": if (!bChanged) CampaignStepClears.Value.Clear(); SetCampaignStepClears(value); break;
+            case "CampaignStepClears": SetCampaignStepClears(value, bChanged); break;
             case "Episodes": if (bChanged) EpisodeManager.UpdateEpisodes(value.AsArray); else EpisodeManager.SetEpisodes(value.AsArray); break;
             case "CombinationUsagesByIndex": foreach (JSONNode usage in value.Childs) CombinationUsagesByCombinationSystemIndex[usage["CombinationSystemIndex"].Value] = usage; CombinationUsages.SetValueAndForceNotify(value); break;
             case "ChatMacros": ResetChatMacro(value); break;
@@ -292,8 +292,10 @@ public partial class MyAccountInfo
         WorldJobEventDatas.SetValueAndForceNotify(WorldJobEventDatas.Value);
     }
 
-    private void SetCampaignStepClears(JSONNode value)
+    private void SetCampaignStepClears(JSONNode value, bool bChanged)
     {
+        if (!bChanged)
+            CampaignStepClears.Value.Clear();
         foreach (string campaignName in value.Keys)
             CampaignStepClears.Value[campaignName] = value[campaignName].Childs.ToList();
         CampaignStepClears.SetValueAndForceNotify(CampaignStepClears.Value);
