@@ -30,27 +30,23 @@ public class SubInventoryData
         foreach (JSONNode jNode in jArray)
         {
             var count = jNode["Count"].AsInt;
+            int index = listData.FindIndex((JSONNode j) =>
+            {
+                return (j["Id"].Value == jNode["Id"].Value);
+            });
 
             if (0 < count)
             {
-                int existIndex = listData.FindIndex((JSONNode j) =>
-                {
-                    return (j["Id"].Value == jNode["Id"].Value);
-                });
                 Add(jNode);
-                if (0 <= existIndex)
+                if (0 <= index)
                 {
-                    listData[existIndex] = listData[listData.Count - 1];
+                    listData[index] = listData[listData.Count - 1];
                     listData.RemoveAt(listData.Count - 1);
                 }
             }
             else
             {
                 //삭제
-                int index = listData.FindIndex((JSONNode j) =>
-                {
-                    return (j["Id"].Value == jNode["Id"].Value);
-                });
                 if (0 <= index)
                 {
                     listData.RemoveAt(index);
