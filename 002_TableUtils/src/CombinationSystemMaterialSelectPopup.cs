@@ -55,7 +55,7 @@ public class CombinationSystemMaterialSelectPopup : PopupBase
 
 	private void UpdateUI()
 	{
-		List<JSONNode> selectedInfos = (_currentSelectedPropertyInfos.Count > 0 || MaterialContainer.childCount > 0) ? new List<JSONNode>(_currentSelectedPropertyInfos) : _materialInfo.SelectedPropertyInfos;
+		List<JSONNode> selectedInfos = MaterialContainer.childCount > 0 ? new List<JSONNode>(_currentSelectedPropertyInfos) : _materialInfo.SelectedPropertyInfos;
 		_currentSelectedPropertyInfos.Clear();
 		MaterialContainer.DestroyAllChildren();
 		switch ((MyEnum.CombinationSystemMaterialType)Enum.Parse(typeof(MyEnum.CombinationSystemMaterialType), _materialInfo.PropertyForCombination["Type"].Value))
