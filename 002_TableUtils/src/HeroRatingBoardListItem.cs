@@ -205,11 +205,7 @@ public class HeroRatingBoardListItem : MonoBehaviour
 				{
 					_onChangeLike(this);
 				}
-			}, err =>
-			{
-				UpdateUI();
-				MonoBehaviourSingleton<HTTPNetworkManager>.Instance.ProcessRequestError(err);
-			}).AddTo(this);
+			}, _onVoteFailed).AddTo(this);
 		}
 		else
 		{
@@ -232,14 +228,17 @@ public class HeroRatingBoardListItem : MonoBehaviour
 				{
 					_onChangeLike(this);
 				}
-			}, err =>
-			{
-				UpdateUI();
-				MonoBehaviourSingleton<HTTPNetworkManager>.Instance.ProcessRequestError(err);
-			}).AddTo(this);
+			}, _onVoteFailed).AddTo(this);
 		}
 
 		
+	}
+
+	// 실패하면 토글을 원래 투표 상태로 되돌린다.
+	private void _onVoteFailed(System.Exception err)
+	{
+		UpdateUI();
+		MonoBehaviourSingleton<HTTPNetworkManager>.Instance.ProcessRequestError(err);
 	}
 
 	private void _requestVoteInfo()
