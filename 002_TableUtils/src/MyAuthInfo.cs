@@ -122,7 +122,7 @@ public class MyAuthInfo : MonoBehaviourSingleton<MyAuthInfo>
 		});
 		PlayerPrefs.SetString("Provider", jData["Provider"].Value);
 		PlayerPrefs.SetString(jData["Provider"].Value + "^Account", account);
-		PlayerPrefs.SetString(jData["Provider"].Value + "^Password", password);
+		PlayerPrefs.DeleteKey(jData["Provider"].Value + "^Password");
 		PlayerPrefs.SetInt(jData["Provider"].Value + "^AccountType", (int)accountType);
 		PlayerPrefs.SetInt(jData["Provider"].Value + "^WorldType", (int)worldType);
 

@@ -14,6 +14,7 @@ public class PlayerTests
         Assert.True(session.Started, session.Output.ToString());
         Assert.Contains("signed in as 10000123456", session.Output.ToString());
         Assert.Equal("10000123456", MyAuthInfo.AccountId);
+        Assert.False(UnityEngine.PlayerPrefs.HasKey("Stove^Password"));   // the sign-in's token is not kept in the preferences
     }
 
     // Typed words reach the popup as the values it reads; the back key closes the top popup.
