@@ -72,10 +72,9 @@ public class HeroSkillListItem : MonoBehaviour
 			gameObject.SetActive(false);
 			return;
 		}
-		gameObject.SetActive(true);
-
 		_skillInfo = JSONManager.GetSJObject("SkillInfo", true)[_skillIndex];
         _skillDirectionInfo = JSONManager.GetSJObject("SkillDirectionInfo", true)[_skillDirectionIndex];
+		gameObject.SetActive(true);
 
 		SkillLevel.Value = _heroData.GetActiveSkillLevel(SlotIndex);
 
@@ -168,7 +167,7 @@ public class HeroSkillListItem : MonoBehaviour
 		    combatPowerAfter = combatPower;
             evolveGrade = heroData.EvolveGrade.Value;
         }
-		string skillDirectionIndex = Util.GetSkillDirectionIndex_BySkillAndCostume(skillIndex, heroData.CostumeIndex);
+		string skillDirectionIndex = Util.GetSkillDirectionIndex_BySkillAndCostume(skillIndex, heroData != null ? heroData.CostumeIndex : string.Empty);
 		MonoBehaviourSingleton<TooltipManager>.Instance.DisplayTooltipSkill(skillIndex, skillDirectionIndex, skillLevel, 0, combatPower, combatPowerAfter, evolveGrade, UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject, false);
 	}
 

@@ -105,6 +105,25 @@ public class HeroTests
         }
     }
 
+    // A skill item hidden for want of a hero shows the next hero's skill and its level changes; a passive skill's tooltip needs no hero.
+    [Fact]
+    public void HeroSkillItemShowsTheHerosSkillAndTheTooltipNeedsNoHero()
+    {
+        var item = Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/HeroSkillListItem")).GetComponent<HeroSkillListItem>();
+        item.Init(null, 0);
+        var hero = Account.GetAllHeroDataByUnitType(MyEnum.UnitType.Hero).First();
+        item.Init(hero, 0);
+        string skillIndex = hero.GetActiveSkillIndex(0);
+        Assert.Equal(TableUtils.Tables.SkillDirectionInfo.Get(skillIndex)["Name"].Value, item.SkillName.text);
+        item.SkillLevel.Value = HeroData.GetMaxSkillLevel();   // a level change reaches the item
+        Assert.True(item.MaxLevelImage.activeSelf);
+
+        HeroSkillListItem.ShowPassiveSkillTooltip(null, skillIndex, 1);
+        Assert.StartsWith(item.SkillName.text, Object.FindObjectOfType<TooltipText>().TitleText.text);
+        MonoBehaviourSingleton<TooltipManager>.Instance.RemoveAllTooltip();
+        Object.Destroy(item.gameObject);
+    }
+
     [Fact]
     public void BatchExtractionShowsTheExtractionRewardsAndTheHeroLeaves()
     {
