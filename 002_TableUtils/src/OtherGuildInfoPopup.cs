@@ -93,6 +93,7 @@ public class OtherGuildInfoPopup : PopupBase
             .Take(1).TakeUntilDisable(this).Subscribe(data =>
             {
                 _guildInfo.SetMemberData(data.AsArray);
+                _guildMembers = null;
 
                 UpdateUI();
             }, MonoBehaviourSingleton<HTTPNetworkManager>.Instance.ProcessRequestError).AddTo(this);
@@ -142,9 +143,10 @@ public class OtherGuildInfoPopup : PopupBase
             default:
                 GuildMemberList.Container.SetActive(true);
 
-                // 최초 한번만 길드원 정보 리스트를 만든다. GC 줄이기용.
+                // 길드원 정보를 받을 때마다 한번만 길드원 정보 리스트를 만든다. GC 줄이기용.
                 if (_guildMembers == null)
                 {
+                    GuildMemberList.GuildMemberListLayout.ReleaseAll();
                     _guildMembers = _guildInfo.GetAllMemberInfo().ConvertAll(member => member.Data);
                     for (int i = 0; i < _guildMembers.Count; i++)
                     {

@@ -272,7 +272,11 @@ public class GuildTests
     [Fact]
     public void AnotherGuildsInfoIsRequestedWhenItsPopupOpens()
     {
-        var popup = Popup<OtherGuildInfoPopup>("OtherGuildInfoPopup", "g2");
+        var window = MonoBehaviourSingleton<DialogManager>.Instance.CreatePopup("OtherGuildInfoPopup", "{OtherGuildInfoPopup}", new object[] { "g2" });
+        var popup = window.GetComponentInChildren<OtherGuildInfoPopup>();
+        popup.TabList.SelectTabButton(1, true);   // the members tab, before the guild's members are in
+        StepUntil(() => popup.GuildMemberList.Container.GetComponentsInChildren<OtherGuildMemberListItem>().Length == 2);   // Rook and Vex
+        popup.TabList.SelectTabButton(0, true);
         StepUntil(() => popup.GuildInfo.GuildNameText.text == "Storm Riders");
         Assert.Equal("Rook", popup.GuildInfo.GuildMasterNickText.text);
         Assert.Equal("We ride the storm", popup.GuildInfo.GuildIntroduceText.text);
