@@ -32,7 +32,7 @@ public class RaidPartyInvitesReceivePopup : PopupBase
         RaidPartyInvitesCustomLayoutManager.ReleaseAll();
 
         // Sort
-        var list = RaidManager.Instance.RaidPartyAccepts.Value.OrderBy(kv => kv.Value).ToList();
+        var list = RaidManager.Instance.RaidPartyAccepts.Value.OrderBy(kv => kv.Value.At).ToList();
         foreach (var kv in list)
         {
             var listItem = RaidPartyInvitesCustomLayoutManager.Get<RaidPartyInvitesReceiveListItem>(true);

@@ -80,11 +80,13 @@ public class BattleRaidTests
     [Fact]
     public void ARaidInviteShowsTheFriendAndAcceptingJoinsTheRaid()
     {
+        RaidManager.Instance.AddRaidPartyInvite(MyEnum.RaidPartyInviteType.Accept, "Mage", 1, 1);
         RaidManager.Instance.AddRaidPartyInvite(MyEnum.RaidPartyInviteType.Accept, "Lancer", 1, 1);
         var popup = Popup<RaidPartyInvitesReceivePopup>("RaidPartyInvitesReceivePopup");
         RaidPartyInvitesReceiveListItem item = null;
         StepUntil(() => (item = popup.GetComponentsInChildren<RaidPartyInvitesReceiveListItem>().FirstOrDefault(i => i.NicknameText.text == "Lancer")) != null);
         Assert.Equal("Dragon Raid", item.RaidNameText.text);   // act 1's raid, step 1
+        Assert.Equal(new[] { "Mage", "Lancer" }, popup.GetComponentsInChildren<RaidPartyInvitesReceiveListItem>().Select(i => i.NicknameText.text));   // oldest invite first
 
         Assert.True(EventSystem.Click(item.AcceptButton.gameObject));
         Assert.False(RaidManager.Instance.IsAleadyInvite(MyEnum.RaidPartyInviteType.Accept, "Lancer"));
@@ -96,6 +98,7 @@ public class BattleRaidTests
         Assert.False(RaidManager.Instance.AmIRaidPartyHost());
         MonoBehaviourSingleton<PanelLayerManager>.Instance.HideCurrentPanel();
         RaidManager.Instance.ClearRaidPartyData();
+        RaidManager.Instance.RemoveRaidPartyInvite(MyEnum.RaidPartyInviteType.Accept, "Mage");
     }
 
     // Joining Lancer's public raid from the chat: the ready screen lists my heroes, and a pick marks the hero with my number.
