@@ -281,7 +281,7 @@ public class ResourceManager : MonoBehaviourSingleton<ResourceManager>
     public Sprite LoadSprite(string assetName, UnityEngine.UI.Image imageTarget = null, MyEnum.RESOURCE_GROUP resourceGroup = MyEnum.RESOURCE_GROUP.USE_INSTANT)
     {
         AddFinishLoadingResourceHandler(assetName, resourceGroup, imageTarget);
-        return (Sprite)PrivateLoad(assetName, typeof(Sprite), resourceGroup);
+        return PrivateLoad(assetName, typeof(Sprite), resourceGroup) as Sprite;
     }
 
     public Object Load(string assetName, MyEnum.RESOURCE_GROUP resourceGroup = MyEnum.RESOURCE_GROUP.USE_INSTANT)

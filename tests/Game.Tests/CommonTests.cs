@@ -320,6 +320,8 @@ public class CommonTests
         var sprite = resources.LoadSprite(ResourceManager.GetCurrencyIconPath("gold"));
         Assert.NotNull(sprite);
         Assert.Same(sprite, resources.LoadSprite(ResourceManager.GetCurrencyIconPath("gold")));
+        resources.Load(ResourceManager.GetCurrencyIconPath("castlestamina"));   // first loaded as a plain asset, as the loading queue does
+        Assert.Null(resources.LoadSprite(ResourceManager.GetCurrencyIconPath("castlestamina")));   // no sprite, and no failure
 
         var pool = new CommonPoolManager();
         var prefab = new GameObject("Item");
