@@ -10,6 +10,7 @@ public class PropertyNameLayout : MonoBehaviour
     public void Init(string productType, string productIndex, bool useAlignedName = true, bool showDesc = true)
     {
         NameText.text = DynamicItemName.GetName(productType, productIndex);
+        DescText.text = showDesc && !string.IsNullOrEmpty(productIndex) ? JSONManager.GetSJObject(productType + "Info", true)[productIndex]["Description"].Value : string.Empty;
         DescText.SetActive(showDesc);
     }
 
