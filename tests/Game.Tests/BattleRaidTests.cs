@@ -86,7 +86,7 @@ public class BattleRaidTests
         RaidPartyInvitesReceiveListItem item = null;
         StepUntil(() => (item = popup.GetComponentsInChildren<RaidPartyInvitesReceiveListItem>().FirstOrDefault(i => i.NicknameText.text == "Lancer")) != null);
         Assert.Equal("Dragon Raid", item.RaidNameText.text);   // act 1's raid, step 1
-        Assert.Equal(new[] { "Mage", "Lancer" }, popup.GetComponentsInChildren<RaidPartyInvitesReceiveListItem>().Select(i => i.NicknameText.text));   // oldest invite first
+        StepUntil(() => popup.GetComponentsInChildren<RaidPartyInvitesReceiveListItem>().Select(i => i.NicknameText.text).SequenceEqual(new[] { "Mage", "Lancer" }));   // oldest invite first
 
         Assert.True(EventSystem.Click(item.AcceptButton.gameObject));
         Assert.False(RaidManager.Instance.IsAleadyInvite(MyEnum.RaidPartyInviteType.Accept, "Lancer"));
