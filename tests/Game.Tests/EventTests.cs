@@ -17,6 +17,7 @@ public class EventTests
         var panel = go.GetComponent<T>();
         EngineLoop.Step();
         EngineLoop.Step();
+        GameSession.StepUntil(() => BestHTTP.HTTPManager.Pending == 0);   // the panel's own requests answered, as before a player's touch
         return panel;
     }
 
